@@ -1,0 +1,10 @@
+/// <summary>
+/// Powers of two, so several buttons can be combined.
+/// </summary>
+public enum AlertButtons
+{
+    None = 0,
+    OK = 1,
+    Close = 2,
+    Quit = 4,
+}

@@ -1,0 +1,8 @@
+/// <summary>
+/// Sections of the bank screen.
+/// </summary>
+public enum BankSection
+{
+    Main,
+    Change,
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Tabs of the clan info view.
+/// </summary>
+public enum ClanInfoState
+{
+    Users,
+
+    About,
+}

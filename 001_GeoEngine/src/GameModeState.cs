@@ -1,0 +1,11 @@
+/// <summary>
+/// The player's current control mode inside a world.
+/// </summary>
+public enum GameModeState
+{
+    Build,
+
+    Weapons,
+
+    Editor,
+}

@@ -1,0 +1,44 @@
+using System;
+using UnityEngine;
+
+namespace GeoEngine
+{
+    /// <summary>
+    /// Seeds are kept within 0 to MaxValue - 1.
+    /// </summary>
+    public static class Seed
+    {
+        public const int MaxValue = 1000000;
+
+        public static int Generate()
+        {
+            return UnityEngine.Random.Range(1, MaxValue);
+        }
+        
+        /// <summary>
+        /// Numeric text is returned as is, even if it is negative or at least MaxValue. Other text
+        /// becomes 10^length plus the sum of its char codes, taken modulo MaxValue, so anagrams
+        /// give the same seed.
+        /// </summary>
+        public static int Parse(string text)
+        {
+            if (int.TryParse(text, out int seed))
+            {
+                return seed;
+            }
+            
+            
+            int num = (int) Math.Pow(10, text.Length);
+            for (int i = 0; i < text.Length; i++)
+            {
+                num += text[i];
+            }
+            if (num < 0)
+            {
+                num *= -1;
+            }
+            num %= MaxValue;
+            return num;
+        }
+    }
+}

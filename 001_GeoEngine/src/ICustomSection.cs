@@ -1,0 +1,7 @@
+/// <summary>
+/// A screen section drawn with access to the game.
+/// </summary>
+public interface ICustomSection
+{
+    void Draw(GameIO game);
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Tabs of the network menu.
+/// </summary>
+public enum NetworkMenuState
+{
+    Rooms,
+
+    Servers
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Tabs of a profile's info panel.
+/// </summary>
+public enum ProfileInfoState
+{
+    Maps,
+
+    About,
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Sections of the profile screen.
+/// </summary>
+public enum ProfileState
+{
+    Main,
+
+    Statistics,
+}

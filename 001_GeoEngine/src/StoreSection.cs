@@ -1,0 +1,11 @@
+/// <summary>
+/// Sections of the store screen.
+/// </summary>
+public enum StoreSection
+{
+    Main,
+
+    Purchases,
+
+    ItemPreview,
+}
