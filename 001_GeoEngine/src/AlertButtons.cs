@@ -7,4 +7,8 @@ public enum AlertButtons
     OK = 1,
     Close = 2,
     Quit = 4,
+    Retry = 8,
+    YesNo = 16,
+    Cancel = 32,
+    RestartAndQuit = 64,
 }

@@ -17,7 +17,11 @@ public static class AlertView
     {
         new Button(AlertButtons.OK, "OK", ButtonStyle.Green),
         new Button(AlertButtons.Close, "Продолжить", ButtonStyle.Orange),
-        new Button(AlertButtons.Quit, "Выйти", ButtonStyle.Red)
+        new Button(AlertButtons.Quit, "Выйти", ButtonStyle.Red),
+        new Button(AlertButtons.Retry, "Повторить", ButtonStyle.Orange),
+        new Button(AlertButtons.YesNo, "Да", ButtonStyle.Green),
+        new Button(AlertButtons.Cancel, "Отмена", ButtonStyle.Orange),
+        new Button(AlertButtons.RestartAndQuit, "Выйти", ButtonStyle.Red)
     };
 
     struct Button
@@ -75,12 +79,16 @@ public static class AlertView
                         switch (button.type)
                         {
                             case AlertButtons.OK:
+                            case AlertButtons.Retry:
+                            case AlertButtons.YesNo:
+                            case AlertButtons.Cancel:
                                 info.OnOK?.Invoke();
                                 break;
                             case AlertButtons.Close:
                                 info.OnClose?.Invoke();
                                 break;
                             case AlertButtons.Quit:
+                            case AlertButtons.RestartAndQuit:
                                 info.OnQuit?.Invoke();
                                 break;
                         }

@@ -638,7 +638,7 @@ public class GameIO : MonoNavigator<GameState>
                                     // means removal.
                                     if (World.CanBuild(x, y, z))
                                     {
-                                        World.SetBlock(x, y, z, 0);
+                                        World.SetBlock(x, y, z, 0, new Offset3());
                                         NetworkGame.SendBlock(x, y, z, 0, 0, 0, 0, 0);
                                         Global.ExtraData.BlocksDestroyed++;
                                     }

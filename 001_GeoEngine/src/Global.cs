@@ -9,6 +9,7 @@ public class Global
     /// whole.
     /// </summary>
     public static ForgeBuildSettings BuildSettings = ForgeBuildSettings.Load();
+    public static string Version => BuildSettings.Version;
     public static bool isGameReady = false, isGameError = false;
     public static string GameErrorText = "";
     public static UserEntity User = new UserEntity();

@@ -2,7 +2,6 @@ using Forge;
 using GeoEngine;
 using Photon.Pun;
 using SkyEngine;
-using StoreEngine;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

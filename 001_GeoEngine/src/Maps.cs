@@ -285,7 +285,7 @@ public class Maps : Navigator<MapsState>
                         Vector2 size = new Vector2(area.width, Maps.ItemHeight);
 
                         FGUI.ListScrollView(area, ref ScrollOffset, size, MapsList, (state) => Maps.DrawMap(MenuIO, state.rect, state.item, ref SelectedMap),
-                        renderFooter: rect => {
+                        onPostRender: rect => {
                             // The footer reserves 50 px for the button that loads more maps in the
                             // Top view, and takes no space otherwise.
                             if (State == MapsState.Top)
@@ -493,18 +493,18 @@ public class Maps : Navigator<MapsState>
         Texture titleTex = GetSelectionIcon(map.Selection);
         if (titleTex != null)
         {
-            Draw(new Rect(offsetX + 10 + titleSize.x + 4, 9, titleSize.y - 8, titleSize.y - 8), titleTex);
+            FGUI.Draw(new Rect(offsetX + 10 + titleSize.x + 4, 9, titleSize.y - 8, titleSize.y - 8), titleTex);
         }
 
         Color labelsTextColor = FGUIColors.Parse("#888");
 
         offsetY = p1.height - 25;
-        Draw(new Rect(offsetX + 10, offsetY, 20, 20), UIResources.ViewsLight, labelsTextColor);
+        FGUI.Draw(new Rect(offsetX + 10, offsetY, 20, 20), UIResources.ViewsLight, labelsTextColor);
         Label(new Rect(offsetX + 40, offsetY, 100, 20), map.Views.ToString(), FGUIStyles.LabelSmall, labelsTextColor);
 
         if (map.Published)
         {
-            Draw(new Rect(offsetX + 80, offsetY, 20, 20), UIResources.RatingLight, labelsTextColor);
+            FGUI.Draw(new Rect(offsetX + 80, offsetY, 20, 20), UIResources.RatingLight, labelsTextColor);
             Label(new Rect(offsetX + 110, offsetY, 100, 20), map.Rating.ToString(), FGUIStyles.LabelSmall, labelsTextColor);
         }
 

@@ -591,7 +591,7 @@ public class NetworkGame : MonoBehaviourPunCallbacks
         Debug.Log("OnLeftRoom (local)");
         
         if (!hasNetworkError)
-            Helpers.LoadScene(Scenes.MainMenu);
+            Helpers.LoadScene(App.MenuScene);
     }
 
     // Ошибка входа в комнату

@@ -1,4 +1,3 @@
-using DalneLia.GameEngine.Physics;
 using Photon.Pun;
 using System;
 using System.Collections;

@@ -1,4 +1,3 @@
-using DalneLia.GameEngine.Gravity;
 using GeoEngine;
 using Photon.Pun;
 using System;

@@ -1,5 +1,6 @@
 using Photon.Pun;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using BuilderCraft;
 using System;
@@ -355,7 +356,7 @@ public class PlayerUnit : MonoBehaviour
 
         try
         {
-            ObjectBehaviour[] ObjScripts = GameIO.ObjectMachine.GetObjects();
+            ObjectBehaviour[] ObjScripts = GameIO.ObjectMachine.GetObjects().ToArray();
 
             foreach (ObjectBehaviour objScript in ObjScripts)
             {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Forge;
 using System.Collections.Generic;
-using Forge.Networking;
 using Optional;
 using static Forge.FGUI;
 
@@ -123,7 +122,7 @@ public class SocialTop
                         // Rank is 1-based, so the first loaded player is place 1.
                         var place = profiles.IndexOf(state.item) + 1;
                         return DrawProfile(MenuIO, place, state.item, state.rect);
-                    }, onAfter: (rect) =>
+                    }, onPostRender: (rect) =>
                     {
                         if (Button(win.Rect(rect.width / 2 - 60, rect.height - 40, 120, 30), "Загрузить ещё", ButtonStyle.SecondaryMini))
                             LoadProfiles();
@@ -155,7 +154,7 @@ public class SocialTop
                     {
                         var place = clans.IndexOf(state.item) + 1;
                         return DrawClan(MenuIO, place, state.item, state.rect);
-                    }, onAfter: (rect) =>
+                    }, onPostRender: (rect) =>
                     {
                         if (Button(win.Rect(rect.width / 2 - 60, rect.height - 40, 120, 30), "Загрузить ещё", ButtonStyle.SecondaryMini))
                             LoadClans();

@@ -68,5 +68,5 @@ public struct SafeInt : ISafe<int>
     public override string ToString() => Get().ToString();
 
     public static implicit operator int(SafeInt A) => A.Get();
-    public static explicit operator SafeInt(int A) => new SafeInt(A);
+    public static implicit operator SafeInt(int A) => new SafeInt(A);
 }

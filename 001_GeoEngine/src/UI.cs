@@ -323,6 +323,11 @@ public class UI
         Preloder(rect, texture, Time.realtimeSinceStartup);
     }
 
+    public static void Preloder(Rect rect)
+    {
+        Preloder(rect, UIResources.Preloader);
+    }
+
     public static void Preloder(Rect rect, float width, Texture texture)
     {
         Preloder(rect, width, texture, Time.realtimeSinceStartup);

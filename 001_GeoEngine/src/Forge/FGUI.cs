@@ -205,7 +205,27 @@ namespace Forge
                 {
                     setAll(FGUIColors.Blue, FGUIColors.BlueHover, FGUIColors.Blue, FGUIColors.White);
                 }
-                if (style.HasFlag(ButtonStyle.White))
+                if (style.HasFlag(ButtonStyle.Secondary) || style.HasFlag(ButtonStyle.SecondaryMini) || style.HasFlag(ButtonStyle.GrayButton) || style.HasFlag(ButtonStyle.GrayButtonX))
+                {
+                    setAll(FGUIColors.Gray, FGUIColors.GrayHover, FGUIColors.Gray, FGUIColors.White);
+                }
+                if (style.HasFlag(ButtonStyle.Primary))
+                {
+                    setAll(FGUIColors.Orange, FGUIColors.OrangeHover, FGUIColors.Orange, FGUIColors.White);
+                }
+                if (style.HasFlag(ButtonStyle.Positive))
+                {
+                    setAll(FGUIColors.Green, FGUIColors.GreenHover, FGUIColors.Green, FGUIColors.White);
+                }
+                if (style.HasFlag(ButtonStyle.Sky))
+                {
+                    setAll(FGUIColors.Blue, FGUIColors.BlueHover, FGUIColors.Blue, FGUIColors.White);
+                }
+                if (style.HasFlag(ButtonStyle.Transparent))
+                {
+                    setAll(FGUIColors.Transparent, FGUIColors.TransparentHover, FGUIColors.Transparent, FGUIColors.Gray);
+                }
+                if (style.HasFlag(ButtonStyle.White) || style.HasFlag(ButtonStyle.SlimWhite))
                 {
                     setAll(FGUIColors.White, FGUIColors.WhiteHover, FGUIColors.White, FGUIColors.White);
                 }

@@ -3,11 +3,6 @@ using UnityEngine;
 
 namespace GeoEngine
 {
-    public interface IOffset
-    {
-        Offset3 AsOffset3();
-    }
-
     /// <summary>
     /// Integer 3D offset. Rotations are applied as quarter turns about X, then Y, then Z.
     /// </summary>
