@@ -12,6 +12,9 @@ public static class Program
     public static int Main(string[] args)
     {
         Application.LogSink = (message, type) => { if (type != LogType.Log) System.Console.Error.WriteLine($"[{type}] {message}"); };
+        var port = int.Parse(Global.BuildSettings.Domain.Split(':')[1], CultureInfo.InvariantCulture);
+        using var service = new WebService.GameServer();
+        service.Start(port);
         Scenes.Register();
         Engine.LoadSceneNow(args.Length > 0 ? int.Parse(args[0], CultureInfo.InvariantCulture) : App.LauncherScene);
 

@@ -1,12 +1,12 @@
 // Stand-in for Photon PUN 2's views, RPCs and callback behaviours: an RPC runs the [PunRPC] methods on the view's
 // object when its target includes the local player (the only client); RpcTarget.Others reaches nobody.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using ExitGames.Client.Photon;
 using Photon.Realtime;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Photon.Pun
