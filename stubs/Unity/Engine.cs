@@ -82,7 +82,8 @@ namespace UnityEngine
             StepCoroutines(false);
             foreach (var b in Live()) if (b._started) Call(b, "LateUpdate");
             GUI.BeginFrame();
-            foreach (var b in Live()) if (b._started) { GUI.BeginScript(); Call(b, "OnGUI"); }
+            // Scripts in front (lower GUI.depth at their last draw) take the input first, as in Unity.
+            foreach (var b in Live().OrderBy(b => b._guiDepth)) if (b._started) { GUI.BeginScript(); Call(b, "OnGUI"); b._guiDepth = GUI.depth; }
             GUI.EndFrame();
             StepCoroutines(true);
             foreach (var (obj, at) in _pendingDestroy.Where(p => p.at <= Time.time).ToList())
@@ -189,7 +190,6 @@ namespace UnityEngine
         internal static void Destroy(Object obj, float delay)
         {
             if (obj is null) return;
-            if (delay <= 0 && obj is Component) { DestroyNow(obj); return; }
             _pendingDestroy.Add((obj, Time.time + delay));
         }
 

@@ -257,7 +257,7 @@ namespace UnityEngine
 
         private static bool Clicked(GUIControl c)
         {
-            if (!enabled || _clickUsed || Input.Click is not Vector2 p || !c.Rect.Contains(p)) return false;
+            if (!enabled || _clickUsed || Event.current.type != EventType.MouseDown || Input.Click is not Vector2 p || !c.Rect.Contains(p)) return false;
             foreach (var clip in _clips) if (!clip.Contains(p)) return false;
             _clickUsed = true;
             if (Event.current.type == EventType.MouseDown) Event.current.Use();

@@ -209,6 +209,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal bool _awoken, _started;
+        internal int _guiDepth;
         internal readonly List<Coroutine> _coroutines = new List<Coroutine>();
         public bool useGUILayout { get; set; } = true;
 
