@@ -42,8 +42,10 @@ namespace UnityEngine
         /// <summary>Drops every object, prefab, scene and pending call: a fresh engine for the next test.</summary>
         public static void Reset()
         {
-            foreach (var go in _objects.ToList()) go._destroyed = true;
-            foreach (var c in _objects.SelectMany(g => g.Components)) c._destroyed = true;
+            var throwErrors = ThrowErrors;
+            ThrowErrors = false;
+            foreach (var go in _objects.Where(g => g.transform.parent == null).ToList()) DestroyNow(go);
+            ThrowErrors = throwErrors;
             _objects.Clear();
             _pendingDestroy.Clear();
             _scenes.Clear();

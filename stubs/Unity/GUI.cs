@@ -223,6 +223,8 @@ namespace UnityEngine
             var click = Input.Click;
             Event.current = click is Vector2 c ? new Event { type = EventType.MouseDown, mousePosition = c, button = 0, clickCount = 1 } : new Event { type = EventType.Repaint, mousePosition = new Vector2(Input.mousePosition.x, UnityEngine.Screen.height - Input.mousePosition.y) };
             if (Input.FrameKeys.Count > 0 && click == null) Event.current = new Event { type = EventType.KeyDown, keyCode = Input.FrameKeys[0] };
+            // The frame after a click the button comes up: a MouseUp where it went down (UI code that acts on release).
+            else if (click == null && Input.GetMouseButtonUp(0)) Event.current = new Event { type = EventType.MouseUp, mousePosition = Event.current.mousePosition, button = 0 };
         }
         internal static void EndFrame() => Screen = _current;
         /// <summary>Called before each behaviour's OnGUI, as Unity resets the GUI state per script.</summary>

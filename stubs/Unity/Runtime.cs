@@ -87,8 +87,13 @@ namespace UnityEngine
         public static void Hold(KeyCode k, bool held) { if (held) _pressNext.Add(k); else _releaseNext.Add(k); }
         public static void SetAxis(string name, float value) => _axes[name] = value;
         public static void Type(string text) => _typeNext += text;
-        /// <summary>Host: a left click at a GUI point (top-left origin) in the next frame.</summary>
-        public static void ClickAt(Vector2 guiPoint) { _clickNext = guiPoint; mousePosition = new Vector3(guiPoint.x, Screen.height - guiPoint.y, 0); }
+        /// <summary>Host: a left click at a GUI point (top-left origin): the button goes down in the next frame, up in the one after.</summary>
+        public static void ClickAt(Vector2 guiPoint)
+        {
+            _clickNext = guiPoint;
+            mousePosition = new Vector3(guiPoint.x, Screen.height - guiPoint.y, 0);
+            Press(KeyCode.Mouse0);
+        }
 
         private static readonly HashSet<KeyCode> _releaseAfter = new HashSet<KeyCode>();
         internal static void BeginFrame()
