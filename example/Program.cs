@@ -75,12 +75,28 @@ public static class Program
 /// <summary>Reads the screen the last frame drew and clicks its controls.</summary>
 public static class Host
 {
-    public static string ScreenText() =>
-        string.Join("\n", GUI.Screen.Where(c => !string.IsNullOrWhiteSpace(c.Text)).Select(c => $"{c.Kind}: {c.Text}"));
+    private static bool IsField(GUIControl c) => c.Kind == "TextField" || c.Kind == "PasswordField" || c.Kind == "TextArea";
 
-    /// <summary>Clicks the last drawn control whose text or texture name is the given text (else contains it).</summary>
+    /// <summary>Every control with text, one a line; text fields are numbered ("Field 1") so they can be clicked when empty.</summary>
+    public static string ScreenText()
+    {
+        var field = 0;
+        return string.Join("\n", GUI.Screen.Where(c => IsField(c) || !string.IsNullOrWhiteSpace(c.Text))
+            .Select(c => IsField(c) ? $"Field {++field} ({c.Kind}): {c.Text}" : $"{c.Kind}: {c.Text}"));
+    }
+
+    /// <summary>Clicks "Field n", else the last drawn control whose text or texture name is the given text (else contains it).</summary>
     public static bool Click(string text)
     {
+        var number = System.Text.RegularExpressions.Regex.Match(text, @"^Field (\d+)$");
+        if (number.Success)
+        {
+            var fields = GUI.Screen.Where(IsField).ToList();
+            var n = int.Parse(number.Groups[1].Value, CultureInfo.InvariantCulture);
+            if (n < 1 || n > fields.Count) return false;
+            Input.ClickAt(fields[n - 1].Rect.center);
+            return true;
+        }
         var controls = GUI.Screen.Where(c => c.Enabled && c.Kind != "Label" && c.Kind != "Texture" && c.Kind != "Box").ToList();
         var hit = controls.LastOrDefault(c => string.Equals(c.Text, text, StringComparison.OrdinalIgnoreCase))
             ?? controls.LastOrDefault(c => c.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
