@@ -49,6 +49,7 @@ public class Web
         using (UnityWebRequest www = UnityWebRequest.Post(url, form))
         {
             yield return www.SendWebRequest();
+            IsBusy = false;
 
             if (www.isNetworkError || www.isHttpError)
             {
@@ -61,7 +62,6 @@ public class Web
             }
 
 
-            IsBusy = false;
         }
     }
 

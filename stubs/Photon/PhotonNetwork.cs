@@ -29,6 +29,10 @@ namespace Photon.Pun
         public static ClientState NetworkClientState { get; private set; } = ClientState.PeerCreated;
         public static Player LocalPlayer { get; private set; } = new Player("", 1, true);
         public static Room CurrentRoom { get; private set; }
+        /// <summary>For tests: the RPCs sent to other clients (To null: to all of them), which reach nobody here.</summary>
+        public static readonly List<(string Method, Player To, object[] Args)> Sent = new();
+        /// <summary>For tests: an app ID's CCU limit; connecting when its other players reach it fails with MaxCcuReached.</summary>
+        public static readonly Dictionary<string, int> MaxCcu = new();
 
         public static string NickName { get => LocalPlayer.NickName; set => LocalPlayer.NickName = value; }
         public static bool IsConnected => NetworkClientState != ClientState.PeerCreated && NetworkClientState != ClientState.Disconnected;
@@ -49,6 +53,8 @@ namespace Photon.Pun
         {
             answers.Clear();
             rooms.Clear();
+            Sent.Clear();
+            MaxCcu.Clear();
             if (handler) UnityEngine.Object.DestroyImmediate(handler);
             handler = null;
             app = null;
@@ -68,6 +74,12 @@ namespace Photon.Pun
             NetworkClientState = ClientState.ConnectingToMasterServer;
             Later(() =>
             {
+                if (MaxCcu.TryGetValue(appId ?? "", out var max) && rooms.Where(r => r.AppId == appId).Sum(r => r.players.Count(p => !p.IsLocal)) >= max)
+                {
+                    NetworkClientState = ClientState.Disconnected;
+                    Raise(c => c.OnDisconnected(DisconnectCause.MaxCcuReached));
+                    return;
+                }
                 app = appId;
                 NetworkClientState = ClientState.ConnectedToMasterServer;
                 Raise(c => c.OnConnectedToMaster());
@@ -86,6 +98,23 @@ namespace Photon.Pun
                 if (wasInRoom) Raise(c => c.OnLeftRoom());
                 Raise(c => c.OnDisconnected(DisconnectCause.DisconnectByClientLogic));
             });
+        }
+
+        /// <summary>For tests: the connection is lost at the next frame (OnDisconnected with that cause).</summary>
+        public static void Drop(DisconnectCause cause) => Later(() =>
+        {
+            LeaveCurrentRoom();
+            NetworkClientState = ClientState.Disconnected;
+            Raise(c => c.OnDisconnected(cause));
+        });
+
+        /// <summary>For tests: a room that other clients made on that app ID; its first player is the master.</summary>
+        public static Room AddRoom(string appId, string roomName, int maxPlayers, params Player[] players)
+        {
+            var room = new Room(roomName, new RoomOptions { MaxPlayers = maxPlayers }, appId);
+            rooms.Add(room);
+            foreach (var player in players) room.Enter(player);
+            return room;
         }
 
         public static bool JoinLobby()

@@ -1,5 +1,5 @@
 // Stand-in for Photon PUN 2's views, RPCs and callback behaviours: an RPC runs the [PunRPC] methods on the view's
-// object when its target includes the local player (the only client); RpcTarget.Others reaches nobody.
+// object when its target includes the local player (the only client); what goes to others is kept in PhotonNetwork.Sent.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -33,12 +33,16 @@ namespace Photon.Pun
 
         public void RPC(string methodName, RpcTarget target, params object[] parameters)
         {
-            if (CanSend(methodName) && target == RpcTarget.All) Execute(methodName, parameters ?? new object[0]);
+            if (!CanSend(methodName)) return;
+            PhotonNetwork.Sent.Add((methodName, null, parameters ?? new object[0]));
+            if (target == RpcTarget.All) Execute(methodName, parameters ?? new object[0]);
         }
 
         public void RPC(string methodName, Player targetPlayer, params object[] parameters)
         {
-            if (CanSend(methodName) && targetPlayer == PhotonNetwork.LocalPlayer) Execute(methodName, parameters ?? new object[0]);
+            if (!CanSend(methodName)) return;
+            if (targetPlayer == PhotonNetwork.LocalPlayer) Execute(methodName, parameters ?? new object[0]);
+            else PhotonNetwork.Sent.Add((methodName, targetPlayer, parameters ?? new object[0]));
         }
 
         private static bool CanSend(string methodName)

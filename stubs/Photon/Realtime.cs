@@ -114,7 +114,7 @@ namespace Photon.Realtime
 
     public class TypedLobby { }
 
-    public enum DisconnectCause { DisconnectByClientLogic, MaxCcuReached }
+    public enum DisconnectCause { DisconnectByClientLogic, MaxCcuReached, ServerTimeout, ClientTimeout }
 
     public enum ClientState
     {

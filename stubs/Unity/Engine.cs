@@ -262,11 +262,23 @@ namespace UnityEngine
             for (var t = from.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
+                    // As Unity, a script's serialized fields are copied (public or [SerializeField], of a serializable
+                    // type); the engine's own components copy all they hold.
+                    if (t.Assembly != typeof(Object).Assembly
+                        && (!(f.IsPublic || f.IsDefined(typeof(SerializeField))) || f.IsNotSerialized || f.IsInitOnly || !Serializable(f.FieldType))) continue;
                     var v = f.GetValue(from);
                     if (v != null && map.TryGetValue(v, out var mapped)) v = mapped;
                     f.SetValue(to, v);
                 }
             if (from is Behaviour bf) ((Behaviour)to).enabled = bf.enabled;
+        }
+
+        private static bool Serializable(Type t)
+        {
+            if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType());
+            if (t.IsGenericType) return t.GetGenericTypeDefinition() == typeof(List<>) && Serializable(t.GetGenericArguments()[0]);
+            return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)
+                || t.Namespace == "UnityEngine" || t.IsDefined(typeof(SerializableAttribute), false);
         }
 
         private static Object CloneAsset(Object original)

@@ -431,9 +431,10 @@ namespace UnityEngine
         public static GUILayoutOption MaxWidth(float w) => new GUILayoutOption("x", w);
         public static GUILayoutOption MinHeight(float h) => new GUILayoutOption("x", h);
         public static GUILayoutOption MaxHeight(float h) => new GUILayoutOption("x", h);
-        public static void BeginArea(Rect r) { _areas.Push((_area, _y)); _area = r; _y = 0; }
+        // An area is also a group: GUI rects inside it are relative to its corner, as in Unity.
+        public static void BeginArea(Rect r) { _areas.Push((_area, _y)); _area = new Rect(0, 0, r.width, r.height); _y = 0; GUI.BeginGroup(r); }
         public static void BeginArea(Rect r, GUIStyle style) => BeginArea(r);
-        public static void EndArea() { if (_areas.Count > 0) (_area, _y) = _areas.Pop(); }
+        public static void EndArea() { if (_areas.Count > 0) { (_area, _y) = _areas.Pop(); GUI.EndGroup(); } }
         public static void BeginHorizontal(params GUILayoutOption[] o) { }
         public static void BeginHorizontal(GUIStyle s, params GUILayoutOption[] o) { }
         public static void EndHorizontal() { }

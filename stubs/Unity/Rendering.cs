@@ -655,36 +655,20 @@ namespace UnityEngine
     public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
     public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
     public class AnimationClip : Object { public float length { get; set; } = 1; public WrapMode wrapMode { get; set; } }
-    public class AnimationState
+    public class Animation : Behaviour
     {
-        public string name;
-        public AnimationClip clip;
-        public float speed = 1, time, weight, normalizedTime, length = 1;
-        public WrapMode wrapMode;
-        public bool enabled;
-        public int layer;
-    }
-    public class Animation : Behaviour, IEnumerable<AnimationState>
-    {
-        private readonly Dictionary<string, AnimationState> _states = new Dictionary<string, AnimationState>();
+        private string _playing;
+        private float _startedAt;
         public AnimationClip clip { get; set; }
         public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
-        public bool isPlaying => _states.Values.Any(s => s.enabled);
-        public AnimationState this[string name] => _states.TryGetValue(name, out var s) ? s : _states[name] = new AnimationState { name = name };
-        public void AddClip(AnimationClip c, string name) => _states[name] = new AnimationState { name = name, clip = c };
+        /// <summary>A clip that is not looped ends after its length.</summary>
+        public bool isPlaying => _playing != null && (wrapMode == WrapMode.Loop || clip == null || Time.time - _startedAt < clip.length);
         public bool Play() => clip != null && Play(clip.name);
-        public bool Play(string name) { foreach (var s in _states.Values) s.enabled = false; this[name].enabled = true; return true; }
-        public bool Play(string name, PlayMode mode) => Play(name);
+        public bool Play(string name) { _playing = name; _startedAt = Time.time; return true; }
         public void CrossFade(string name) => Play(name);
-        public void CrossFade(string name, float fade) => Play(name);
-        public void CrossFade(string name, float fade, PlayMode mode) => Play(name);
-        public void Blend(string name, float weight = 1, float fade = 0.3f) => this[name].weight = weight;
-        public void Stop() { foreach (var s in _states.Values) s.enabled = false; }
-        public void Stop(string name) => this[name].enabled = false;
-        public bool IsPlaying(string name) => _states.TryGetValue(name, out var s) && s.enabled;
-        public IEnumerator<AnimationState> GetEnumerator() => _states.Values.GetEnumerator();
-        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+        public void Stop() => _playing = null;
+        public bool IsPlaying(string name) => isPlaying && _playing == name;
     }
     public class Animator : Behaviour
     {

@@ -55,7 +55,8 @@ namespace UnityStandardAssets.Vehicles.Car
     }
 }
 
-/// <summary>The first-person motor script: moves its CharacterController from the axes with gravity.</summary>
+/// <summary>The first-person motor script with its input script: moves its CharacterController from the
+/// axes (Horizontal, Vertical, turned by the transform's rotation; Space jumps) with gravity.</summary>
 [RequireComponent(typeof(CharacterController))]
 public class CharacterMotor : MonoBehaviour
 {
@@ -75,6 +76,8 @@ public class CharacterMotor : MonoBehaviour
     {
         var controller = GetComponent<CharacterController>();
         if (!canControl || controller == null) return;
+        inputMoveDirection = transform.rotation * new Vector3(Input.GetAxis("Horizontal"), 0, Input.GetAxis("Vertical"));
+        inputJump = Input.GetKey(KeyCode.Space);
         var dir = inputMoveDirection;
         var v = movement.velocity;
         v.x = dir.x * movement.maxForwardSpeed;

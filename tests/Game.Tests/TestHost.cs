@@ -29,7 +29,26 @@ public sealed class TestHost : IDisposable
         Secure.ID = Secure.Token = "";
         Authorization.Enabled = false;
         Scenes.Register();
+        WarmUp();
         if (loadScene) Engine.LoadSceneNow(scene);
+    }
+
+    private static bool _warm;
+
+    /// <summary>
+    /// The game loads its resources and composes its block atlas once per process, in statics that
+    /// outlive a scene; a test that reset the engine halfway would leave them stuck. So the first
+    /// host lets them finish, as the launcher does before the menu.
+    /// </summary>
+    public static void WarmUp()
+    {
+        if (_warm) return;
+        Scenes.Register();
+        Core.Start();
+        if (!Engine.FramesUntil(() => Forge.DynamicResourcesLoader.IsDone && TexturePacker.Tiles != null, 100000))
+            throw new Exception("the resources did not load");
+        Authorization.Enabled = false;
+        _warm = true;
     }
 
     public void Dispose()

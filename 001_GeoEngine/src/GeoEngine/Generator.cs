@@ -66,7 +66,7 @@ namespace GeoEngine
                     height = 0.3f;
                     break;
                 case 3:
-                    height = 0.17f + terrain * 0.1f + hills * 0.04f + ground * 0.01f;
+                    height = 0.19f + terrain * 0.12f + hills * 0.05f + ground * 0.01f;
                     break;
                 case 4:
                     // Rocks rise in terraces of flat tops and sheer steps.
