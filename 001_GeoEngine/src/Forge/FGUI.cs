@@ -170,8 +170,8 @@ namespace Forge
 
             }
 
-            // The None flag wins over every colour flag.
-            if (style.HasFlag(ButtonStyle.None))
+            // The None and Transparent flags win over every colour flag.
+            if (style.HasFlag(ButtonStyle.None) || style.HasFlag(ButtonStyle.Transparent))
             {
                 isFull = true;
                 setAll(FGUIColors.Transparent, FGUIColors.TransparentHover, FGUIColors.Transparent, FGUIColors.Gray);
@@ -181,7 +181,7 @@ namespace Forge
             {
                 // Flags are checked in order, and each one overwrites the colours. When several
                 // are set, the last one matched (White is checked last) decides.
-                if (style.HasFlag(ButtonStyle.Default))
+                if (style.HasFlag(ButtonStyle.Default) || style.HasFlag(ButtonStyle.Secondary) || style.HasFlag(ButtonStyle.SecondaryMini) || style.HasFlag(ButtonStyle.GrayButton) || style.HasFlag(ButtonStyle.GrayButtonX))
                 {
                     setAll(FGUIColors.Gray, FGUIColors.GrayHover, FGUIColors.Gray, FGUIColors.White);
                 }
@@ -189,7 +189,7 @@ namespace Forge
                 {
                     setAll(FGUIColors.LightGray, FGUIColors.LightGrayHover, FGUIColors.LightGray, FGUIColors.Gray);
                 }
-                if (style.HasFlag(ButtonStyle.Orange))
+                if (style.HasFlag(ButtonStyle.Orange) || style.HasFlag(ButtonStyle.Primary))
                 {
                     setAll(FGUIColors.Orange, FGUIColors.OrangeHover, FGUIColors.Orange, FGUIColors.White);
                 }
@@ -197,33 +197,13 @@ namespace Forge
                 {
                     setAll(FGUIColors.Red, FGUIColors.RedHover, FGUIColors.Red, FGUIColors.White);
                 }
-                if (style.HasFlag(ButtonStyle.Green))
+                if (style.HasFlag(ButtonStyle.Green) || style.HasFlag(ButtonStyle.Positive))
                 {
                     setAll(FGUIColors.Green, FGUIColors.GreenHover, FGUIColors.Green, FGUIColors.White);
                 }
-                if (style.HasFlag(ButtonStyle.Blue))
+                if (style.HasFlag(ButtonStyle.Blue) || style.HasFlag(ButtonStyle.Sky))
                 {
                     setAll(FGUIColors.Blue, FGUIColors.BlueHover, FGUIColors.Blue, FGUIColors.White);
-                }
-                if (style.HasFlag(ButtonStyle.Secondary) || style.HasFlag(ButtonStyle.SecondaryMini) || style.HasFlag(ButtonStyle.GrayButton) || style.HasFlag(ButtonStyle.GrayButtonX))
-                {
-                    setAll(FGUIColors.Gray, FGUIColors.GrayHover, FGUIColors.Gray, FGUIColors.White);
-                }
-                if (style.HasFlag(ButtonStyle.Primary))
-                {
-                    setAll(FGUIColors.Orange, FGUIColors.OrangeHover, FGUIColors.Orange, FGUIColors.White);
-                }
-                if (style.HasFlag(ButtonStyle.Positive))
-                {
-                    setAll(FGUIColors.Green, FGUIColors.GreenHover, FGUIColors.Green, FGUIColors.White);
-                }
-                if (style.HasFlag(ButtonStyle.Sky))
-                {
-                    setAll(FGUIColors.Blue, FGUIColors.BlueHover, FGUIColors.Blue, FGUIColors.White);
-                }
-                if (style.HasFlag(ButtonStyle.Transparent))
-                {
-                    setAll(FGUIColors.Transparent, FGUIColors.TransparentHover, FGUIColors.Transparent, FGUIColors.Gray);
                 }
                 if (style.HasFlag(ButtonStyle.White) || style.HasFlag(ButtonStyle.SlimWhite))
                 {
