@@ -23,7 +23,6 @@ namespace UnityEngine
         public static float FrameStep = 1f / 30f;
 
         public static void RegisterScene(int index, Action builder) => _scenes[index] = builder;
-        public static int SceneCount => _scenes.Count;
 
         /// <summary>Builds a prefab object that lives outside every scene, for Resources.Load and Instantiate.</summary>
         public static GameObject RegisterPrefab(string path, Action<GameObject> build)
@@ -122,16 +121,6 @@ namespace UnityEngine
                 foreach (var c in b._coroutines.ToList())
                     if (!c.Done && c.Ready(endOfFrame)) c.Step();
             }
-        }
-
-        internal static IEnumerator Later(MonoBehaviour b, string method, float delay, float repeat)
-        {
-            yield return new WaitForSeconds(delay);
-            do
-            {
-                Call(b, method);
-                if (repeat >= 0) yield return new WaitForSeconds(repeat);
-            } while (repeat >= 0);
         }
 
         private static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();

@@ -7,12 +7,9 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
-    public enum TextClipping { Overflow, Clip }
-    public enum ImagePosition { ImageLeft, ImageAbove, ImageOnly, TextOnly }
-    public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Used = 12 }
+    public enum TextAnchor { MiddleLeft = 3, MiddleCenter, MiddleRight, LowerRight = 8 }
+    public enum ScaleMode { StretchToFill }
+    public enum EventType { MouseDown = 0, MouseUp = 1, KeyDown = 4, ScrollWheel = 6, Repaint = 7, Used = 12 }
 
     /// <summary>One control drawn in a frame, in screen coordinates.</summary>
     public sealed class GUIControl
@@ -23,8 +20,6 @@ namespace UnityEngine
         public override string ToString() => $"{Kind} \"{Text}\" {Rect}";
     }
 
-    public class Font : Object { }
-
     public class GUIContent
     {
         public string text;
@@ -33,10 +28,6 @@ namespace UnityEngine
         public GUIContent() { }
         public GUIContent(string text) { this.text = text; }
         public GUIContent(Texture image) { this.image = image; }
-        public GUIContent(string text, Texture image) { this.text = text; this.image = image; }
-        public GUIContent(string text, string tooltip) { this.text = text; this.tooltip = tooltip; }
-        public GUIContent(string text, Texture image, string tooltip) { this.text = text; this.image = image; this.tooltip = tooltip; }
-        public static GUIContent none => new GUIContent("");
     }
 
     [Serializable]
@@ -62,32 +53,23 @@ namespace UnityEngine
         /// <summary>Every glyph is this many pixels wide for a 12 px font; lines are the font size plus 3.</summary>
         public const float GlyphWidth = 7f;
         public string name = "";
-        public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState(), focused = new GUIStyleState();
-        public GUIStyleState onNormal = new GUIStyleState(), onHover = new GUIStyleState(), onActive = new GUIStyleState(), onFocused = new GUIStyleState();
-        public RectOffset border = new RectOffset(), margin = new RectOffset(), padding = new RectOffset(), overflow = new RectOffset();
-        public Font font;
+        public GUIStyleState normal = new GUIStyleState(), hover = new GUIStyleState(), active = new GUIStyleState();
+        public RectOffset padding = new RectOffset();
         public int fontSize;
-        public FontStyle fontStyle;
         public TextAnchor alignment;
-        public bool wordWrap, richText = true, stretchWidth = true, stretchHeight;
-        public TextClipping clipping;
-        public ImagePosition imagePosition;
-        public Vector2 contentOffset;
+        public bool wordWrap, richText = true;
         public float fixedWidth, fixedHeight;
         public GUIStyle() { }
         public GUIStyle(GUIStyle other)
         {
             if (other == null) return;
-            name = other.name; normal = Copy(other.normal); hover = Copy(other.hover); active = Copy(other.active); focused = Copy(other.focused);
-            onNormal = Copy(other.onNormal); onHover = Copy(other.onHover); onActive = Copy(other.onActive); onFocused = Copy(other.onFocused);
-            border = other.border; margin = other.margin; padding = other.padding; overflow = other.overflow;
-            font = other.font; fontSize = other.fontSize; fontStyle = other.fontStyle; alignment = other.alignment;
-            wordWrap = other.wordWrap; richText = other.richText; clipping = other.clipping; imagePosition = other.imagePosition;
-            contentOffset = other.contentOffset; fixedWidth = other.fixedWidth; fixedHeight = other.fixedHeight;
-            stretchWidth = other.stretchWidth; stretchHeight = other.stretchHeight;
+            name = other.name; normal = Copy(other.normal); hover = Copy(other.hover); active = Copy(other.active);
+            padding = other.padding;
+            fontSize = other.fontSize; alignment = other.alignment;
+            wordWrap = other.wordWrap; richText = other.richText;
+            fixedWidth = other.fixedWidth; fixedHeight = other.fixedHeight;
         }
         private static GUIStyleState Copy(GUIStyleState s) => new GUIStyleState { background = s.background, textColor = s.textColor };
-        public static GUIStyle none => new GUIStyle();
         public static implicit operator GUIStyle(string name) => GUI.skin.GetStyle(name);
         public float lineHeight => (fontSize > 0 ? fontSize : 12) + 3;
 
@@ -107,30 +89,16 @@ namespace UnityEngine
             return lines * lineHeight + padding.vertical;
         }
         public Vector2 CalcScreenSize(Vector2 contentSize) => new Vector2(contentSize.x + padding.horizontal, contentSize.y + padding.vertical);
-        public void CalcMinMaxWidth(GUIContent content, out float min, out float max) { min = max = CalcSize(content).x; }
-        public void Draw(Rect position, GUIContent content, bool isHover, bool isActive, bool on, bool hasKeyboardFocus) =>
-            GUI.Record("Draw", content?.text ?? content?.image?.name, position);
-        public void Draw(Rect position, bool isHover, bool isActive, bool on, bool hasKeyboardFocus) => GUI.Record("Draw", name, position);
-    }
-
-    public sealed class GUISettings
-    {
-        public Color cursorColor = Color.white, selectionColor = Color.cyan;
-        public float cursorFlashSpeed = 1;
-        public bool doubleClickSelectsWord = true, tripleClickSelectsLine = true;
     }
 
     public class GUISkin : Object
     {
-        public Font font;
         public GUIStyle box = new GUIStyle { name = "box" }, label = new GUIStyle { name = "label" }, button = new GUIStyle { name = "button" };
         public GUIStyle toggle = new GUIStyle { name = "toggle" }, window = new GUIStyle { name = "window" }, textField = new GUIStyle { name = "textfield" };
         public GUIStyle textArea = new GUIStyle { name = "textarea" }, horizontalSlider = new GUIStyle { name = "horizontalslider" };
-        public GUIStyle horizontalSliderThumb = new GUIStyle { name = "horizontalsliderthumb" }, verticalSlider = new GUIStyle { name = "verticalslider" };
-        public GUIStyle verticalSliderThumb = new GUIStyle { name = "verticalsliderthumb" }, horizontalScrollbar = new GUIStyle { name = "horizontalscrollbar" };
-        public GUIStyle verticalScrollbar = new GUIStyle { name = "verticalscrollbar" }, scrollView = new GUIStyle { name = "scrollview" };
+        public GUIStyle horizontalSliderThumb = new GUIStyle { name = "horizontalsliderthumb" };
+        public GUIStyle scrollView = new GUIStyle { name = "scrollview" };
         public GUIStyle[] customStyles = new GUIStyle[0];
-        public GUISettings settings = new GUISettings();
         private readonly Dictionary<string, GUIStyle> _named = new Dictionary<string, GUIStyle>(StringComparer.OrdinalIgnoreCase);
 
         /// <summary>A style by name; a name the skin lacks gets a plain style of that name, as a blank placeholder skin would.</summary>
@@ -150,13 +118,8 @@ namespace UnityEngine
         public Vector2 delta;
         public int button, clickCount;
         public KeyCode keyCode;
-        public char character;
-        public bool shift, control, alt, command;
         public static Event current { get; set; } = new Event();
-        public bool isMouse => type == EventType.MouseDown || type == EventType.MouseUp || type == EventType.MouseDrag || type == EventType.MouseMove;
-        public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
         public void Use() => type = EventType.Used;
-        public EventType rawType => type;
     }
 
     public class TextEditor
@@ -169,12 +132,9 @@ namespace UnityEngine
 
     public static class GUIUtility
     {
-        public static int hotControl { get; set; }
-        public static int keyboardControl { get; set; }
         public static string systemCopyBuffer { get; set; } = "";
         public static Vector2 GUIToScreenPoint(Vector2 p) => GUI.ToScreen(p);
         public static Vector2 ScreenToGUIPoint(Vector2 p) => GUI.FromScreen(p);
-        public static Rect GUIToScreenRect(Rect r) => GUI.ToScreen(r);
         public static Rect ScreenToGUIRect(Rect r) { var p = GUI.FromScreen(r.position); return new Rect(p.x, p.y, r.width, r.height); }
         public static void RotateAroundPivot(float angle, Vector2 pivot)
         {
@@ -186,7 +146,6 @@ namespace UnityEngine
             var p = GUI.ToScreen(pivot);
             GUI.matrix = Matrix4x4.TRS(p, Quaternion.identity, new Vector3(scale.x, scale.y, 1)) * Matrix4x4.TRS(-p, Quaternion.identity, Vector3.one) * GUI.matrix;
         }
-        public static void ExitGUI() => throw new ExitGUIException();
     }
 
     public static class GUI
@@ -213,7 +172,6 @@ namespace UnityEngine
         public static int depth { get; set; }
         public static bool changed { get; set; }
         public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
-        public static string tooltip { get; set; } = "";
 
         internal static void Reset() { Screen = new List<GUIControl>(); _current = new List<GUIControl>(); _focus = null; _skin = null; matrix = Matrix4x4.identity; enabled = true; }
         internal static void BeginFrame()
@@ -269,16 +227,7 @@ namespace UnityEngine
 
         public static void Label(Rect r, string text) => Record("Label", text, r);
         public static void Label(Rect r, string text, GUIStyle style) => Record("Label", text, r);
-        public static void Label(Rect r, Texture image) => Record("Label", image?.name, r);
-        public static void Label(Rect r, Texture image, GUIStyle style) => Record("Label", image?.name, r);
-        public static void Label(Rect r, GUIContent content) => Record("Label", TextOf(content), r);
-        public static void Label(Rect r, GUIContent content, GUIStyle style) => Record("Label", TextOf(content), r);
         public static void Box(Rect r, string text) => Record("Box", text, r);
-        public static void Box(Rect r, string text, GUIStyle style) => Record("Box", text, r);
-        public static void Box(Rect r, Texture image) => Record("Box", image?.name, r);
-        public static void Box(Rect r, Texture image, GUIStyle style) => Record("Box", image?.name, r);
-        public static void Box(Rect r, GUIContent content) => Record("Box", TextOf(content), r);
-        public static void Box(Rect r, GUIContent content, GUIStyle style) => Record("Box", TextOf(content), r);
 
         public static bool Button(Rect r, string text) => Button(r, new GUIContent(text), skin.button);
         public static bool Button(Rect r, string text, GUIStyle style) => Button(r, new GUIContent(text), style);
@@ -286,16 +235,9 @@ namespace UnityEngine
         public static bool Button(Rect r, Texture image, GUIStyle style) => Button(r, new GUIContent(image), style);
         public static bool Button(Rect r, GUIContent content) => Button(r, content, skin.button);
         public static bool Button(Rect r, GUIContent content, GUIStyle style) => Clicked(Record("Button", TextOf(content), r));
-        public static bool RepeatButton(Rect r, string text) => Clicked(Record("RepeatButton", text, r));
-        public static bool RepeatButton(Rect r, string text, GUIStyle style) => Clicked(Record("RepeatButton", text, r));
         public static bool RepeatButton(Rect r, Texture image) => Clicked(Record("RepeatButton", image?.name, r));
-        public static bool RepeatButton(Rect r, Texture image, GUIStyle style) => Clicked(Record("RepeatButton", image?.name, r));
-        public static bool RepeatButton(Rect r, GUIContent content, GUIStyle style) => Clicked(Record("RepeatButton", TextOf(content), r));
 
         public static bool Toggle(Rect r, bool value, string text) => Toggle(r, value, new GUIContent(text), skin.toggle);
-        public static bool Toggle(Rect r, bool value, string text, GUIStyle style) => Toggle(r, value, new GUIContent(text), style);
-        public static bool Toggle(Rect r, bool value, Texture image, GUIStyle style) => Toggle(r, value, new GUIContent(image), style);
-        public static bool Toggle(Rect r, bool value, GUIContent content) => Toggle(r, value, content, skin.toggle);
         public static bool Toggle(Rect r, bool value, GUIContent content, GUIStyle style)
         {
             var c = Record("Toggle", TextOf(content), r);
@@ -329,15 +271,10 @@ namespace UnityEngine
         }
         public static string TextField(Rect r, string text) => Field("TextField", r, text ?? "", -1, null);
         public static string TextField(Rect r, string text, int maxLength) => Field("TextField", r, text ?? "", maxLength, null);
-        public static string TextField(Rect r, string text, GUIStyle style) => Field("TextField", r, text ?? "", -1, null);
         public static string TextField(Rect r, string text, int maxLength, GUIStyle style) => Field("TextField", r, text ?? "", maxLength, null);
-        public static string TextArea(Rect r, string text) => Field("TextArea", r, text ?? "", -1, null);
         public static string TextArea(Rect r, string text, int maxLength) => Field("TextArea", r, text ?? "", maxLength, null);
         public static string TextArea(Rect r, string text, GUIStyle style) => Field("TextArea", r, text ?? "", -1, null);
         public static string TextArea(Rect r, string text, int maxLength, GUIStyle style) => Field("TextArea", r, text ?? "", maxLength, null);
-        public static string PasswordField(Rect r, string text, char mask) => Field("PasswordField", r, text ?? "", -1, new string(mask, (text ?? "").Length));
-        public static string PasswordField(Rect r, string text, char mask, int maxLength) => Field("PasswordField", r, text ?? "", maxLength, new string(mask, (text ?? "").Length));
-        public static string PasswordField(Rect r, string text, char mask, GUIStyle style) => Field("PasswordField", r, text ?? "", -1, new string(mask, (text ?? "").Length));
         public static string PasswordField(Rect r, string text, char mask, int maxLength, GUIStyle style) => Field("PasswordField", r, text ?? "", maxLength, new string(mask, (text ?? "").Length));
 
         /// <summary>A click on the slider sets the value at the clicked point.</summary>
@@ -348,27 +285,12 @@ namespace UnityEngine
             if (Clicked(c) && Input.Click is Vector2 p) { value = left + (right - left) * Mathf.Clamp01((p.x - c.Rect.x) / Math.Max(1, c.Rect.width)); changed = true; }
             return value;
         }
-        public static float VerticalSlider(Rect r, float value, float top, float bottom)
-        {
-            var c = Record("VerticalSlider", value.ToString(System.Globalization.CultureInfo.InvariantCulture), r);
-            if (Clicked(c) && Input.Click is Vector2 p) { value = top + (bottom - top) * Mathf.Clamp01((p.y - c.Rect.y) / Math.Max(1, c.Rect.height)); changed = true; }
-            return value;
-        }
 
         public static void DrawTexture(Rect r, Texture image) => Record("Texture", image?.name, r);
-        public static void DrawTexture(Rect r, Texture image, ScaleMode mode) => Record("Texture", image?.name, r);
-        public static void DrawTexture(Rect r, Texture image, ScaleMode mode, bool alphaBlend) => Record("Texture", image?.name, r);
-        public static void DrawTexture(Rect r, Texture image, ScaleMode mode, bool alphaBlend, float aspect) => Record("Texture", image?.name, r);
         public static void DrawTexture(Rect r, Texture image, ScaleMode mode, bool alphaBlend, float aspect, Color color, float borderWidth, float borderRadius) => Record("Texture", image?.name, r);
-        public static void DrawTexture(Rect r, Texture image, ScaleMode mode, bool alphaBlend, float aspect, Color color, Vector4 borderWidths, float borderRadius) => Record("Texture", image?.name, r);
-        public static void DrawTexture(Rect r, Texture image, ScaleMode mode, bool alphaBlend, float aspect, Color color, Vector4 borderWidths, Vector4 borderRadiuses) => Record("Texture", image?.name, r);
         public static void DrawTextureWithTexCoords(Rect r, Texture image, Rect texCoords) => Record("Texture", image?.name, r);
-        public static void DrawTextureWithTexCoords(Rect r, Texture image, Rect texCoords, bool alphaBlend) => Record("Texture", image?.name, r);
 
         public static void BeginGroup(Rect r) => BeginClip(r);
-        public static void BeginGroup(Rect r, GUIStyle style) => BeginClip(r);
-        public static void BeginGroup(Rect r, string text) { Record("Box", text, r); BeginClip(r); }
-        public static void BeginGroup(Rect r, string text, GUIStyle style) { Record("Box", text, r); BeginClip(r); }
         public static void EndGroup() => EndClip();
         public static void BeginClip(Rect r) { _clips.Push(ToScreen(r)); _groups.Push(r); }
         public static void BeginClip(Rect r, Vector2 scrollOffset, Vector2 renderOffset, bool resetOffset) => BeginClip(r);
@@ -384,29 +306,8 @@ namespace UnityEngine
             _scroll.Push(scroll - view.position);
             return scroll;
         }
-        public static Vector2 BeginScrollView(Rect r, Vector2 scroll, Rect view, GUIStyle h, GUIStyle v) => BeginScrollView(r, scroll, view);
-        public static Vector2 BeginScrollView(Rect r, Vector2 scroll, Rect view, bool alwaysH, bool alwaysV, GUIStyle h, GUIStyle v) => BeginScrollView(r, scroll, view);
         public static void EndScrollView() => EndScrollView(true);
         public static void EndScrollView(bool handleScrollWheel) { if (_scroll.Count > 0) _scroll.Pop(); EndClip(); }
-
-        public delegate void WindowFunction(int id);
-        public static Rect Window(int id, Rect r, WindowFunction func, string text)
-        {
-            Record("Window", text, r);
-            BeginGroup(r); func(id); EndGroup();
-            return r;
-        }
-        public static Rect Window(int id, Rect r, WindowFunction func, string text, GUIStyle style) => Window(id, r, func, text);
-        public static void DragWindow() { }
-        public static void DragWindow(Rect r) { }
-        public static void BringWindowToFront(int id) { }
-        public static void UnfocusWindow() { }
-    }
-
-    public sealed class GUILayoutOption
-    {
-        internal readonly string Kind; internal readonly float Value;
-        internal GUILayoutOption(string kind, float value) { Kind = kind; Value = value; }
     }
 
     /// <summary>Automatic layout: controls stack down an area, each as wide as the area and a line high.</summary>
@@ -415,54 +316,8 @@ namespace UnityEngine
         private static readonly Stack<(Rect area, float y)> _areas = new Stack<(Rect, float)>();
         private static Rect _area = new Rect(0, 0, Screen.width, Screen.height);
         private static float _y;
-        private static Rect Next(GUILayoutOption[] options)
-        {
-            var h = options?.FirstOrDefault(o => o.Kind == "h")?.Value ?? 22;
-            var w = options?.FirstOrDefault(o => o.Kind == "w")?.Value ?? _area.width;
-            var r = new Rect(_area.x, _area.y + _y, w, h);
-            _y += h + 2;
-            return r;
-        }
-        public static GUILayoutOption Width(float w) => new GUILayoutOption("w", w);
-        public static GUILayoutOption Height(float h) => new GUILayoutOption("h", h);
-        public static GUILayoutOption ExpandWidth(bool e) => new GUILayoutOption("x", 0);
-        public static GUILayoutOption ExpandHeight(bool e) => new GUILayoutOption("x", 0);
-        public static GUILayoutOption MinWidth(float w) => new GUILayoutOption("x", w);
-        public static GUILayoutOption MaxWidth(float w) => new GUILayoutOption("x", w);
-        public static GUILayoutOption MinHeight(float h) => new GUILayoutOption("x", h);
-        public static GUILayoutOption MaxHeight(float h) => new GUILayoutOption("x", h);
         // An area is also a group: GUI rects inside it are relative to its corner, as in Unity.
         public static void BeginArea(Rect r) { _areas.Push((_area, _y)); _area = new Rect(0, 0, r.width, r.height); _y = 0; GUI.BeginGroup(r); }
-        public static void BeginArea(Rect r, GUIStyle style) => BeginArea(r);
         public static void EndArea() { if (_areas.Count > 0) { (_area, _y) = _areas.Pop(); GUI.EndGroup(); } }
-        public static void BeginHorizontal(params GUILayoutOption[] o) { }
-        public static void BeginHorizontal(GUIStyle s, params GUILayoutOption[] o) { }
-        public static void EndHorizontal() { }
-        public static void BeginVertical(params GUILayoutOption[] o) { }
-        public static void BeginVertical(GUIStyle s, params GUILayoutOption[] o) { }
-        public static void EndVertical() { }
-        public static Vector2 BeginScrollView(Vector2 scroll, params GUILayoutOption[] o) => scroll;
-        public static Vector2 BeginScrollView(Vector2 scroll, GUIStyle s, params GUILayoutOption[] o) => scroll;
-        public static void EndScrollView() { }
-        public static void Space(float pixels) => _y += pixels;
-        public static void FlexibleSpace() { }
-        public static void Label(string text, params GUILayoutOption[] o) => GUI.Label(Next(o), text);
-        public static void Label(string text, GUIStyle s, params GUILayoutOption[] o) => GUI.Label(Next(o), text, s);
-        public static void Label(Texture t, params GUILayoutOption[] o) => GUI.Label(Next(o), t);
-        public static void Label(GUIContent c, GUIStyle s, params GUILayoutOption[] o) => GUI.Label(Next(o), c, s);
-        public static void Box(string text, params GUILayoutOption[] o) => GUI.Box(Next(o), text);
-        public static void Box(string text, GUIStyle s, params GUILayoutOption[] o) => GUI.Box(Next(o), text, s);
-        public static bool Button(string text, params GUILayoutOption[] o) => GUI.Button(Next(o), text);
-        public static bool Button(string text, GUIStyle s, params GUILayoutOption[] o) => GUI.Button(Next(o), text, s);
-        public static bool Button(Texture t, params GUILayoutOption[] o) => GUI.Button(Next(o), t);
-        public static bool Button(Texture t, GUIStyle s, params GUILayoutOption[] o) => GUI.Button(Next(o), t, s);
-        public static bool Button(GUIContent c, GUIStyle s, params GUILayoutOption[] o) => GUI.Button(Next(o), c, s);
-        public static bool Toggle(bool v, string text, params GUILayoutOption[] o) => GUI.Toggle(Next(o), v, text);
-        public static bool Toggle(bool v, string text, GUIStyle s, params GUILayoutOption[] o) => GUI.Toggle(Next(o), v, text, s);
-        public static string TextField(string text, params GUILayoutOption[] o) => GUI.TextField(Next(o), text);
-        public static string TextField(string text, GUIStyle s, params GUILayoutOption[] o) => GUI.TextField(Next(o), text, s);
-        public static string TextArea(string text, params GUILayoutOption[] o) => GUI.TextArea(Next(o), text);
-        public static string TextArea(string text, GUIStyle s, params GUILayoutOption[] o) => GUI.TextArea(Next(o), text, s);
-        public static float HorizontalSlider(float v, float l, float r, params GUILayoutOption[] o) => GUI.HorizontalSlider(Next(o), v, l, r);
     }
 }

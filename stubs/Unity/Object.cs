@@ -39,7 +39,6 @@ namespace UnityEngine
         }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Engine.Clone(original, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             var clone = (T)Engine.Clone(original, null);
@@ -47,24 +46,14 @@ namespace UnityEngine
             if (t != null) { t.position = position; t.rotation = rotation; }
             return clone;
         }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            var clone = (T)Engine.Clone(original, parent);
-            var t = (clone as GameObject)?.transform ?? (clone as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return clone;
-        }
-        public static Object Instantiate(Object original) => Engine.Clone(original, null);
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object =>
             Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.Components)
                 .Concat<Object>(Engine.AllObjects()).OfType<T>().Distinct().ToArray();
-        public static Object FindObjectOfType(Type type) =>
-            Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.Components).FirstOrDefault(type.IsInstanceOfType);
     }
 
-    [Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
+    [Flags] public enum HideFlags { HideInHierarchy = 1 }
 
     public class GameObject : Object
     {
@@ -77,7 +66,6 @@ namespace UnityEngine
         public bool activeSelf => _active;
         public bool activeInHierarchy => _active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public GameObject gameObject => this;
-        public SceneManagement.Scene scene => SceneManagement.SceneManager.GetActiveScene();
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name, params Type[] components)
@@ -105,22 +93,11 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => Components.FirstOrDefault(c => !c._destroyed && type.IsInstanceOfType(c));
-        public Component GetComponent(string type) => Components.FirstOrDefault(c => !c._destroyed && c.GetType().Name == type);
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() => Components.Where(c => !c._destroyed).OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
             transform.SelfAndDescendants().Where(t => includeInactive || t.gameObject.activeInHierarchy)
                 .SelectMany(t => t.gameObject.GetComponents<T>()).ToArray();
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t != null; t = t.parent)
-            {
-                var c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default;
-        }
 
         public bool CompareTag(string tag) => this.tag == tag;
 
@@ -130,12 +107,6 @@ namespace UnityEngine
             var was = activeInHierarchy;
             _active = value;
             if (was != activeInHierarchy) Engine.ActiveChanged(this, activeInHierarchy);
-        }
-
-        public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            foreach (var c in Components.OfType<MonoBehaviour>().ToList())
-                Engine.Call(c, method, value);
         }
 
         public static GameObject Find(string name)
@@ -153,21 +124,9 @@ namespace UnityEngine
             }
             return Engine.AllObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
         }
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
             Engine.AllObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            var go = new GameObject(type.ToString());
-            go.AddComponent<MeshFilter>().mesh = new Mesh { name = type.ToString() };
-            go.AddComponent<MeshRenderer>();
-            return go;
-        }
     }
-
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
     public class Component : Object
     {
@@ -178,15 +137,9 @@ namespace UnityEngine
         public string tag { get => _gameObject.tag; set => _gameObject.tag = value; }
         public new string name { get => _gameObject?.name ?? base.name; set { if (_gameObject != null) _gameObject.name = value; else base.name = value; } }
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
-        public Component GetComponent(string type) => _gameObject.GetComponent(type);
-        public bool TryGetComponent<T>(out T component) => _gameObject.TryGetComponent(out component);
         public T[] GetComponents<T>() => _gameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _gameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => _gameObject.GetComponentInParent<T>();
         public bool CompareTag(string tag) => _gameObject.CompareTag(tag);
-        public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => _gameObject.SendMessage(method, value, options);
     }
 
     public class Behaviour : Component
@@ -203,7 +156,6 @@ namespace UnityEngine
                     Engine.Call(m, value ? "OnEnable" : "OnDisable");
             }
         }
-        public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -211,7 +163,6 @@ namespace UnityEngine
         internal bool _awoken, _started;
         internal int _guiDepth;
         internal readonly List<Coroutine> _coroutines = new List<Coroutine>();
-        public bool useGUILayout { get; set; } = true;
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -220,20 +171,7 @@ namespace UnityEngine
             co.Step();
             return co;
         }
-        public Coroutine StartCoroutine(string methodName) =>
-            StartCoroutine((IEnumerator)Engine.Find(GetType(), methodName).Invoke(this, null));
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Done = true; }
-        public void StopCoroutine(IEnumerator routine) { foreach (var c in _coroutines.Where(c => c.Root == routine)) c.Done = true; }
-        public void StopCoroutine(string methodName) { foreach (var c in _coroutines) c.Done = true; }
         public void StopAllCoroutines() { foreach (var c in _coroutines) c.Done = true; }
-
-        public void Invoke(string methodName, float time) => StartCoroutine(Engine.Later(this, methodName, time, -1));
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => StartCoroutine(Engine.Later(this, methodName, time, repeatRate));
-        public void CancelInvoke() { foreach (var c in _coroutines.Where(c => c.Invoke != null)) c.Done = true; }
-        public void CancelInvoke(string methodName) { foreach (var c in _coroutines.Where(c => c.Invoke == methodName)) c.Done = true; }
-        public bool IsInvoking(string methodName) => _coroutines.Any(c => c.Invoke == methodName && !c.Done);
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public sealed class Transform : Component, IEnumerable
@@ -261,9 +199,6 @@ namespace UnityEngine
             p?._children.Add(this);
             if (worldPositionStays) { position = pos; rotation = rot; }
         }
-        public void SetAsLastSibling() { }
-        public void DetachChildren() { foreach (var c in _children.ToList()) c.SetParent(null); }
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t._parent) if (t == p) return true; return false; }
 
         public Transform Find(string path)
         {
@@ -275,7 +210,6 @@ namespace UnityEngine
             }
             return t;
         }
-        public Transform FindChild(string path) => Find(path);
 
         public Vector3 position
         {
@@ -288,13 +222,10 @@ namespace UnityEngine
             set => localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
         }
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale);
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
         public Vector3 right => rotation * Vector3.right;
         public Vector3 up => rotation * Vector3.up;
-        public Matrix4x4 localToWorldMatrix => Matrix4x4.TRS(position, rotation, lossyScale);
-        public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         public Vector3 InverseTransformPoint(Vector3 p)
@@ -303,29 +234,14 @@ namespace UnityEngine
             var v = Quaternion.Inverse(rotation) * (p - position);
             return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
         }
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 TransformVector(Vector3 v) => rotation * Vector3.Scale(lossyScale, v);
 
         public void Translate(Vector3 t, Space space = Space.Self) => position += space == Space.Self ? rotation * t : t;
-        public void Translate(float x, float y, float z, Space space = Space.Self) => Translate(new Vector3(x, y, z), space);
         public void Rotate(Vector3 euler, Space space = Space.Self)
         {
             var q = Quaternion.Euler(euler);
             if (space == Space.Self) localRotation = localRotation * q; else rotation = q * rotation;
         }
         public void Rotate(float x, float y, float z, Space space = Space.Self) => Rotate(new Vector3(x, y, z), space);
-        public void Rotate(Vector3 axis, float angle, Space space = Space.Self)
-        {
-            var q = Quaternion.AngleAxis(angle, axis);
-            if (space == Space.Self) localRotation = localRotation * q; else rotation = q * rotation;
-        }
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            var q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
         public void LookAt(Transform target) => LookAt(target.position);
         public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
         public void LookAt(Vector3 worldPosition, Vector3 up)
@@ -335,7 +251,7 @@ namespace UnityEngine
         }
     }
 
-    public enum Space { World, Self }
+    public enum Space { Self = 1 }
 
     public abstract class YieldInstruction { }
     public sealed class Coroutine : YieldInstruction
@@ -345,7 +261,6 @@ namespace UnityEngine
         internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
         internal object Waiting;
         internal bool Done;
-        internal string Invoke;
         internal Coroutine(MonoBehaviour owner, IEnumerator routine) { Owner = owner; Root = routine; Stack.Push(routine); }
 
         internal bool Ready(bool endOfFrame)
@@ -382,7 +297,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal readonly float Seconds; internal float Until;
@@ -398,25 +312,10 @@ namespace UnityEngine
     public class WaitForSecondsRealtime : YieldInstruction
     {
         internal readonly float Seconds; internal float Until;
-        public WaitForSecondsRealtime(float seconds) { Seconds = seconds; }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-        public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting => !_predicate();
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-        public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting => _predicate();
     }
     public class AsyncOperation : YieldInstruction
     {
         public virtual bool isDone { get; internal set; }
-        public virtual float progress => isDone ? 1 : 0;
-        public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
         internal void Complete() { isDone = true; completed?.Invoke(this); }
     }
@@ -426,18 +325,8 @@ namespace UnityEngine
     {
         public Type m_Type0, m_Type1, m_Type2;
         public RequireComponent(Type t) { m_Type0 = t; }
-        public RequireComponent(Type t, Type t2) { m_Type0 = t; m_Type1 = t2; }
-        public RequireComponent(Type t, Type t2, Type t3) { m_Type0 = t; m_Type1 = t2; m_Type2 = t3; }
     }
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteAlways : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)] public sealed class HideInInspector : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class Header : Attribute { public Header(string header) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class Tooltip : Attribute { public Tooltip(string tooltip) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class Range : Attribute { public Range(float min, float max) { } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TextArea : Attribute { public TextArea(int min = 3, int max = 3) { } }
-    [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string name) { } }
 }

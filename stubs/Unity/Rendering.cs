@@ -11,43 +11,29 @@ namespace UnityEngine
 {
     public class Shader : Object
     {
-        public static Shader Find(string name) => new Shader { name = name };
-        public static int PropertyToID(string name) => name.GetHashCode();
     }
 
     public class Material : Object
     {
         private readonly Dictionary<string, object> _props = new Dictionary<string, object>();
         public Shader shader { get; set; }
-        public int renderQueue { get; set; }
         public Material() { }
-        public Material(Shader shader) { this.shader = shader; }
         public Material(Material source) { shader = source.shader; name = source.name; _props = new Dictionary<string, object>(source._props); }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public Vector2 mainTextureScale { get => _props.TryGetValue("_MainTex_ST", out var v) ? (Vector2)v : Vector2.one; set => _props["_MainTex_ST"] = value; }
-        public Vector2 mainTextureOffset { get => _props.TryGetValue("_MainTex_Off", out var v) ? (Vector2)v : Vector2.zero; set => _props["_MainTex_Off"] = value; }
         private T Get<T>(string n, T def) => _props.TryGetValue(n, out var v) && v is T t ? t : def;
-        public bool HasProperty(string n) => _props.ContainsKey(n);
         public void SetColor(string n, Color c) => _props[n] = c;
         public Color GetColor(string n) => Get(n, Color.white);
         public void SetFloat(string n, float f) => _props[n] = f;
-        public float GetFloat(string n) => Get(n, 0f);
         public void SetInt(string n, int i) => _props[n] = (float)i;
-        public int GetInt(string n) => (int)Get(n, 0f);
-        public void SetVector(string n, Vector4 v) => _props[n] = v;
-        public Vector4 GetVector(string n) => Get(n, Vector4.zero);
         public void SetTexture(string n, Texture t) => _props[n] = t;
         public Texture GetTexture(string n) => Get<Texture>(n, null);
-        public void SetTextureScale(string n, Vector2 v) => _props[n + "_ST"] = v;
         public void SetTextureOffset(string n, Vector2 v) => _props[n + "_Off"] = v;
-        public void EnableKeyword(string k) => _props["kw:" + k] = true;
-        public void DisableKeyword(string k) => _props.Remove("kw:" + k);
     }
 
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, DXT1 = 10, DXT5 = 12 }
+    public enum FilterMode { Point, Trilinear = 2 }
+    public enum TextureWrapMode { Repeat, Clamp }
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
     public abstract class Texture : Object
     {
@@ -56,7 +42,6 @@ namespace UnityEngine
         public FilterMode filterMode { get; set; }
         public TextureWrapMode wrapMode { get; set; }
         public int anisoLevel { get; set; }
-        public float mipMapBias { get; set; }
     }
 
     public class Texture2D : Texture
@@ -66,34 +51,14 @@ namespace UnityEngine
         public Texture2D() : this(1, 1) { }
         public Texture2D(int width, int height) { Resize(width, height); }
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { this.format = format; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain, bool linear) : this(width, height) { this.format = format; }
-        public static Texture2D whiteTexture => Fill(Color.white);
-        public static Texture2D blackTexture => Fill(Color.black);
-        private static Texture2D Fill(Color c) { var t = new Texture2D(4, 4); t.SetPixels(Enumerable.Repeat(c, 16).ToArray()); return t; }
 
         public bool Resize(int w, int h) { width = w; height = h; _pixels = new Color[w * h]; return true; }
-        public bool Reinitialize(int w, int h) => Resize(w, h);
         public Color GetPixel(int x, int y) => _pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-        public Color GetPixelBilinear(float u, float v) => GetPixel((int)(u * width), (int)(v * height));
         public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = c; }
         public Color[] GetPixels() => (Color[])_pixels.Clone();
-        public Color[] GetPixels(int x, int y, int w, int h)
-        {
-            var r = new Color[w * h];
-            for (var j = 0; j < h; j++) for (var i = 0; i < w; i++) r[j * w + i] = GetPixel(x + i, y + j);
-            return r;
-        }
         public void SetPixels(Color[] colors) => Array.Copy(colors, _pixels, Math.Min(colors.Length, _pixels.Length));
-        public void SetPixels(int x, int y, int w, int h, Color[] colors)
-        {
-            for (var j = 0; j < h; j++) for (var i = 0; i < w; i++) SetPixel(x + i, y + j, colors[j * w + i]);
-        }
-        public Color32[] GetPixels32() => _pixels.Select(c => (Color32)c).ToArray();
-        public void SetPixels32(Color32[] colors) => SetPixels(colors.Select(c => (Color)c).ToArray());
         public void Apply() { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable = false) { }
-        public void Compress(bool highQuality) { }
-        public void ReadPixels(Rect source, int destX, int destY) { }
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
 
         /// <summary>Reads a PNG of 8-bit RGB or RGBA (no interlace); other data leaves the texture as it was and returns false.</summary>
@@ -110,7 +75,6 @@ namespace UnityEngine
             catch { return false; }
         }
         public byte[] EncodeToPNG() => Png.Encode(width, height, _pixels);
-        public byte[] EncodeToJPG(int quality = 75) => EncodeToPNG();
     }
 
     /// <summary>The PNG file format: writes 8-bit RGBA, reads 8-bit RGB/RGBA.</summary>
@@ -207,7 +171,6 @@ namespace UnityEngine
     {
         public static void DrawMesh(Mesh mesh, Vector3 position, Quaternion rotation, Material material, int layer) { }
         public static void DrawTexture(Rect r, Texture texture, Material mat = null) => GUI.Record("Texture", texture?.name, r);
-        public static void Blit(Texture source, RenderTexture dest) { }
     }
 
     public class RenderTexture : Texture
@@ -215,30 +178,15 @@ namespace UnityEngine
         public static RenderTexture active { get; set; }
         public int depth { get; set; }
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; this.depth = depth; }
-        public bool Create() => true;
-        public void Release() { }
-        public static RenderTexture GetTemporary(int w, int h, int d = 0) => new RenderTexture(w, h, d);
-        public static void ReleaseTemporary(RenderTexture t) { }
     }
-
-    public class Sprite : Object
-    {
-        public Texture2D texture { get; set; }
-        public Rect rect { get; set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, name = texture?.name };
-    }
-
-    public class Cubemap : Texture { }
 
     public struct Bounds
     {
         public Vector3 center, extents;
         public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size / 2; }
-        public Vector3 size { get => extents * 2; set => extents = value / 2; }
         public Vector3 min => center - extents;
         public Vector3 max => center + extents;
         public void Encapsulate(Vector3 p) { var mn = Vector3.Min(min, p); var mx = Vector3.Max(max, p); center = (mn + mx) / 2; extents = (mx - mn) / 2; }
-        public bool Contains(Vector3 p) => p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
     }
 
     public class Mesh : Object
@@ -249,23 +197,18 @@ namespace UnityEngine
         public Vector3[] normals { get; set; } = new Vector3[0];
         public Vector2[] uv { get; set; } = new Vector2[0];
         public Vector2[] uv2 { get; set; } = new Vector2[0];
-        public Vector4[] tangents { get; set; } = new Vector4[0];
         public Color[] colors { get; set; } = new Color[0];
         public Color32[] colors32 { get => colors.Select(c => (Color32)c).ToArray(); set => colors = value.Select(c => (Color)c).ToArray(); }
         public int[] triangles { get => _submeshes.SelectMany(s => s).ToArray(); set { _submeshes.Clear(); _submeshes.Add((int[])value.Clone()); } }
         public int vertexCount => _vertices.Length;
         public int subMeshCount { get => _submeshes.Count; set { while (_submeshes.Count < value) _submeshes.Add(new int[0]); while (_submeshes.Count > value) _submeshes.RemoveAt(_submeshes.Count - 1); } }
         public Bounds bounds { get; set; }
-        public Rendering.IndexFormat indexFormat { get; set; }
         public void Clear() { _vertices = new Vector3[0]; normals = new Vector3[0]; uv = new Vector2[0]; uv2 = new Vector2[0]; colors = new Color[0]; _submeshes.Clear(); _submeshes.Add(new int[0]); }
         public void SetVertices(List<Vector3> v) => vertices = v.ToArray();
-        public void SetNormals(List<Vector3> v) => normals = v.ToArray();
         public void SetUVs(int channel, List<Vector2> v) { if (channel == 0) uv = v.ToArray(); else uv2 = v.ToArray(); }
-        public void SetColors(List<Color> c) => colors = c.ToArray();
         public void SetColors(List<Color32> c) => colors32 = c.ToArray();
         public void SetTriangles(int[] t, int submesh) { subMeshCount = Math.Max(subMeshCount, submesh + 1); _submeshes[submesh] = (int[])t.Clone(); }
         public void SetTriangles(List<int> t, int submesh) => SetTriangles(t.ToArray(), submesh);
-        public int[] GetTriangles(int submesh) => (int[])_submeshes[submesh].Clone();
         public void RecalculateBounds()
         {
             if (_vertices.Length == 0) { bounds = new Bounds(); return; }
@@ -284,10 +227,6 @@ namespace UnityEngine
             }
             normals = n.Select(v => v.normalized).ToArray();
         }
-        public void RecalculateTangents() { }
-        public void Optimize() { }
-        public void UploadMeshData(bool markNoLongerReadable) { }
-        public void MarkDynamic() { }
     }
 
     public class MeshFilter : Component
@@ -301,30 +240,13 @@ namespace UnityEngine
     {
         private Material[] _materials = new Material[0];
         public bool enabled { get; set; } = true;
-        public bool isVisible => enabled && gameObject.activeInHierarchy;
         public Material material { get => _materials.FirstOrDefault(); set => _materials = new[] { value }; }
         public Material sharedMaterial { get => material; set => material = value; }
-        public Material[] materials { get => _materials; set => _materials = value ?? new Material[0]; }
         public Material[] sharedMaterials { get => _materials; set => _materials = value ?? new Material[0]; }
-        public Rendering.ShadowCastingMode shadowCastingMode { get; set; }
-        public bool receiveShadows { get; set; }
         public int sortingOrder { get; set; }
-        public Bounds bounds => new Bounds(transform.position, Vector3.one);
     }
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { public Mesh sharedMesh { get; set; } }
-    public class LineRenderer : Renderer
-    {
-        public int positionCount { get; set; }
-        public float startWidth { get; set; }
-        public float endWidth { get; set; }
-        public void SetPosition(int i, Vector3 p) { }
-    }
-    public class TrailRenderer : Renderer { }
-
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-    public enum RenderingPath { UsePlayerSettings = -1, VertexLit, Forward, DeferredLighting, DeferredShading }
-    public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2 }
+    public enum RenderingPath { UsePlayerSettings = -1, Forward = 1, DeferredLighting }
 
     public struct Ray
     {
@@ -338,25 +260,13 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
-        public static Camera current => main;
         public static Camera[] allCameras => Object.FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray();
         public float fieldOfView { get; set; } = 60;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000;
         public float depth { get; set; }
         public float aspect => pixelWidth / (float)pixelHeight;
         public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5;
-        public Color backgroundColor { get; set; }
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-        public int cullingMask { get; set; } = -1;
         public RenderingPath renderingPath { get; set; }
-        public DepthTextureMode depthTextureMode { get; set; }
         public RenderTexture targetTexture { get; set; }
-        public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-        public bool allowHDR { get; set; }
-        public bool allowMSAA { get; set; }
-        public bool useOcclusionCulling { get; set; }
         public int pixelWidth => targetTexture?.width ?? Screen.width;
         public int pixelHeight => targetTexture?.height ?? Screen.height;
         public void Render() { }
@@ -369,7 +279,6 @@ namespace UnityEngine
             var y = (p.y / pixelHeight * 2 - 1) * h;
             return new Ray(transform.position, transform.rotation * new Vector3(x, y, 1));
         }
-        public Ray ViewportPointToRay(Vector3 p) => ScreenPointToRay(new Vector3(p.x * pixelWidth, p.y * pixelHeight, 0));
         public Vector3 WorldToScreenPoint(Vector3 w)
         {
             var local = Quaternion.Inverse(transform.rotation) * (w - transform.position);
@@ -379,37 +288,22 @@ namespace UnityEngine
             var y = (local.y / (local.z * h) + 1) / 2 * pixelHeight;
             return new Vector3(x, y, local.z);
         }
-        public Vector3 WorldToViewportPoint(Vector3 w) { var s = WorldToScreenPoint(w); return new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z); }
-        public Vector3 ScreenToWorldPoint(Vector3 p) => ScreenPointToRay(p).GetPoint(p.z);
     }
 
-    public enum LightType { Spot, Directional, Point, Area }
-    public enum LightShadows { None, Hard, Soft }
+    public enum LightType { Directional = 1, Point }
     public class Light : Behaviour
     {
         public LightType type { get; set; } = LightType.Point;
         public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1;
         public float range { get; set; } = 10;
-        public float spotAngle { get; set; } = 30;
         public float shadowStrength { get; set; } = 1;
-        public LightShadows shadows { get; set; }
-        public float bounceIntensity { get; set; } = 1;
-        public int cullingMask { get; set; } = -1;
-        public Flare flare { get; set; }
     }
-    public class Flare : Object { }
-    public class LensFlare : Behaviour { public float brightness { get; set; } = 1; public Color color { get; set; } }
-    public class Skybox : Behaviour { public Material material { get; set; } }
 
     public class TextMesh : Component
     {
         public string text { get; set; } = "";
-        public Color color { get; set; } = Color.white;
-        public int fontSize { get; set; }
         public float characterSize { get; set; } = 1;
-        public TextAnchor anchor { get; set; }
-        public Font font { get; set; }
     }
 
     // ---- Physics ----
@@ -419,38 +313,21 @@ namespace UnityEngine
         public float distance;
         public int triangleIndex;
         public Collider collider;
-        public Transform transform => collider?.transform;
-        public Rigidbody rigidbody => collider?.GetComponent<Rigidbody>();
-        public Vector2 textureCoord;
     }
-
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
-    public enum ForceMode { Force, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-    public enum RigidbodyConstraints { None = 0, FreezeRotation = 112, FreezeAll = 126 }
-    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
-
-    public class PhysicMaterial : Object { }
+    public enum CollisionFlags { None = 0, Below = 4 }
 
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
-        public PhysicMaterial material { get; set; }
-        public Bounds bounds => new Bounds(transform.position, Vector3.one);
         internal virtual bool Raycast(Ray ray, float max, out RaycastHit hit) { hit = default; return false; }
     }
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = Vector3.one;
     }
-    public class SphereCollider : Collider { public float radius { get; set; } = 0.5f; public Vector3 center { get; set; } }
-    public class CapsuleCollider : Collider { public float radius { get; set; } = 0.5f; public float height { get; set; } = 2; public Vector3 center { get; set; } }
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh { get; set; }
-        public bool convex { get; set; }
         internal override bool Raycast(Ray ray, float max, out RaycastHit hit)
         {
             hit = default;
@@ -487,27 +364,13 @@ namespace UnityEngine
             return d >= 0;
         }
     }
-    public class TerrainCollider : Collider { }
-    public class WheelCollider : Collider
-    {
-        public float motorTorque { get; set; }
-        public float brakeTorque { get; set; }
-        public float steerAngle { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public void GetWorldPose(out Vector3 pos, out Quaternion rot) { pos = transform.position; rot = transform.rotation; }
-    }
 
     public class CharacterController : Collider
     {
         public float height { get; set; } = 2;
-        public float radius { get; set; } = 0.5f;
-        public float slopeLimit { get; set; } = 45;
-        public float stepOffset { get; set; } = 0.3f;
-        public Vector3 center { get; set; }
         public Vector3 velocity { get; private set; }
         public bool isGrounded { get; private set; }
         public CollisionFlags collisionFlags { get; private set; }
-        public bool detectCollisions { get; set; } = true;
         /// <summary>Moves the transform; falling stops on the first mesh below.</summary>
         public CollisionFlags Move(Vector3 motion)
         {
@@ -525,64 +388,20 @@ namespace UnityEngine
             velocity = Time.deltaTime > 0 ? (to - from) / Time.deltaTime : Vector3.zero;
             return collisionFlags;
         }
-        public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime + Physics.gravity * Time.deltaTime); return isGrounded; }
     }
 
     public class Rigidbody : Component
     {
-        public Vector3 velocity { get; set; }
-        public Vector3 angularVelocity { get; set; }
-        public float mass { get; set; } = 1;
-        public float drag { get; set; }
-        public float angularDrag { get; set; }
-        public bool useGravity { get; set; } = true;
-        public bool isKinematic { get; set; }
-        public bool detectCollisions { get; set; } = true;
-        public RigidbodyConstraints constraints { get; set; }
-        public CollisionDetectionMode collisionDetectionMode { get; set; }
-        public Vector3 centerOfMass { get; set; }
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
-        public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force) => velocity += mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? f / (mode == ForceMode.Impulse ? mass : 1) : f * Time.deltaTime / mass;
-        public void AddExplosionForce(float force, Vector3 pos, float radius, float up = 0, ForceMode mode = ForceMode.Force)
-        {
-            var d = transform.position - pos;
-            if (d.magnitude <= radius) AddForce(d.normalized * force * (1 - d.magnitude / radius), mode);
-        }
-        public void AddTorque(Vector3 t, ForceMode mode = ForceMode.Force) { }
-        public void AddRelativeForce(Vector3 f, ForceMode mode = ForceMode.Force) => AddForce(transform.rotation * f, mode);
-        public void MovePosition(Vector3 p) => transform.position = p;
-        public void MoveRotation(Quaternion r) => transform.rotation = r;
-        public void Sleep() { }
-        public void WakeUp() { }
-    }
-
-    public class Collision
-    {
-        public Collider collider;
-        public GameObject gameObject => collider?.gameObject;
-        public Transform transform => collider?.transform;
-        public Vector3 relativeVelocity;
-    }
-    public class ControllerColliderHit
-    {
-        public Collider collider;
-        public Vector3 point, normal, moveDirection;
-        public GameObject gameObject => collider?.gameObject;
     }
 
     public static class Physics
     {
         public const int DefaultRaycastLayers = -5;
-        public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
-        public static bool queriesHitTriggers { get; set; } = true;
         private static IEnumerable<Collider> Colliders() =>
             Object.FindObjectsOfType<Collider>().Where(c => c.enabled && c.gameObject.activeInHierarchy);
 
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
             Raycast(ray.origin, ray.direction, out hit, maxDistance, layerMask);
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(ray, out _, maxDistance, layerMask);
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(origin, direction, out _, maxDistance, layerMask);
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             var ray = new Ray(origin, direction);
@@ -595,99 +414,40 @@ namespace UnityEngine
             }
             return found;
         }
-        public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) =>
-            Colliders().Select(c => c.Raycast(ray, maxDistance, out var h) ? (RaycastHit?)h : null).Where(h => h != null).Select(h => h.Value).OrderBy(h => h.distance).ToArray();
-        public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers) => Linecast(start, end, out _, layerMask);
         public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hit, int layerMask = DefaultRaycastLayers) =>
             Raycast(start, end - start, out hit, (end - start).magnitude, layerMask);
-        public static Collider[] OverlapSphere(Vector3 p, float r, int layerMask = DefaultRaycastLayers) =>
-            Colliders().Where(c => (c.transform.position - p).magnitude <= r).ToArray();
-        public static void IgnoreCollision(Collider a, Collider b, bool ignore = true) { }
-        public static void IgnoreLayerCollision(int a, int b, bool ignore = true) { }
-    }
-
-    public static class LayerMask
-    {
-        public static int NameToLayer(string name) => name == "Default" ? 0 : name == "Ignore Raycast" ? 2 : name == "Water" ? 4 : name == "UI" ? 5 : 8;
-        public static int GetMask(params string[] names) => names.Aggregate(0, (m, n) => m | 1 << NameToLayer(n));
-        public static string LayerToName(int layer) => layer == 0 ? "Default" : "Layer" + layer;
     }
 
     // ---- Audio ----
     public class AudioClip : Object
     {
         public float length { get; set; }
-        public int samples { get; set; }
-        public int channels { get; set; } = 1;
-        public int frequency { get; set; } = 44100;
     }
     public class AudioListener : Behaviour
     {
-        public static float volume { get; set; } = 1;
-        public static bool pause { get; set; }
     }
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1;
-        public float pitch { get; set; } = 1;
-        public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
-        public float spatialBlend { get; set; }
-        public float minDistance { get; set; } = 1;
-        public float maxDistance { get; set; } = 500;
-        public float time { get; set; }
         public bool isPlaying { get; private set; }
         public void Play() => isPlaying = clip != null;
-        public void Play(ulong delay) => Play();
-        public void PlayDelayed(float delay) => Play();
         public void Stop() => isPlaying = false;
-        public void Pause() => isPlaying = false;
-        public void UnPause() => isPlaying = clip != null;
-        public void PlayOneShot(AudioClip c) { }
-        public void PlayOneShot(AudioClip c, float volumeScale) { }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 p) { }
-        public static void PlayClipAtPoint(AudioClip c, Vector3 p, float volume) { }
     }
 
     // ---- Animation ----
-    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
-    public class AnimationClip : Object { public float length { get; set; } = 1; public WrapMode wrapMode { get; set; } }
+    public enum WrapMode { Loop = 2 }
+    public class AnimationClip : Object { public float length { get; set; } = 1; }
     public class Animation : Behaviour
     {
         private string _playing;
         private float _startedAt;
         public AnimationClip clip { get; set; }
-        public bool playAutomatically { get; set; } = true;
         public WrapMode wrapMode { get; set; }
         /// <summary>A clip that is not looped ends after its length.</summary>
         public bool isPlaying => _playing != null && (wrapMode == WrapMode.Loop || clip == null || Time.time - _startedAt < clip.length);
         public bool Play() => clip != null && Play(clip.name);
         public bool Play(string name) { _playing = name; _startedAt = Time.time; return true; }
         public void CrossFade(string name) => Play(name);
-        public void Stop() => _playing = null;
-        public bool IsPlaying(string name) => isPlaying && _playing == name;
-    }
-    public class Animator : Behaviour
-    {
-        private readonly Dictionary<string, object> _params = new Dictionary<string, object>();
-        public float speed { get; set; } = 1;
-        public void SetFloat(string n, float v) => _params[n] = v;
-        public void SetBool(string n, bool v) => _params[n] = v;
-        public void SetInteger(string n, int v) => _params[n] = v;
-        public void SetTrigger(string n) => _params[n] = true;
-        public float GetFloat(string n) => _params.TryGetValue(n, out var v) ? (float)v : 0;
-        public bool GetBool(string n) => _params.TryGetValue(n, out var v) && (bool)v;
-        public void Play(string state) { }
-    }
-
-    public class ParticleSystem : Component
-    {
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
-        public void Emit(int count) { }
     }
 }

@@ -19,7 +19,6 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1;
         public static int frameCount { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
@@ -40,12 +39,11 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32, BackQuote = 96,
-        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        Delete = 127, UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
-        RightShift = 303, LeftShift, RightControl, LeftControl,
+        Tab = 9, Return = 13, Escape = 27, Space = 32, BackQuote = 96,
+        Alpha1 = 49, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8,
+        A = 97, B, C, D, E, F, G, I = 105, K = 107, L, M, N, O, P, Q, R, S, T, U, V, W, X, Z = 122,
+        F1 = 282, F4 = 285, F12 = 293,
+        RightShift = 303, LeftShift, LeftControl = 306,
         Mouse0 = 323, Mouse1, Mouse2
     }
 
@@ -64,23 +62,19 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; set; }
         public static string inputString => _typed;
         public static bool anyKey => _held.Count > 0;
-        public static bool anyKeyDown => _down.Count > 0;
-        public static Vector2 mouseScrollDelta => new Vector2(0, GetAxis("Mouse ScrollWheel"));
 
         public static bool GetKey(KeyCode k) => _held.Contains(k);
         public static bool GetKeyDown(KeyCode k) => _down.Contains(k);
         public static bool GetKeyUp(KeyCode k) => _up.Contains(k);
-        public static bool GetKey(string k) => GetKey(Parse(k));
-        public static bool GetKeyDown(string k) => GetKeyDown(Parse(k));
-        public static bool GetKeyUp(string k) => GetKeyUp(Parse(k));
-        public static bool GetMouseButton(int b) => GetKey(KeyCode.Mouse0 + b);
-        public static bool GetMouseButtonDown(int b) => GetKeyDown(KeyCode.Mouse0 + b);
         public static bool GetMouseButtonUp(int b) => GetKeyUp(KeyCode.Mouse0 + b);
-        public static float GetAxis(string name) => _axes.TryGetValue(name, out var v) ? v : 0;
-        public static float GetAxisRaw(string name) => GetAxis(name);
-        public static bool GetButton(string name) => GetAxis(name) != 0;
-        public static bool GetButtonDown(string name) => GetAxis(name) != 0;
-        private static KeyCode Parse(string k) => Enum.TryParse<KeyCode>(k, true, out var c) ? c : KeyCode.None;
+        /// <summary>An axis the host set, else the keys of Unity's default input settings: W/S and A/D.</summary>
+        public static float GetAxis(string name)
+        {
+            if (_axes.TryGetValue(name, out var v)) return v;
+            if (name == "Horizontal") return (GetKey(KeyCode.D) ? 1 : 0) - (GetKey(KeyCode.A) ? 1 : 0);
+            if (name == "Vertical") return (GetKey(KeyCode.W) ? 1 : 0) - (GetKey(KeyCode.S) ? 1 : 0);
+            return 0;
+        }
 
         /// <summary>Host: the key goes down in the next frame and up in the one after.</summary>
         public static void Press(KeyCode k) { _pressNext.Add(k); _releaseNext.Add(k); }
@@ -115,22 +109,14 @@ namespace UnityEngine
         }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error, Warning = 2, Log, Exception }
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
         public static void Log(object message) => Application.Log(Str(message), LogType.Log);
-        public static void Log(object message, Object context) => Log(message);
-        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogWarning(object message) => Application.Log(Str(message), LogType.Warning);
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogError(object message) => Application.Log(Str(message), LogType.Error);
-        public static void LogError(object message, Object context) => LogError(message);
-        public static void LogErrorFormat(string format, params object[] args) => LogError(string.Format(format, args));
         public static void LogException(Exception e) => Application.Log(e.GetType().Name + ": " + e.Message, LogType.Exception, e.StackTrace);
-        public static void DrawLine(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
-        public static void DrawRay(Vector3 a, Vector3 b, Color c = default, float d = 0) { }
         private static string Str(object o) => o == null ? "Null" : Convert.ToString(o, CultureInfo.InvariantCulture);
     }
 
@@ -139,7 +125,7 @@ namespace UnityEngine
         OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
         LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
     }
-    public enum SystemLanguage { English = 10, Russian = 30, Unknown = 43 }
+    public enum SystemLanguage { Russian = 30 }
 
     public static class Application
     {
@@ -149,24 +135,16 @@ namespace UnityEngine
         public static Action<string, LogType> LogSink;
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
         public static bool isEditor => platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor || platform == RuntimePlatform.LinuxEditor;
-        public static bool isPlaying => true;
-        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
         public static string unityVersion => "2019.4.0f1";
         public static string productName { get; set; } = "Game";
-        public static string version { get; set; } = "1.0";
         public static SystemLanguage systemLanguage => SystemLanguage.Russian;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
-        public static string absoluteURL { get; set; } = "";
         /// <summary>The game's data folder; the host points it where it likes (tests use a temp folder).</summary>
         public static string dataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Data");
         public static string persistentDataPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "PersistentData");
-        public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
-        public static string temporaryCachePath => Path.GetTempPath();
         /// <summary>Calls the hosting web page made; no page answers here.</summary>
         public static readonly List<string> ExternalCalls = new List<string>();
         public static readonly List<string> OpenedUrls = new List<string>();
-        public static bool QuitRequested { get; private set; }
 
         internal static void Log(string message, LogType type, string stack = null)
         {
@@ -181,7 +159,6 @@ namespace UnityEngine
         }
         public static void ExternalEval(string script) { ExternalCalls.Add(script); Debug.Log("Application.ExternalEval: " + script); }
         public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("Application.OpenURL: " + url); }
-        public static void Quit() => QuitRequested = true;
     }
 
     /// <summary>Kept in a file under Application.persistentDataPath.</summary>
@@ -200,15 +177,11 @@ namespace UnityEngine
         }
         /// <summary>Forgets what was read, so the next call reads the file again (a new process).</summary>
         public static void Reload() => _values = null;
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static string GetString(string key, string def = "") => Values.TryGetValue(key, out var v) ? v : def;
         public static int GetInt(string key, int def = 0) => Values.TryGetValue(key, out var v) && int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out var i) ? i : def;
         public static float GetFloat(string key, float def = 0) => Values.TryGetValue(key, out var v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out var f) ? f : def;
         public static void SetString(string key, string value) { Values[key] = value; Save(); }
         public static void SetInt(string key, int value) { Values[key] = value.ToString(CultureInfo.InvariantCulture); Save(); }
-        public static void SetFloat(string key, float value) { Values[key] = value.ToString("R", CultureInfo.InvariantCulture); Save(); }
         public static void Save()
         {
             Directory.CreateDirectory(Application.persistentDataPath);
@@ -230,7 +203,6 @@ namespace UnityEngine
             if (node is not JsonObject) throw new ArgumentException("JSON must represent an object type.");
             return Read(node, type, null);
         }
-        public static void FromJsonOverwrite(string json, object target) => Read(JsonNode.Parse(json), target.GetType(), target);
 
         private static IEnumerable<FieldInfo> Fields(Type t)
         {
@@ -300,11 +272,6 @@ namespace UnityEngine
         }
     }
 
-    public class ResourceRequest : AsyncOperation
-    {
-        public Object asset { get; internal set; }
-    }
-
     /// <summary>The game's Resources folder: text assets from files; art as blank placeholders; prefabs the host registered.</summary>
     public static class Resources
     {
@@ -334,14 +301,6 @@ namespace UnityEngine
             asset.name = path;
             return asset;
         }
-        public static T[] LoadAll<T>(string path) where T : Object => new T[0];
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object
-        {
-            var r = new ResourceRequest { asset = Load<T>(path) };
-            r.Complete();
-            return r;
-        }
-        public static void UnloadUnusedAssets() { }
     }
 
     public class TextAsset : Object
@@ -349,7 +308,6 @@ namespace UnityEngine
         public byte[] bytes { get; }
         public string text => System.Text.Encoding.UTF8.GetString(bytes);
         public TextAsset() : this(new byte[0]) { }
-        public TextAsset(string text) : this(System.Text.Encoding.UTF8.GetBytes(text)) { }
         internal TextAsset(byte[] data) { bytes = data; }
         public override string ToString() => text;
     }
@@ -359,34 +317,26 @@ namespace UnityEngine
         public int width, height, refreshRate;
         public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
     }
-    public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
 
     public static class Screen
     {
         public static int width { get; private set; } = 1280;
         public static int height { get; private set; } = 720;
-        public static float dpi => 96;
         public static bool fullScreen { get; set; }
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
-        public static Resolution[] resolutions => new[] { currentResolution };
         public static void SetResolution(int w, int h, bool full) { fullScreen = full; }
-        public static void SetResolution(int w, int h, FullScreenMode mode) { }
     }
 
-    public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorLockMode { None, Locked }
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
         public static CursorLockMode lockState { get; set; }
     }
-
-    public enum DeviceType { Unknown, Handheld, Console, Desktop }
     public static class SystemInfo
     {
         public static string deviceName => Environment.MachineName;
         public static string deviceModel => "PC";
-        public static DeviceType deviceType => DeviceType.Desktop;
-        public static string deviceUniqueIdentifier => "0";
         public static string operatingSystem => Environment.OSVersion.ToString();
         public static string processorType => "CPU";
         public static int processorCount => Environment.ProcessorCount;
@@ -406,38 +356,20 @@ namespace UnityEngine
     public static class QualitySettings
     {
         private static int _level = 2;
-        public static string[] names => new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
         public static int GetQualityLevel() => _level;
         public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => _level = index;
-        public static int antiAliasing { get; set; }
-        public static ShadowQuality shadows { get; set; }
-        public static float shadowDistance { get; set; } = 50;
-        public static int vSyncCount { get; set; }
     }
-    public enum ShadowQuality { Disable, HardOnly, All }
-
-    public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
     public static class RenderSettings
     {
-        public static bool fog { get; set; }
         public static Color fogColor { get; set; }
-        public static float fogDensity { get; set; }
-        public static float fogStartDistance { get; set; }
-        public static float fogEndDistance { get; set; }
-        public static FogMode fogMode { get; set; }
         public static Color ambientLight { get; set; }
-        public static float ambientIntensity { get; set; }
         public static float flareStrength { get; set; }
-        public static Material skybox { get; set; }
-        public static Light sun { get; set; }
     }
 }
 
 namespace UnityEngine.Rendering
 {
-    public enum GraphicsDeviceType { Direct3D11 = 2, Null = 4, OpenGLCore = 17, Vulkan = 21 }
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
-    public enum IndexFormat { UInt16, UInt32 }
+    public enum GraphicsDeviceType { Null = 4 }
 }
 
 namespace UnityEngine.SceneManagement
@@ -445,17 +377,13 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public int buildIndex;
-        public string name => "Scene" + buildIndex;
-        public bool isLoaded => true;
     }
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
     public static class SceneManager
     {
         public static Scene GetActiveScene() => new Scene { buildIndex = Engine.ActiveScene };
-        public static int sceneCountInBuildSettings => Engine.SceneCount;
         /// <summary>As in Unity, the scene changes at the end of the current frame.</summary>
         public static void LoadScene(int index, LoadSceneMode mode = LoadSceneMode.Single) => Engine.RequestScene(index);
-        public static void LoadScene(string name, LoadSceneMode mode = LoadSceneMode.Single) => Engine.RequestScene(int.Parse(name.Replace("Scene", "")));
         public static AsyncOperation LoadSceneAsync(int index, LoadSceneMode mode = LoadSceneMode.Single)
         {
             Engine.RequestScene(index);

@@ -5,13 +5,13 @@ using UnityEngine;
 
 namespace UnityEngine.UI
 {
-    public class Graphic : Behaviour { public Color color { get; set; } = Color.white; }
+    public class Graphic : Behaviour { }
     public class Text : Graphic { public string text { get; set; } = ""; }
 }
 
 namespace UnityEngine.EventSystems
 {
-    public class PointerEventData { public Vector2 position; public int clickCount; }
+    public class PointerEventData { }
     public interface IEventSystemHandler { }
     public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 }
@@ -21,9 +21,6 @@ namespace TMPro
     public class TextMeshPro : Component
     {
         public string text { get; set; } = "";
-        public Color color { get; set; } = Color.white;
-        public float fontSize { get; set; } = 36;
-        public void SetText(string value) => text = value;
     }
 }
 

@@ -9,12 +9,10 @@ namespace UnityStandardAssets.Water
         public enum WaterMode
         {
             Simple = 0,
-            Reflective = 1,
             Refractive = 2,
         }
 
         public WaterMode waterMode = WaterMode.Refractive;
-        public bool disablePixelLights = true;
         public int textureSize = 256;
         public float clipPlaneOffset = 0.07f;
         public int reflectLayers = -1;

@@ -13,8 +13,6 @@ namespace UnityEngine
         internal readonly List<KeyValuePair<string, string>> Fields = new List<KeyValuePair<string, string>>();
         internal readonly List<(string name, byte[] data, string file, string mime)> Files = new List<(string, byte[], string, string)>();
         public void AddField(string name, string value) => Fields.Add(new KeyValuePair<string, string>(name, value ?? ""));
-        public void AddField(string name, int value) => AddField(name, value.ToString(System.Globalization.CultureInfo.InvariantCulture));
-        public void AddBinaryData(string name, byte[] data, string fileName = "file.dat", string mimeType = "application/octet-stream") => Files.Add((name, data, fileName, mimeType));
         internal HttpContent Content()
         {
             if (Files.Count == 0) return new FormUrlEncodedContent(Fields);
@@ -46,15 +44,12 @@ namespace UnityEngine.Networking
             texture = new Texture2D(2, 2);
             texture.LoadImage(bytes);
         }
-        public static Texture2D GetContent(UnityWebRequest www) => ((DownloadHandlerTexture)www.downloadHandler).texture;
     }
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
         internal UnityWebRequest Request;
-        public UnityWebRequest webRequest => Request;
         public override bool isDone => Request.isDone;
-        public override float progress => Request.downloadProgress;
     }
 
     public class UnityWebRequest : IDisposable
@@ -71,13 +66,11 @@ namespace UnityEngine.Networking
         public bool isNetworkError { get; private set; }
         public bool isHttpError { get; private set; }
         public float downloadProgress => isDone ? 1 : 0;
-        public int timeout { get; set; }
         private readonly Dictionary<string, string> _headers = new Dictionary<string, string>();
 
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET");
         public static UnityWebRequest Post(string uri, WWWForm form) => new UnityWebRequest(uri, "POST") { _form = form };
-        public void SetRequestHeader(string name, string value) => _headers[name] = value;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -103,13 +96,11 @@ namespace UnityEngine.Networking
             });
             return new UnityWebRequestAsyncOperation { Request = this };
         }
-        public void Abort() { }
         public void Dispose() { }
     }
 
     public static class UnityWebRequestTexture
     {
         public static UnityWebRequest GetTexture(string uri) => new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerTexture() };
-        public static UnityWebRequest GetTexture(string uri, bool nonReadable) => GetTexture(uri);
     }
 }
