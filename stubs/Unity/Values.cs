@@ -1,4 +1,4 @@
-// Stand-in for Unity's value types (Vector2/3/4, Quaternion, Matrix4x4, Color, Color32, Rect, Mathf,
+// Stand-in for Unity's value types (Vector2/3, Quaternion, Matrix4x4, Color, Color32, Rect, Mathf,
 // Random) with real math, so the game's scripts compute what they would in the engine.
 using System;
 using System.Globalization;
