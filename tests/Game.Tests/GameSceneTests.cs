@@ -393,7 +393,7 @@ public class GameSceneTests
             Engine.Frame();
         }
         TestHost.Click(UIResources.Statictics.Path);
-        Assert.True(TestHost.Until(() => TestHost.Shows("Builder"), 300));
+        Assert.True(TestHost.Until(() => TestHost.Shows("Профиль") && TestHost.Shows("Builder"), 300));
 
         Game.Navigate((IEntityView)null);
         Engine.Frame();

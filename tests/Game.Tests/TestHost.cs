@@ -78,7 +78,8 @@ public sealed class TestHost : IDisposable
             last = rect;
             return still;
         }
-        if (!Until(Still, 600)) throw new Exception($"no control \"{text}\" on the screen:\n{Screen}");
+        // A request still under way would drop the one the click makes (the game allows one at a time).
+        if (!Until(() => !Web.IsBusy && Still(), 600)) throw new Exception($"no control \"{text}\" on the screen:\n{Screen}");
         Host.Click(text);
         Engine.Frame();
         Engine.Frame();
