@@ -15,8 +15,7 @@ public class MenuTests
     static TestHost Start(bool launcher = true)
     {
         var host = new TestHost(loadScene: false);
-        // Statics that outlive a test: a request cut off by the end of a test, "user data loaded once per run", the updater's answer.
-        typeof(Web).GetProperty("IsBusy").SetValue(null, false);
+        // Statics that outlive a test: "user data loaded once per run", the updater's answer.
         typeof(Core).GetProperty("isUserLoaded").SetValue(null, false);
         typeof(UpdaterCore).GetProperty("VersionInfo").SetValue(null, null);
         Global.User = new UserEntity();

@@ -18,6 +18,8 @@ public sealed class TestHost : IDisposable
     {
         Engine.Reset();
         PhotonNetwork.Reset();
+        // The reset ended any request's coroutine before it could clear the busy flag.
+        typeof(Web).GetProperty("IsBusy").SetValue(null, false);
         Engine.ThrowErrors = true;
         Application.platform = RuntimePlatform.LinuxPlayer;
         Application.persistentDataPath = Path.Combine(DataFolder, "Persistent");
