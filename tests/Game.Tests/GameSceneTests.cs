@@ -69,7 +69,7 @@ public class GameSceneTests
         var acc = SignIn(host, setup);
         var id = CreateMap(host, acc, data ?? FlatMap());
         Maps.PlayOffline(id);
-        Assert.True(TestHost.Until(() => Game?.World != null && State == GameState.Main && World.IsGenerated, 3000), Game == null ? "no game" : State.ToString());
+        Assert.True(TestHost.Until(() => Game?.World != null && State == GameState.Main && World.IsGenerated && !Web.IsBusy, 3000), Game == null ? "no game" : State.ToString());
         Settings.Training = false;
         return (acc, id);
     }

@@ -75,7 +75,7 @@ public class NetworkTests
         TestHost.Click("64");
         TestHost.Click("СОЗДАТЬ");
         var io = Object.FindObjectOfType<GameIO>();
-        Assert.True(TestHost.Until(() => io.World.IsGenerated));
+        Assert.True(TestHost.Until(() => io.World.IsGenerated && !Web.IsBusy));
         return io;
     }
 
