@@ -92,7 +92,6 @@ namespace UnityEngine
                 _pendingDestroy.Remove((obj, at));
                 DestroyNow(obj);
             }
-            Input.EndFrame();
             if (_pendingScene is int scene) LoadSceneNow(scene);
         }
 

@@ -158,7 +158,6 @@ namespace UnityEngine
         private static string _focus;
         private static string _nextName;
         private static int _controlId;
-        private static bool _clickUsed;
 
         /// <summary>The controls drawn in the last frame, after groups, clips, scroll views and GUI.matrix.</summary>
         public static List<GUIControl> Screen { get; private set; } = new List<GUIControl>();
@@ -177,7 +176,7 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             _current = new List<GUIControl>();
-            _groups.Clear(); _scroll.Clear(); _clips.Clear(); _controlId = 0; _clickUsed = false;
+            _groups.Clear(); _scroll.Clear(); _clips.Clear(); _controlId = 0;
             var click = Input.Click;
             Event.current = click is Vector2 c ? new Event { type = EventType.MouseDown, mousePosition = c, button = 0, clickCount = 1 } : new Event { type = EventType.Repaint, mousePosition = new Vector2(Input.mousePosition.x, UnityEngine.Screen.height - Input.mousePosition.y) };
             if (Input.FrameKeys.Count > 0 && click == null) Event.current = new Event { type = EventType.KeyDown, keyCode = Input.FrameKeys[0] };
@@ -217,10 +216,10 @@ namespace UnityEngine
 
         private static bool Clicked(GUIControl c)
         {
-            if (!enabled || _clickUsed || Event.current.type != EventType.MouseDown || Input.Click is not Vector2 p || !c.Rect.Contains(p)) return false;
+            if (!enabled || Event.current.type != EventType.MouseDown || Input.Click is not Vector2 p || !c.Rect.Contains(p)) return false;
             foreach (var clip in _clips) if (!clip.Contains(p)) return false;
-            _clickUsed = true;
-            if (Event.current.type == EventType.MouseDown) Event.current.Use();
+            // The click is used up: no control drawn later takes it.
+            Event.current.Use();
             return true;
         }
         private static string TextOf(GUIContent c) => c == null ? "" : !string.IsNullOrEmpty(c.text) ? c.text : c.image != null ? c.image.name : "";

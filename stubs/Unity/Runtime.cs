@@ -101,7 +101,6 @@ namespace UnityEngine
             _typed = _typeNext; _typeNext = "";
             Click = _clickNext; _clickNext = null;
         }
-        internal static void EndFrame() { }
         internal static void Reset()
         {
             _held.Clear(); _down.Clear(); _up.Clear(); _pressNext.Clear(); _releaseNext.Clear(); _releaseAfter.Clear(); _axes.Clear();
