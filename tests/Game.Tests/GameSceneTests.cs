@@ -49,17 +49,10 @@ public class GameSceneTests
         return acc;
     }
 
-    private static string Api(TestHost host, Account a, string method, params (string, string)[] fields)
-    {
-        var form = new Dictionary<string, string> { ["ID"] = a.ID, ["Token"] = a.Token, ["method"] = method };
-        foreach (var (k, v) in fields) form[k] = v;
-        return host.Server.Call(form);
-    }
-
     private static int CreateMap(TestHost host, Account a, string data)
     {
-        var id = JsonUtility.FromJson<Map>(Api(host, a, "maps.create", ("Title", "Test map"), ("Color", ""))).ID;
-        if (data != null) Assert.Equal("1", Api(host, a, "maps.save", ("MapID", id.ToString()), ("Data", data), ("Hash", Secure.SHA256(data))));
+        var id = JsonUtility.FromJson<Map>(host.Call("maps.create", a, "Title", "Test map", "Color", "")).ID;
+        if (data != null) Assert.Equal("1", host.Call("maps.save", a, "MapID", id.ToString(), "Data", data, "Hash", Secure.SHA256(data)));
         return id;
     }
 
@@ -359,7 +352,7 @@ public class GameSceneTests
         Assert.True(TestHost.Until(() => State == GameState.Main && Game.MenuSection == GameMenuState.Main));
         var stats = 0;
         Assert.True(TestHost.Until(() => { host.Server.EditAccount(acc.ID, a => stats = a.Extra.BlocksCreated); return stats == 1; }, 300));
-        var map = JsonUtility.FromJson<Map>(Api(host, acc, "maps.get", ("MapID", id.ToString()), ("WithData", "1")));
+        var map = JsonUtility.FromJson<Map>(host.Call("maps.get", acc, "MapID", id.ToString(), "WithData", "1"));
         Assert.NotEqual("", map.Thumbnail);
         Assert.Contains("WorldData", map.Data);
 

@@ -40,7 +40,7 @@ public class MenuTests
     /// <summary>A click at a point; the next frame takes the button's release (what UI.Click answers to).</summary>
     static void ClickAt(Vector2 p) { Input.ClickAt(p); Engine.Frame(); Engine.Frame(); }
     /// <summary>Clicks the last label with this text once its window has grown to its size.</summary>
-    static void ClickLabel(string text) { Frames(40); Wait(() => GUI.Screen.Any(c => c.Text == text)); ClickAt(Control(text).Rect.center); }
+    static void ClickLabel(string text) { Engine.Frames(40); Wait(() => GUI.Screen.Any(c => c.Text == text)); ClickAt(Control(text).Rect.center); }
     static GUIControl Control(string text) => GUI.Screen.Last(c => c.Text == text);
     /// <summary>Runs frames until the condition holds; fails with the screen otherwise.</summary>
     static void Wait(Func<bool> condition) { if (!TestHost.Until(condition)) Assert.Fail(TestHost.Screen); }
@@ -52,8 +52,7 @@ public class MenuTests
         typeof(Core).GetProperty("isUserLoaded").SetValue(null, false);
         Engine.LoadSceneNow(App.MenuScene);
     }
-    static void Frames(int n) { for (int i = 0; i < n; i++) Engine.Frame(); }
-    static void Type(int field, string text) { Frames(40); TestHost.TypeInto(field, text); }
+    static void Type(int field, string text) { Engine.Frames(40); TestHost.TypeInto(field, text); }
     static void Retype(int field, string text) => Type(field, new string('\b', 60) + text);
 
     // ---------------- jobs ----------------
@@ -135,7 +134,7 @@ public class MenuTests
         var a = Menu(host);
         TestHost.Click("GUI/Textures/Primitives/Edit");
         Assert.True(TestHost.Shows("Ваш ник в игре"));
-        Frames(60); // the window has grown to its size
+        Engine.Frames(60); // the window has grown to its size
         var field = GUI.Screen.Last(c => c.Kind == "TextField");
         ClickAt(field.Rect.position + new Vector2(2 * 25 + 10, 60)); // the third swatch
         Retype(0, "Mason");
@@ -149,7 +148,7 @@ public class MenuTests
         Type(1, "better");
         TestHost.Click("Сохранить");
         Wait(() => !TestHost.Shows("Смена пароля"));
-        Assert.Contains("Token", host.Server.Call(Form("account.signIn", null, "Login", "Mason", "Password", "better")));
+        Assert.Contains("Token", host.Call("account.signIn", null, "Login", "Mason", "Password", "better"));
     }
 
     [Fact]
@@ -176,35 +175,28 @@ public class MenuTests
         Wait(() => map.Selection == MapSelection.Official);
         TestHost.Click("Убрать из топа");
         Wait(() => TestHost.Shows("Опубликовать в топе"));
-        Assert.Contains("\"Published\":false,", host.Server.Call(Form("maps.get", null, "MapID", map.ID.ToString())));
-        Assert.Contains("\"Selection\":2,", host.Server.Call(Form("maps.get", null, "MapID", map.ID.ToString())));
+        Assert.Contains("\"Published\":false,", host.Call("maps.get", null, "MapID", map.ID.ToString()));
+        Assert.Contains("\"Selection\":2,", host.Call("maps.get", null, "MapID", map.ID.ToString()));
 
         ClickLabel("Fortress"); // the map's own view
         Wait(() => TestHost.Shows("Нет описания"));
         TestHost.Click("GUI/Textures/Primitives/EditDark");
         Type(0, "A stone castle");
         TestHost.Click("GUI/Textures/Primitives/On");
-        Wait(() => host.Server.Call(Form("maps.get", null, "MapID", map.ID.ToString())).Contains("\"Description\":\"A stone castle\""));
+        Wait(() => host.Call("maps.get", null, "MapID", map.ID.ToString()).Contains("\"Description\":\"A stone castle\""));
         TestHost.Click(Close); // back to my maps, the row still open
         TestHost.Click("Удалить");
         TestHost.Click("Да");
         Wait(() => Global.Maps.Count == 0 && TestHost.Shows("Создать карту"));
-        Assert.Equal("0", host.Server.Call(Form("maps.get", null, "MapID", map.ID.ToString())));
-    }
-
-    static Dictionary<string, string> Form(string method, Account a, params string[] pairs)
-    {
-        var d = new Dictionary<string, string> { ["method"] = method, ["ID"] = a?.ID ?? "", ["Token"] = a?.Token ?? "" };
-        for (int i = 0; i < pairs.Length; i += 2) d[pairs[i]] = pairs[i + 1];
-        return d;
+        Assert.Equal("0", host.Call("maps.get", null, "MapID", map.ID.ToString()));
     }
 
     /// <summary>Another player with a published map.</summary>
     static Account Author(TestHost host, string nick, string title)
     {
         var a = host.Server.CreateAccount(nick, "pw1234");
-        var id = System.Text.Json.JsonDocument.Parse(host.Server.Call(Form("maps.create", a, "Title", title, "Color", ""))).RootElement.GetProperty("ID").GetInt32().ToString();
-        host.Server.Call(Form("maps.publish", a, "MapID", id));
+        var id = System.Text.Json.JsonDocument.Parse(host.Call("maps.create", a, "Title", title, "Color", "")).RootElement.GetProperty("ID").GetInt32().ToString();
+        host.Call("maps.publish", a, "MapID", id);
         return a;
     }
 
@@ -227,7 +219,7 @@ public class MenuTests
 
         TestHost.Click("GUI/Textures/Primitives/Top"); // vote
         Wait(() => Global.VotedMaps.Count == 1);
-        Assert.Contains("\"Rating\":1", host.Server.Call(Form("maps.get", null, "MapID", Global.VotedMaps[0].ToString())));
+        Assert.Contains("\"Rating\":1", host.Call("maps.get", null, "MapID", Global.VotedMaps[0].ToString()));
 
         ClickLabel("Harbour");
         Wait(() => TestHost.Shows("Нет описания") && TestHost.Shows("Bob"));
@@ -238,10 +230,10 @@ public class MenuTests
     {
         using var host = Start(false);
         var alice = host.Server.CreateAccount("Alice", "pw1234");
-        var clan = host.Server.Call(Form("clans.create", alice, "title", "Masons", "short_title", "MSN", "description", "", "color", ""));
+        var clan = host.Call("clans.create", alice, "title", "Masons", "short_title", "MSN", "description", "", "color", "");
         Assert.Contains("Masons", clan);
         var me = Menu(host);
-        host.Server.Call(Form("clans.create", me, "title", "Builders", "short_title", "BLD", "description", "", "color", ""));
+        host.Call("clans.create", me, "title", "Builders", "short_title", "BLD", "description", "", "color", "");
 
         TestHost.Click("Топ игроков");
         Wait(() => TestHost.Shows("Alice"));
@@ -267,7 +259,7 @@ public class MenuTests
         TestHost.Click("GUI/Textures/Primitives/EditDark");
         Type(0, "Only builders");
         TestHost.Click("GUI/Textures/Primitives/On");
-        Wait(() => host.Server.Call(Form("clans.get", null, "clan_id", "2")).Contains("Only builders"));
+        Wait(() => host.Call("clans.get", null, "clan_id", "2").Contains("Only builders"));
     }
 
     [Fact]
@@ -382,7 +374,7 @@ public class MenuTests
         Secure.ID = Secure.Token = ""; // signs in again from the saved session, the same run
         Engine.LoadSceneNow(App.MenuScene);
         Wait(() => Global.isGameReady && TestHost.Shows("Sale Day"));
-        Frames(50);
+        Engine.Frames(50);
         Assert.Equal("", a.Hardware);
     }
 
@@ -395,7 +387,7 @@ public class MenuTests
         host.Server.CreateAccount("Taken", "pw1234");
         TestHost.Click("Регистрация");
         TestHost.Click("Создать");
-        Frames(20);
+        Engine.Frames(20);
         Assert.True(TestHost.Shows("Придумайте ник"));
         Type(1, "secret");
         Assert.False(Control("Создать").Enabled); // the passwords differ
@@ -425,7 +417,7 @@ public class MenuTests
         Application.LogSink = (m, t) => { if (m.StartsWith("WWWError")) errors++; };
         TestHost.Click("Войти");
         TestHost.Until(() => errors > 0, 300);
-        Frames(30);
+        Engine.Frames(30);
         Application.LogSink = null;
         Assert.True(errors > 0);
         Assert.False(Global.isGameReady);
@@ -481,8 +473,8 @@ public class MenuTests
     {
         using var host = Start(false);
         var a = host.Server.CreateAccount("Builder", "secret");
-        for (int i = 1; i <= 5; i++) host.Server.Call(Form("maps.create", a, "Title", "Map " + i, "Color", ""));
-        Assert.Equal("0", host.Server.Call(Form("maps.create", a, "Title", "Map 6", "Color", "")));
+        for (int i = 1; i <= 5; i++) host.Call("maps.create", a, "Title", "Map " + i, "Color", "");
+        Assert.Equal("0", host.Call("maps.create", a, "Title", "Map 6", "Color", ""));
         Secure.SaveSession(a.ID, a.Token);
         Engine.LoadSceneNow(App.MenuScene);
         Wait(() => TestHost.Shows("Ежедневный бонус"));

@@ -33,17 +33,10 @@ public class NetworkTests
         return host;
     }
 
-    private static string Call(TestHost host, Account a, string method, params string[] fields)
-    {
-        var form = new Dictionary<string, string> { ["ID"] = a.ID, ["Token"] = a.Token, ["method"] = method };
-        for (var i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
-        return host.Server.Call(form);
-    }
-
     private static Account Account(TestHost host, string nick, string map = null)
     {
         var a = host.Server.CreateAccount(nick, "secret1");
-        if (map != null) Call(host, a, "maps.create", "Title", map, "Color", "");
+        if (map != null) host.Call("maps.create", a, "Title", map, "Color", "");
         return a;
     }
 
@@ -82,7 +75,7 @@ public class NetworkTests
     /// <summary>A map of the account with a stored world: small, flat, of cubes.</summary>
     private static void SavedMap(TestHost host, Account a, string title)
     {
-        var id = JsonUtility.FromJson<Map>(Call(host, a, "maps.create", "Title", title, "Color", "")).ID;
+        var id = JsonUtility.FromJson<Map>(host.Call("maps.create", a, "Title", title, "Color", "")).ID;
         var k = new KeySet();
         k.SetInt("WorldSeed", 7);
         k.SetInt("WorldWidth", 4);
@@ -91,7 +84,7 @@ public class NetworkTests
         foreach (var flag in new[] { "GenerateWaterFlag", "GenerateTreesFlag", "GenerateCavesFlag" }) k.SetBool(flag, false);
         k.Set("WorldData", "");
         var data = k.ToString('¡');
-        Assert.Equal("1", Call(host, a, "maps.save", "MapID", id.ToString(), "Data", data, "Hash", Secure.SHA256(data)));
+        Assert.Equal("1", host.Call("maps.save", a, "MapID", id.ToString(), "Data", data, "Hash", Secure.SHA256(data)));
     }
 
     /// <summary>From the menu: connects and joins another client's room on map 1 (as the window's "Играть" does).</summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Photon.Pun;
@@ -59,6 +60,14 @@ public sealed class TestHost : IDisposable
         Engine.Reset();
         Server.Stop();
         try { Directory.Delete(DataFolder, true); } catch (IOException) { }
+    }
+
+    /// <summary>Calls a method of the service as the game's form would, for the account (null: no session).</summary>
+    public string Call(string method, Account account, params string[] fields)
+    {
+        var form = new Dictionary<string, string> { ["method"] = method, ["ID"] = account?.ID ?? "", ["Token"] = account?.Token ?? "" };
+        for (var i = 0; i < fields.Length; i += 2) form[fields[i]] = fields[i + 1];
+        return Server.Call(form);
     }
 
     /// <summary>Runs frames (with a short sleep, so replies of the service come in) until the condition holds.</summary>
