@@ -44,7 +44,7 @@ public static class Program
         }
 
         Settle(1);
-        System.Console.WriteLine("Commands: click <text>, type <text>, key <KeyCode>, hold <KeyCode>, frames <n>, screen, quit");
+        System.Console.WriteLine("Commands: click <text> [#n], type <text>, key <KeyCode>, hold <KeyCode>, axis <name> <value>, scroll <dy> [<text>], frames <n>, screen, quit");
         foreach (var line in lines.GetConsumingEnumerable())
         {
             var parts = line.Trim().Split(' ', 2);
@@ -58,6 +58,15 @@ public static class Program
                     if (!Host.Click(arg)) { System.Console.WriteLine("no control: " + arg); continue; }
                     break;
                 case "type": Input.Type(arg); break;
+                case "axis":
+                    var space = arg.LastIndexOf(' ');
+                    Input.SetAxis(arg.Substring(0, Math.Max(0, space)), float.Parse(arg.Substring(space + 1), CultureInfo.InvariantCulture));
+                    break;
+                case "scroll":
+                    var scroll = arg.Split(' ', 2);
+                    if (scroll.Length > 1 && !Host.Point(scroll[1])) { System.Console.WriteLine("no control: " + scroll[1]); continue; }
+                    Input.ScrollBy(float.Parse(scroll[0], CultureInfo.InvariantCulture));
+                    break;
                 case "key":
                 case "hold":
                     if (!Enum.TryParse<KeyCode>(arg, true, out var key)) { System.Console.WriteLine("no key: " + arg); continue; }
@@ -76,33 +85,56 @@ public static class Program
 public static class Host
 {
     private static bool IsField(GUIControl c) => c.Kind == "TextField" || c.Kind == "PasswordField" || c.Kind == "TextArea";
+    private static bool IsBlank(GUIControl c) => c.Kind.EndsWith("Button") && string.IsNullOrWhiteSpace(c.Text);
 
-    /// <summary>Every control with text, one a line; text fields are numbered ("Field 1") so they can be clicked when empty.</summary>
+    /// <summary>Every control with text, one a line; text fields and buttons without text are numbered ("Field 1", "Button 1") so they can be clicked.</summary>
     public static string ScreenText()
     {
-        var field = 0;
-        return string.Join("\n", GUI.Screen.Where(c => IsField(c) || !string.IsNullOrWhiteSpace(c.Text))
-            .Select(c => IsField(c) ? $"Field {++field} ({c.Kind}): {c.Text}" : $"{c.Kind}: {c.Text}"));
+        int field = 0, button = 0;
+        return string.Join("\n", GUI.Screen.Where(c => IsField(c) || IsBlank(c) || !string.IsNullOrWhiteSpace(c.Text))
+            .Select(c => IsField(c) ? $"Field {++field} ({c.Kind}): {c.Text}" : IsBlank(c) ? $"Button {++button} ({c.Kind})" : $"{c.Kind}: {c.Text}"));
     }
 
-    /// <summary>Clicks "Field n", else the last drawn control whose text or texture name is the given text (else contains it).</summary>
+    /// <summary>Clicks "Field n" or "Button n", else the last drawn control whose text or texture name is the given text (else contains it); "text #n" takes the n-th such control in drawing order.</summary>
     public static bool Click(string text)
     {
-        var number = System.Text.RegularExpressions.Regex.Match(text, @"^Field (\d+)$");
+        var hit = Find(text);
+        if (hit != null) Input.ClickAt(hit.Rect.center);
+        return hit != null;
+    }
+
+    /// <summary>Moves the pointer over the control that Click would click.</summary>
+    public static bool Point(string text)
+    {
+        var hit = Find(text);
+        if (hit != null) Input.mousePosition = new Vector3(hit.Rect.center.x, Screen.height - hit.Rect.center.y, 0);
+        return hit != null;
+    }
+
+    private static GUIControl Find(string text)
+    {
+        var number = System.Text.RegularExpressions.Regex.Match(text, @"^(Field|Button) (\d+)$");
         if (number.Success)
         {
-            var fields = GUI.Screen.Where(IsField).ToList();
-            var n = int.Parse(number.Groups[1].Value, CultureInfo.InvariantCulture);
-            if (n < 1 || n > fields.Count) return false;
-            Input.ClickAt(fields[n - 1].Rect.center);
-            return true;
+            var numbered = GUI.Screen.Where(number.Groups[1].Value == "Field" ? IsField : IsBlank).ToList();
+            var n = int.Parse(number.Groups[2].Value, CultureInfo.InvariantCulture);
+            return n < 1 || n > numbered.Count ? null : numbered[n - 1];
         }
+        var nth = System.Text.RegularExpressions.Regex.Match(text, @"^(.*) #(\d+)$");
+        var same = Matches(text);
+        if (same.Count > 0 || !nth.Success) return same.LastOrDefault();
+        same = Matches(nth.Groups[1].Value);
+        var index = int.Parse(nth.Groups[2].Value, CultureInfo.InvariantCulture);
+        return index < 1 || index > same.Count ? null : same[index - 1];
+    }
+
+    /// <summary>The enabled controls whose text or texture name is the text, else those that contain it, else any drawn thing that contains it; in drawing order.</summary>
+    private static System.Collections.Generic.List<GUIControl> Matches(string text)
+    {
         var controls = GUI.Screen.Where(c => c.Enabled && c.Kind != "Label" && c.Kind != "Texture" && c.Kind != "Box").ToList();
-        var hit = controls.LastOrDefault(c => string.Equals(c.Text, text, StringComparison.OrdinalIgnoreCase))
-            ?? controls.LastOrDefault(c => c.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
-            ?? GUI.Screen.LastOrDefault(c => c.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0);
-        if (hit == null) return false;
-        Input.ClickAt(hit.Rect.center);
-        return true;
+        var same = controls.Where(c => string.Equals(c.Text, text, StringComparison.OrdinalIgnoreCase)).ToList();
+        if (same.Count == 0) same = controls.Where(c => c.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
+        if (same.Count == 0) same = GUI.Screen.Where(c => c.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
+        return same;
     }
 }

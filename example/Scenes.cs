@@ -97,6 +97,13 @@ public static class Scenes
         unit.StairsSound = player.AddComponent<AudioSource>();
         player.AddComponent<FPS>();
         var game = player.AddComponent<GameIO>();
+        foreach (var (look, axes) in new[] { (player, MouseLook.RotationAxes.MouseX), (unit.PlayerCamera.gameObject, MouseLook.RotationAxes.MouseY) })
+        {
+            var mouseLook = look.AddComponent<MouseLook>();
+            mouseLook.axes = axes;
+            mouseLook.Enabled = () => game.MouseLookEnabled;
+            mouseLook.Sensitivity = () => Settings.MouseSensitivity;
+        }
         game.Selector = new GameObject("Selector");
         game.SelectorBody = Child(game.Selector, "SelectorBody");
         game.SelectorBody.AddComponent<MeshRenderer>();

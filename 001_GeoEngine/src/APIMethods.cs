@@ -506,6 +506,13 @@ public class APIMethods
             try
             {
                 int result = int.Parse(data);
+                // The account's copy of the map, which "Мои карты" draws, takes the saved data.
+                if (result != 0 && Global.Maps.Find(m => m.ID == map.ID) is Map saved)
+                {
+                    saved.Data = map.Data;
+                    saved.MapSize = Encoding.UTF8.GetByteCount(map.Data);
+                    if (thumbnail != null) saved.SetThumbnail(thumbnail);
+                }
                 // Any non-zero integer counts as a successful save. onDone is called without a
                 // null check.
                 onDone(result != 0);

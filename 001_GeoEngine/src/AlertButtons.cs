@@ -8,7 +8,9 @@ public enum AlertButtons
     Close = 2,
     Quit = 4,
     Retry = 8,
-    YesNo = 16,
+    Yes = 16,
     Cancel = 32,
     RestartAndQuit = 64,
+    No = 128,
+    YesNo = Yes | No,
 }

@@ -19,7 +19,8 @@ public static class AlertView
         new Button(AlertButtons.Close, "Продолжить", ButtonStyle.Orange),
         new Button(AlertButtons.Quit, "Выйти", ButtonStyle.Red),
         new Button(AlertButtons.Retry, "Повторить", ButtonStyle.Orange),
-        new Button(AlertButtons.YesNo, "Да", ButtonStyle.Green),
+        new Button(AlertButtons.Yes, "Да", ButtonStyle.Green),
+        new Button(AlertButtons.No, "Нет", ButtonStyle.Orange),
         new Button(AlertButtons.Cancel, "Отмена", ButtonStyle.Orange),
         new Button(AlertButtons.RestartAndQuit, "Выйти", ButtonStyle.Red)
     };
@@ -80,7 +81,7 @@ public static class AlertView
                         {
                             case AlertButtons.OK:
                             case AlertButtons.Retry:
-                            case AlertButtons.YesNo:
+                            case AlertButtons.Yes:
                             case AlertButtons.Cancel:
                                 info.OnOK?.Invoke();
                                 break;

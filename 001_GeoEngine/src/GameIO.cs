@@ -711,7 +711,7 @@ public class GameIO : MonoNavigator<GameState>
 
                                     ObjectPrototype prototype = ObjectMachine.GetObjectPrototype(ObjectID);
 
-                                    if (ObjectMachine.CanPlace(prototype, blockData))
+                                    if (prototype.IsPurchased() && ObjectMachine.CanPlace(prototype, blockData))
                                     {
                                         // The ID and state of the created object are sent so that
                                         // peers can address the same instance in later state,
@@ -1037,7 +1037,7 @@ public class GameIO : MonoNavigator<GameState>
         }
 
         /* Game Menu */
-        if ((state == GameState.Main) || (state == GameState.GameMenu))
+        if (!Chat.Extented && ((state == GameState.Main) || (state == GameState.GameMenu)))
         {
             if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.M))
             {
@@ -1058,7 +1058,7 @@ public class GameIO : MonoNavigator<GameState>
         }
 
         /* Inventory */
-        if ((state == GameState.Main) || (state == GameState.Inventory))
+        if (!Chat.Extented && ((state == GameState.Main) || (state == GameState.Inventory)))
         {
             if (Input.GetKeyUp(KeyCode.E))
             {
@@ -1066,7 +1066,7 @@ public class GameIO : MonoNavigator<GameState>
             }
         }
 
-        if (state == GameState.CarControl)
+        if (state == GameState.CarControl && !Chat.Extented)
         {
             if (Input.GetKeyUp(KeyCode.E))
             {
@@ -1075,7 +1075,7 @@ public class GameIO : MonoNavigator<GameState>
         }
 
         /* Players List */
-        if ((state == GameState.Main) || (state == GameState.PlayersList))
+        if (!Chat.Extented && ((state == GameState.Main) || (state == GameState.PlayersList)))
         {
             if (Input.GetKeyUp(KeyCode.Tab))
             {
@@ -1084,16 +1084,17 @@ public class GameIO : MonoNavigator<GameState>
         }
 
         /* Chat */
-        if ((state == GameState.Main) || (state == GameState.CarControl))
+        if (!Chat.Extented && ((state == GameState.Main) || (state == GameState.CarControl)))
         {
-            if (Input.GetKeyUp(KeyCode.T) || Input.GetKeyUp(KeyCode.Return))
+            // On key down: the Enter that sends a message closes the chat on its key down, and its key up must not open it again.
+            if (Input.GetKeyDown(KeyCode.T) || Input.GetKeyDown(KeyCode.Return))
             {
                 Chat.Extented = !Chat.Extented;
             }
         }
 
         /* Hotkeys */
-        if (state == GameState.Main)
+        if (state == GameState.Main && !Chat.Extented)
         {
             if (Input.GetKeyUp(KeyCode.F1) || Input.GetKeyUp(KeyCode.U))
             {

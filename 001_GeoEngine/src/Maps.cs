@@ -84,6 +84,7 @@ public class Maps : Navigator<MapsState>
     public void GetMapsTop()
     {
         MapsList.Clear();
+        CurrentCategory = null;
 
         GetMapsTop(null);
     }
@@ -633,6 +634,7 @@ public class Maps : Navigator<MapsState>
             GUI.enabled = MenuIO != null;
             if (Button(new Rect(rect.width - 130, 10, 120, 30), "Переименовать", ButtonStyle.Green))
             {
+                MenuIO.Maps.SelectedMap = map;
                 MenuIO.Nav(MenuState.Maps);
                 MenuIO.Maps.newMapName = map.Title;
                 MenuIO.Maps.newColor = map.Color;
@@ -640,8 +642,7 @@ public class Maps : Navigator<MapsState>
             }
             if (Button(new Rect(rect.width - 130, 50, 120, 30), "Удалить", ButtonStyle.Red))
             {
-                // The confirm callback deletes MenuIO.Maps.SelectedMap, not the map passed in
-                // here. It relies on the row that is open being the selected one.
+                MenuIO.Maps.SelectedMap = map;
                 MenuIO.Alert("Удаление", "Карта будет безвозвратно удалена", AlertButtons.YesNo, MenuIO.Maps.DeleteSelected);
             }
             GUI.enabled = true;

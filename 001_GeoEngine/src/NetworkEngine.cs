@@ -160,9 +160,9 @@ public class NetworkEngine
                         {
                             if (cause == DisconnectCause.MaxCcuReached)
                             {
-                                // If the chosen server fills up meanwhile, selection runs again.
-                                // Its list entry is not updated, so the same server can be chosen
-                                // again.
+                                // If the chosen server fills up meanwhile, it is recorded as full
+                                // and selection runs again.
+                                server.Online = server.MaxOnline;
                                 ConnectBest();
                             }
                         });

@@ -151,7 +151,8 @@ public class NetworkGame : MonoBehaviourPunCallbacks
     {
         if (GetSenderNickname(M) != PhotonNetwork.NickName && GameIO.World.IsStarted)
         {
-            GameIO.World.RotateBlock(x, y, z, new(rx, ry, rz));
+            var block = GameIO.World.GetBlock(x, y, z);
+            GameIO.World.SetBlock(x, y, z, block.ID, new(rx, ry, rz), block.Shape, true);
         }
     }
 

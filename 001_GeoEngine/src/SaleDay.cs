@@ -10,6 +10,7 @@ public class SaleDay
     private Window WND;
     private DateTime midnight;
     private GUIStyle timerStyle;
+    private bool Hidden;
 
     public SaleDay()
     {
@@ -27,6 +28,7 @@ public class SaleDay
 
     public void Draw(Action onClick)
     {
+        if (Hidden) return;
         if (timerStyle == null) CreateStyles();
 
         var now = DateTime.Now;
@@ -40,6 +42,7 @@ public class SaleDay
 
         var timerText = $"До окончания акции <b>{h}:{m}:{s}</b>";
 
+        WND.OnClose = () => Hidden = true;
         WND.Draw((win) =>
         {
             var cw = win.Width + win.Padding * 2f;
@@ -49,6 +52,11 @@ public class SaleDay
 
             var bannerRect = new Rect(0, 0, cw, th);
             UI.Draw(bannerRect, UIResources.SaleDayBanner);
+            if (UI.Click(bannerRect))
+            {
+                Hidden = true;
+                onClick();
+            }
 
             GUI.Label(bannerRect, timerText, timerStyle);
 

@@ -43,7 +43,7 @@ public class StartHints
 
         new Hint("Нажмите M, чтобы выйти в меню", UIResources.On, UIResources.White, () => Input.GetKeyUp(KeyCode.M)),
         new Hint("Нажмите, чтобы сохранить карту", UIResources.Save, UIResources.Green, () => Input.anyKey),
-        new Hint("Нажмите Esc, чтобы сделать скриншот", UIResources.Thumbnail, UIResources.Green, () => Input.anyKey),
+        new Hint("Нажмите P, чтобы сделать скриншот", UIResources.Thumbnail, UIResources.Green, () => Input.anyKey),
     };
 
     static Hint CurrentHint = null;

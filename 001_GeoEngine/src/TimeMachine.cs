@@ -36,9 +36,7 @@ public class TimeMachine
         if (Timers.ContainsKey(name))
         {  
             var sw = Timers[name];
-            // Assumes 10 ticks per microsecond; Stopwatch tick length depends on the platform
-            // timer.
-            long us = sw.ElapsedTicks / 10;
+            long us = sw.ElapsedTicks * 1000000 / Stopwatch.Frequency;
             Debug.Log(string.Format("{0}: {1} μs | {2} ms", name, us, sw.ElapsedMilliseconds));
         }
     }

@@ -215,7 +215,9 @@ public class WorldSetupMenu
 
             if (Forge.FGUI.Button(new Rect(10, mainRect.height - 50, mainRect.width - 20, 40), "СОЗДАТЬ", Forge.ButtonStyle.Green | Forge.ButtonStyle.Fill))
             {
+                ApplySeed(RawSeed);
                 Menu.GameIO.World.Setup(Menu.Seed);
+                Menu.GameIO.SerializeMapData();
                 Menu.GameIO.NetworkGame.SendMap(Global.MapData, "");
             }
 

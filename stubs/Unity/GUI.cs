@@ -178,10 +178,13 @@ namespace UnityEngine
             _current = new List<GUIControl>();
             _groups.Clear(); _scroll.Clear(); _clips.Clear(); _controlId = 0;
             var click = Input.Click;
+            // A click that a control used on MouseDown is that control's: its MouseUp reaches nothing else.
+            var downUsed = Event.current.type == EventType.Used;
             Event.current = click is Vector2 c ? new Event { type = EventType.MouseDown, mousePosition = c, button = 0, clickCount = 1 } : new Event { type = EventType.Repaint, mousePosition = new Vector2(Input.mousePosition.x, UnityEngine.Screen.height - Input.mousePosition.y) };
             if (Input.FrameKeys.Count > 0 && click == null) Event.current = new Event { type = EventType.KeyDown, keyCode = Input.FrameKeys[0] };
             // The frame after a click the button comes up: a MouseUp where it went down (UI code that acts on release).
-            else if (click == null && Input.GetMouseButtonUp(0)) Event.current = new Event { type = EventType.MouseUp, mousePosition = Event.current.mousePosition, button = 0 };
+            else if (click == null && Input.GetMouseButtonUp(0) && !downUsed) Event.current = new Event { type = EventType.MouseUp, mousePosition = Event.current.mousePosition, button = 0 };
+            else if (click == null && Input.Scroll != 0) Event.current = new Event { type = EventType.ScrollWheel, mousePosition = Event.current.mousePosition, delta = new Vector2(0, Input.Scroll) };
         }
         internal static void EndFrame() => Screen = _current;
         /// <summary>Called before each behaviour's OnGUI, as Unity resets the GUI state per script.</summary>

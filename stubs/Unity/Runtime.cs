@@ -58,6 +58,9 @@ namespace UnityEngine
         /// <summary>Screen position of the host's click in GUI coordinates (top-left origin), for this frame.</summary>
         internal static Vector2? Click;
         private static Vector2? _clickNext;
+        /// <summary>The host's mouse wheel turn for this frame (IMGUI delta: positive scrolls down).</summary>
+        internal static float Scroll;
+        private static float _scrollNext;
 
         public static Vector3 mousePosition { get; set; }
         public static string inputString => _typed;
@@ -81,6 +84,7 @@ namespace UnityEngine
         public static void Hold(KeyCode k, bool held) { if (held) _pressNext.Add(k); else _releaseNext.Add(k); }
         public static void SetAxis(string name, float value) => _axes[name] = value;
         public static void Type(string text) => _typeNext += text;
+        public static void ScrollBy(float dy) => _scrollNext += dy;
         /// <summary>Host: a left click at a GUI point (top-left origin): the button goes down in the next frame, up in the one after.</summary>
         public static void ClickAt(Vector2 guiPoint)
         {
@@ -100,11 +104,12 @@ namespace UnityEngine
             _pressNext.Clear(); _releaseNext.Clear();
             _typed = _typeNext; _typeNext = "";
             Click = _clickNext; _clickNext = null;
+            Scroll = _scrollNext; _scrollNext = 0;
         }
         internal static void Reset()
         {
             _held.Clear(); _down.Clear(); _up.Clear(); _pressNext.Clear(); _releaseNext.Clear(); _releaseAfter.Clear(); _axes.Clear();
-            _typed = _typeNext = ""; Click = _clickNext = null; mousePosition = Vector3.zero;
+            _typed = _typeNext = ""; Click = _clickNext = null; Scroll = _scrollNext = 0; mousePosition = Vector3.zero;
         }
     }
 
@@ -337,10 +342,12 @@ namespace UnityEngine
         public static string deviceName => Environment.MachineName;
         public static string deviceModel => "PC";
         public static string operatingSystem => Environment.OSVersion.ToString();
-        public static string processorType => "CPU";
+        public static string processorType =>
+            (File.Exists("/proc/cpuinfo") ? File.ReadLines("/proc/cpuinfo").FirstOrDefault(l => l.StartsWith("model name"))?.Split(':', 2)[1].Trim() : null)
+            ?? System.Runtime.InteropServices.RuntimeInformation.ProcessArchitecture.ToString();
         public static int processorCount => Environment.ProcessorCount;
         public static int processorFrequency => 2000;
-        public static int systemMemorySize => 4096;
+        public static int systemMemorySize => (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes >> 20);
         public static int graphicsMemorySize => 1024;
         public static string graphicsDeviceName => "Null Device";
         public static Rendering.GraphicsDeviceType graphicsDeviceType => Rendering.GraphicsDeviceType.Null;

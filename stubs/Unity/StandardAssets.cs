@@ -88,6 +88,28 @@ public class CharacterMotor : MonoBehaviour
     }
 }
 
+/// <summary>The mouse look script: turns its transform by "Mouse X" (yaw) or "Mouse Y" (pitch, clamped) while
+/// Enabled says so, at sensitivity × Sensitivity degrees per axis unit; the scene points both at the game's settings.</summary>
+public class MouseLook : MonoBehaviour
+{
+    public enum RotationAxes { MouseX = 1, MouseY = 2 }
+    public RotationAxes axes = RotationAxes.MouseX;
+    public float sensitivity = 15, minimumY = -60, maximumY = 60;
+    public System.Func<bool> Enabled = () => true;
+    public System.Func<float> Sensitivity = () => 1;
+    private void Update()
+    {
+        var turn = Input.GetAxis(axes == RotationAxes.MouseX ? "Mouse X" : "Mouse Y") * sensitivity * Sensitivity();
+        if (!Enabled() || turn == 0) return;
+        if (axes == RotationAxes.MouseX) transform.Rotate(0, turn, 0);
+        else
+        {
+            var pitchDown = Mathf.Repeat(transform.localRotation.eulerAngles.x + 180, 360) - 180;
+            transform.localRotation = Quaternion.Euler(Mathf.Clamp(pitchDown - turn, -maximumY, -minimumY), 0, 0);
+        }
+    }
+}
+
 /// <summary>The orbit camera script: keeps its transform looking at the target from a distance.</summary>
 public class MouseOrbit : MonoBehaviour
 {

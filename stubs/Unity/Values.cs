@@ -340,7 +340,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random _rng = new System.Random(0);
+        private static System.Random _rng = new System.Random();
         public static void InitState(int seed) => _rng = new System.Random(seed);
         /// <summary>Float range: both ends included.</summary>
         public static float Range(float min, float max) => min + (float)_rng.NextDouble() * (max - min);

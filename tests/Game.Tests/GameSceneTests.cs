@@ -131,13 +131,14 @@ public class GameSceneTests
         TestHost.Click("Предпросмотр");
         Assert.Equal(12345, Game.WorldSetupMenu.Seed);
         Assert.True(TestHost.Until(() => !TestHost.Shows("GUI/Textures/Primitives/Thumbnail")));
+        TestHost.TypeInto(0, new string('\b', 8) + "54321"); // typed, and no preview
         TestHost.Click("СОЗДАТЬ");
 
         Assert.True(TestHost.Until(() => State == GameState.Generation, 50));
         Assert.True(TestHost.Until(() => State == GameState.Main, 3000));
         Assert.Equal((2, 4, true), (World.LandscapeType, World.Width, World.IsCubicLandscape));
         Assert.False(World.GenerateWater || World.GenerateTrees);
-        Assert.Equal(12345, GeoEngine.Generator.Seed);
+        Assert.Equal(54321, GeoEngine.Generator.Seed);
     }
 
     [Fact]

@@ -215,6 +215,9 @@ public class NetworkTests
     {
         using var host = Fresh();
         var io = Play(host);
+        // World setup sent the world it made to whoever asked during the setup.
+        Assert.Contains("WorldData", string.Concat(SentArgs(nameof(NetworkGame.ReceiveMap)).Select(a => (string)a[0])));
+        PhotonNetwork.Sent.Clear();
         for (var i = 0; i < 3000; i++) io.World.SetBlock(i % 60 - 30, 70 + i / 600, i / 60 % 10, 7, new GeoEngine.Offset3());
         var bob = new Player("bob");
         PhotonNetwork.CurrentRoom.AddPlayer(bob);
