@@ -18,7 +18,7 @@ namespace Photon.Pun
 
     public static class PhotonNetwork
     {
-        private static readonly List<Room> rooms = new List<Room>(); // every room this process made, on any app ID
+        internal static readonly List<Room> rooms = new List<Room>(); // every room this process made, on any app ID
         private static readonly List<Action> answers = new List<Action>();
         private static GameObject handler;
         private static string app;

@@ -99,6 +99,8 @@ namespace Photon.Realtime
         internal bool Exit(Player player)
         {
             players.Remove(player);
+            // The cloud drops a room when its last player leaves.
+            if (players.Count == 0) PhotonNetwork.rooms.Remove(this);
             if (Master != null) return false;
             MasterClientId = players.OrderBy(p => p.ActorNumber).FirstOrDefault()?.ActorNumber ?? 0;
             return MasterClientId != 0;

@@ -1,5 +1,5 @@
 // Stand-in for the Unity standard-asset and package scripts the game uses: UnityEngine.UI, EventSystems,
-// TextMesh Pro, the image effects, the car controller, and the scripts CharacterMotor and MouseOrbit.
+// TextMesh Pro, the image effects, the car controller, and the scripts CharacterMotor, MouseLook and MouseOrbit.
 // Plain: they hold the values the game sets and render nothing.
 using UnityEngine;
 

@@ -342,6 +342,7 @@ public class GameSceneTests
     {
         using var host = new TestHost();
         var (acc, id) = Play(host);
+        Global.Maps.Add(JsonUtility.FromJson<Map>(host.Call("maps.get", acc, "MapID", id.ToString()))); // as account.get lists it
         var g = Stand();
         Game.BlockID = 7;
         Key(KeyCode.Mouse1);
@@ -356,6 +357,8 @@ public class GameSceneTests
         var map = JsonUtility.FromJson<Map>(host.Call("maps.get", acc, "MapID", id.ToString(), "WithData", "1"));
         Assert.NotEqual("", map.Thumbnail);
         Assert.Contains("WorldData", map.Data);
+        var card = Global.Maps.Single(m => m.ID == id); // "Мои карты" draws this copy
+        Assert.Equal((System.Text.Encoding.UTF8.GetByteCount(map.Data), Global.MapThumbnail), (card.MapSize, card.GetThumbnail()));
 
         Key(KeyCode.Escape);
         TestHost.Click(UIResources.Save.Path);
@@ -486,10 +489,32 @@ public class GameSceneTests
         Key(KeyCode.T);
         Assert.True(Game.Chat.Extented);
         Input.Type("Всем привет");
-        Engine.Frame();
-        TestHost.Click(UIResources.RightDark.Path);
+        Key(KeyCode.E); // typed, not the inventory's key
+        Assert.Equal(GameState.Main, State);
+        Key(KeyCode.Return);
+        Engine.Frames(2);
         Assert.False(Game.Chat.Extented);
         Assert.True(TestHost.Shows("Всем привет"));
+    }
+
+    [Fact]
+    public void TheMouseTurnsThePlayerAndTiltsTheCameraWhileMouseLookIsOn()
+    {
+        using var host = new TestHost();
+        Play(host);
+        Stand();
+        Input.SetAxis("Mouse X", 1);
+        Input.SetAxis("Mouse Y", 1);
+        Engine.Frame();
+        Input.SetAxis("Mouse X", 0);
+        Input.SetAxis("Mouse Y", 0);
+        Assert.Equal(15 * Settings.MouseSensitivity, Game.transform.eulerAngles.y, 2);
+        Assert.Equal(45 - 15 * Settings.MouseSensitivity, PlayerCamera.localRotation.eulerAngles.x, 2);
+
+        Key(KeyCode.E); // the inventory turns mouse look off
+        Input.SetAxis("Mouse X", 1);
+        Engine.Frames(2);
+        Assert.Equal(15 * Settings.MouseSensitivity, Game.transform.eulerAngles.y, 2);
     }
 
     [Fact]
@@ -509,6 +534,9 @@ public class GameSceneTests
         Assert.False(TestHost.Shows("GUI/Textures/Primitives/Sight"));
         Key(KeyCode.U);
         Assert.True(TestHost.Shows("GUI/Textures/Primitives/Sight"));
+
+        foreach (var key in new[] { KeyCode.Space, KeyCode.W, KeyCode.E, KeyCode.Mouse0, KeyCode.E, KeyCode.Mouse1, KeyCode.Mouse0, KeyCode.M, KeyCode.M }) Key(key);
+        Assert.True(TestHost.Shows("Нажмите P, чтобы сделать скриншот"));
     }
 
     // ---- rules and error paths ----
@@ -543,6 +571,12 @@ public class GameSceneTests
         Key(KeyCode.Mouse1);
         Assert.Equal(0, World.GetBlock(0, g + 1, 0).ID);
         Assert.Same(Game.RedSelector, Game.SelectorBody.GetComponent<Renderer>().sharedMaterial);
+
+        // The default object is a store item as well: not bought, it is not placed.
+        Stand();
+        Game.Inventory.Section = InventoryState.Objects;
+        Key(KeyCode.F);
+        Assert.Empty(Game.ObjectMachine.GetObjects());
     }
 
     [Fact]

@@ -186,9 +186,30 @@ public class MenuTests
         Wait(() => host.Call("maps.get", null, "MapID", map.ID.ToString()).Contains("\"Description\":\"A stone castle\""));
         TestHost.Click(Close); // back to my maps, the row still open
         TestHost.Click("Удалить");
+        TestHost.Click("Нет");
+        Assert.Equal("Fortress", Global.Maps.Single().Title);
+        TestHost.Click("Удалить");
         TestHost.Click("Да");
         Wait(() => Global.Maps.Count == 0 && TestHost.Shows("Создать карту"));
         Assert.Equal("0", host.Call("maps.get", null, "MapID", map.ID.ToString()));
+    }
+
+    [Fact]
+    public void AProfilesMapMenuDeletesTheMapOfItsRow()
+    {
+        using var host = Start(false);
+        var me = Menu(host);
+        var ids = new[] { "Alpha", "Beta" }.Select(title => JsonUtility.FromJson<Map>(host.Call("maps.create", me, "Title", title, "Color", "")).ID.ToString()).ToList();
+        foreach (var id in ids) host.Call("maps.publish", me, "MapID", id);
+        ClickAt(GUI.Screen.First(c => c.Text == "Builder").Rect.center); // own profile: its maps
+        Wait(() => TestHost.Shows("Beta"));
+        Engine.Frames(40); // the window has grown to its size
+        var row = Control("Beta").Rect;
+        ClickAt(GUI.Screen.Where(c => c.Text == UIResources.Params.Path).OrderBy(c => Math.Abs(c.Rect.center.y - row.center.y)).First().Rect.center);
+        TestHost.Click("Удалить");
+        TestHost.Click("Да");
+        Wait(() => host.Call("maps.get", null, "MapID", ids[1]) == "0");
+        Assert.Contains("Alpha", host.Call("maps.get", null, "MapID", ids[0]));
     }
 
     /// <summary>Another player with a published map.</summary>
@@ -208,6 +229,9 @@ public class MenuTests
         Author(host, "Bob", "Harbour");
         Menu(host);
         TestHost.Click("Топ карт");
+        Wait(() => TestHost.Shows("Lighthouse") && TestHost.Shows("Harbour"));
+        TestHost.Click(Close);
+        TestHost.Click("Топ карт"); // opened again: the first page again
         Wait(() => TestHost.Shows("Lighthouse") && TestHost.Shows("Harbour"));
         TestHost.Click("Неделя");
         Wait(() => TestHost.Shows("Lighthouse"));
@@ -369,6 +393,8 @@ public class MenuTests
         var a = Menu(host);
         Wait(() => TestHost.Shows("Sale Day"));
         Wait(() => a.Hardware != "");
+        TestHost.Click(UIResources.SaleDayBanner.Path); // leads to the store and stays hidden
+        Wait(() => TestHost.Shows("Магазин") && !TestHost.Shows("Sale Day"));
         a.Hardware = "";
         Global.isGameReady = false;
         Secure.ID = Secure.Token = ""; // signs in again from the saved session, the same run
@@ -376,6 +402,8 @@ public class MenuTests
         Wait(() => Global.isGameReady && TestHost.Shows("Sale Day"));
         Engine.Frames(50);
         Assert.Equal("", a.Hardware);
+        TestHost.Click(Close);
+        Wait(() => !TestHost.Shows("Sale Day"));
     }
 
     // ---------------- rules and error paths ----------------

@@ -119,6 +119,11 @@ public class NetworkTests
         Assert.Equal(App2, NetworkEngine.CurrentServer.AppID);
         Assert.Equal(App2, PhotonNetwork.PhotonServerSettings.AppSettings.AppIdRealtime);
         Assert.False(NetworkEngine.InProcess);
+
+        // The server fills after the scan: it is taken as full and the next one is chosen.
+        PhotonNetwork.MaxCcu[App2] = 2;
+        NetworkEngine.ConnectBest();
+        Assert.True(TestHost.Until(() => NetworkEngine.ServerConnected && PhotonNetwork.PhotonServerSettings.AppSettings.AppIdRealtime == App1, 100));
     }
 
     [Fact]
@@ -183,6 +188,8 @@ public class NetworkTests
         net.ReceiveRotateBlock(3, 70, 3, 3, 0, 0, bob);
         var block = world.GetBlock(3, 70, 3);
         Assert.Equal((7, 6, 4), (block.ID, block.Shape, block.Rotation));
+        net.ReceiveRotateBlock(3, 70, 3, 0, 0, 0, bob);
+        Assert.Equal(0, world.GetBlock(3, 70, 3).Rotation);
         net.ApplyEditorSync(0, 60, 0, 2, 62, 2, "Cube", "Solid", 5, 0, bob);
         Assert.Equal(27, Enumerable.Range(0, 27).Count(i => world.GetBlock(i % 3, 60 + i / 9, i / 3 % 3).ID == 5));
 

@@ -79,9 +79,15 @@ public class DebugConsoleTests
         Engine.Frame();
         Debug.Log("first line");
         Debug.LogWarning("a warning");
+        TimeMachine.Start("nap");
+        System.Threading.Thread.Sleep(30);
+        TimeMachine.Pause("nap");
+        TimeMachine.Dump("nap");
 
         TestHost.Press(KeyCode.F4);
         Assert.True(TestHost.Until(() => Listed("first line") && Listed("a warning")));
+        var nap = System.Text.RegularExpressions.Regex.Match(GUI.Screen.First(c => c.Text.Contains("nap:")).Text, @"(\d+) μs \| (\d+) ms");
+        Assert.Equal(long.Parse(nap.Groups[2].Value), long.Parse(nap.Groups[1].Value) / 1000);
 
         TestHost.Click("Clear");
         Assert.False(Listed("first line"));
@@ -130,6 +136,7 @@ public class AlertTests
         Engine.LoadSceneNow(9);
         var ran = "";
         alerts.Create(new AlertInfo("Заголовок", "Текст", AlertButtons.OK | AlertButtons.Quit, () => ran += "ok", null, () => ran += "quit"));
+        alerts.Create(new AlertInfo("Удаление", "Точно?", AlertButtons.YesNo, () => ran += "no"));
         alerts.Create(new AlertInfo("Удаление", "Точно?", AlertButtons.YesNo, () => ran += "yes"));
         alerts.Create(new AlertInfo("Ошибка", "Ещё раз?", AlertButtons.Retry, () => ran += "retry"));
         Engine.Frame();
@@ -141,6 +148,7 @@ public class AlertTests
         Assert.Contains("Точно?", TestHost.Screen);
         Assert.DoesNotContain("OK", GUI.Screen.Select(c => c.Text));
 
+        TestHost.Click("Нет"); // only closes
         TestHost.Click("Да");
         TestHost.Click("Повторить");
         Assert.Equal("quityesretry", ran);
