@@ -294,8 +294,9 @@ namespace UnityEngine
 
         public static void BeginGroup(Rect r) => BeginClip(r);
         public static void EndGroup() => EndClip();
-        public static void BeginClip(Rect r) { _clips.Push(ToScreen(r)); _groups.Push(r); }
-        public static void BeginClip(Rect r, Vector2 scrollOffset, Vector2 renderOffset, bool resetOffset) => BeginClip(r);
+        public static void BeginClip(Rect r) => BeginClip(r, Vector2.zero, Vector2.zero, false);
+        /// <summary>The contents are drawn moved by scrollOffset (as a scroll view's), clipped to r.</summary>
+        public static void BeginClip(Rect r, Vector2 scrollOffset, Vector2 renderOffset, bool resetOffset) { _clips.Push(ToScreen(r)); _groups.Push(new Rect(r.position + scrollOffset, r.size)); }
         public static void EndClip() { if (_groups.Count > 0) { _groups.Pop(); _clips.Pop(); } }
 
         public static Vector2 BeginScrollView(Rect r, Vector2 scroll, Rect view) => BeginScrollView(r, scroll, view, false, false);
