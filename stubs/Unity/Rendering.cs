@@ -331,54 +331,54 @@ namespace UnityEngine
         {
             hit = default;
             if (sharedMesh == null) return false;
-            // The test runs in the mesh's own space: the map is affine, so a ray's parameter stays the world distance.
+            // Colliders whose bounds the ray misses are skipped (the bounds are tested in the mesh's own space).
             var o = transform.InverseTransformPoint(ray.origin);
-            var d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
-            if (!Box(sharedMesh.bounds, o, d, max)) return false;
+            if (!Box(sharedMesh.bounds, o, transform.InverseTransformPoint(ray.origin + ray.direction) - o, max)) return false;
+            Vector3 position = transform.position, scale = transform.lossyScale;
+            var rotation = transform.rotation;
+            Vector3 World(Vector3 p) => position + rotation * Vector3.Scale(scale, p); // TransformPoint, with the transform read once
             var v = sharedMesh._vertices;
             var best = max;
             var found = false;
             foreach (var t in sharedMesh._submeshes)
                 for (var i = 0; i + 2 < t.Length; i += 3)
                 {
-                    if (!Triangle(o, d, v[t[i]], v[t[i + 1]], v[t[i + 2]], out var dist) || dist > best) continue;
-                    best = dist;
+                    Vector3 a = World(v[t[i]]), b = World(v[t[i + 1]]), c = World(v[t[i + 2]]);
+                    if (!Triangle(ray, a, b, c, out var d) || d > best) continue;
+                    best = d;
                     found = true;
-                    Vector3 a = transform.TransformPoint(v[t[i]]), b = transform.TransformPoint(v[t[i + 1]]), c = transform.TransformPoint(v[t[i + 2]]);
                     var n = Vector3.Cross(b - a, c - a).normalized;
                     if (Vector3.Dot(n, ray.direction) > 0) n = -n;
-                    // The hit itself is measured again in world space, where the ray is exact.
-                    if (Triangle(ray.origin, ray.direction, a, b, c, out var exact)) dist = exact;
-                    hit = new RaycastHit { point = ray.GetPoint(dist), normal = n, distance = dist, collider = this };
+                    hit = new RaycastHit { point = ray.GetPoint(d), normal = n, distance = d, collider = this };
                 }
             return found;
         }
-        /// <summary>Slab test: whether the ray meets the box within max.</summary>
+        /// <summary>Slab test: whether the ray o + t·d meets the box for some t in [0, max].</summary>
         private static bool Box(Bounds box, Vector3 o, Vector3 d, float max)
         {
             float near = 0, far = max;
-            float[] origin = { o.x, o.y, o.z }, dir = { d.x, d.y, d.z }, lo = { box.min.x, box.min.y, box.min.z }, hi = { box.max.x, box.max.y, box.max.z };
-            for (var k = 0; k < 3; k++)
-            {
-                if (Math.Abs(dir[k]) < 1e-8f) { if (origin[k] < lo[k] || origin[k] > hi[k]) return false; continue; }
-                float t1 = (lo[k] - origin[k]) / dir[k], t2 = (hi[k] - origin[k]) / dir[k];
-                near = Math.Max(near, Math.Min(t1, t2));
-                far = Math.Min(far, Math.Max(t1, t2));
-                if (near > far) return false;
-            }
-            return true;
+            return Slab(o.x, d.x, box.min.x, box.max.x, ref near, ref far) && Slab(o.y, d.y, box.min.y, box.max.y, ref near, ref far)
+                && Slab(o.z, d.z, box.min.z, box.max.z, ref near, ref far);
         }
-        private static bool Triangle(Vector3 origin, Vector3 direction, Vector3 a, Vector3 b, Vector3 c, out float d)
+        private static bool Slab(float o, float d, float lo, float hi, ref float near, ref float far)
+        {
+            if (Math.Abs(d) < 1e-8f) return o >= lo && o <= hi;
+            float t1 = (lo - o) / d, t2 = (hi - o) / d;
+            near = Math.Max(near, Math.Min(t1, t2));
+            far = Math.Min(far, Math.Max(t1, t2));
+            return near <= far;
+        }
+        private static bool Triangle(Ray r, Vector3 a, Vector3 b, Vector3 c, out float d)
         {
             d = 0;
-            Vector3 e1 = b - a, e2 = c - a, p = Vector3.Cross(direction, e2);
+            Vector3 e1 = b - a, e2 = c - a, p = Vector3.Cross(r.direction, e2);
             var det = Vector3.Dot(e1, p);
             if (Math.Abs(det) < 1e-8f) return false;
-            var s = origin - a;
+            var s = r.origin - a;
             var u = Vector3.Dot(s, p) / det;
             if (u < 0 || u > 1) return false;
             var q = Vector3.Cross(s, e1);
-            var w = Vector3.Dot(direction, q) / det;
+            var w = Vector3.Dot(r.direction, q) / det;
             if (w < 0 || u + w > 1) return false;
             d = Vector3.Dot(e2, q) / det;
             return d >= 0;
