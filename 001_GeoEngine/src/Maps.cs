@@ -634,7 +634,7 @@ public class Maps : Navigator<MapsState>
             GUI.enabled = MenuIO != null;
             if (Button(new Rect(rect.width - 130, 10, 120, 30), "Переименовать", ButtonStyle.Green))
             {
-                MenuIO.Maps.SelectedMap = map;
+                MenuIO.Maps.SelectedMap = Global.Maps.Find(m => m.ID == map.ID) ?? map;
                 MenuIO.Nav(MenuState.Maps);
                 MenuIO.Maps.newMapName = map.Title;
                 MenuIO.Maps.newColor = map.Color;
@@ -642,7 +642,7 @@ public class Maps : Navigator<MapsState>
             }
             if (Button(new Rect(rect.width - 130, 50, 120, 30), "Удалить", ButtonStyle.Red))
             {
-                MenuIO.Maps.SelectedMap = map;
+                MenuIO.Maps.SelectedMap = Global.Maps.Find(m => m.ID == map.ID) ?? map;
                 MenuIO.Alert("Удаление", "Карта будет безвозвратно удалена", AlertButtons.YesNo, MenuIO.Maps.DeleteSelected);
             }
             GUI.enabled = true;

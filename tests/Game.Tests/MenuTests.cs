@@ -201,6 +201,8 @@ public class MenuTests
         var me = Menu(host);
         var ids = new[] { "Alpha", "Beta" }.Select(title => JsonUtility.FromJson<Map>(host.Call("maps.create", me, "Title", title, "Color", "")).ID.ToString()).ToList();
         foreach (var id in ids) host.Call("maps.publish", me, "MapID", id);
+        NextStart(); // "Мои карты" (Global.Maps) holds both maps
+        Wait(() => Global.isGameReady && Global.Maps.Count == 2 && TestHost.Shows("Играть"));
         ClickAt(GUI.Screen.First(c => c.Text == "Builder").Rect.center); // own profile: its maps
         Wait(() => TestHost.Shows("Beta"));
         Engine.Frames(40); // the window has grown to its size
@@ -210,6 +212,8 @@ public class MenuTests
         TestHost.Click("Да");
         Wait(() => host.Call("maps.get", null, "MapID", ids[1]) == "0");
         Assert.Contains("Alpha", host.Call("maps.get", null, "MapID", ids[0]));
+        Wait(() => Global.Maps.Count == 1); // gone from "Мои карты" too
+        Assert.Equal("Alpha", Global.Maps[0].Title);
     }
 
     /// <summary>Another player with a published map.</summary>
