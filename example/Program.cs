@@ -128,12 +128,13 @@ public static class Host
         return index < 1 || index > same.Count ? null : same[index - 1];
     }
 
-    /// <summary>The enabled controls whose text or texture name is the text, else those that contain it, else any drawn thing that contains it; in drawing order.</summary>
+    /// <summary>The enabled controls whose text or texture name is the text, else those that contain it, else any drawn thing that is it, else contains it; in drawing order.</summary>
     private static System.Collections.Generic.List<GUIControl> Matches(string text)
     {
         var controls = GUI.Screen.Where(c => c.Enabled && c.Kind != "Label" && c.Kind != "Texture" && c.Kind != "Box").ToList();
         var same = controls.Where(c => string.Equals(c.Text, text, StringComparison.OrdinalIgnoreCase)).ToList();
         if (same.Count == 0) same = controls.Where(c => c.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
+        if (same.Count == 0) same = GUI.Screen.Where(c => string.Equals(c.Text, text, StringComparison.OrdinalIgnoreCase)).ToList();
         if (same.Count == 0) same = GUI.Screen.Where(c => c.Text.IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
         return same;
     }
