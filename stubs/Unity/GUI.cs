@@ -290,8 +290,11 @@ namespace UnityEngine
 
         public static void DrawTexture(Rect r, Texture image) => Record("Texture", image?.name, r);
         /// <summary>An opaque, rounded, tinted fill of a nameless texture (a colour swatch) is recorded under its colour, "#rrggbb".</summary>
-        public static void DrawTexture(Rect r, Texture image, ScaleMode mode, bool alphaBlend, float aspect, Color color, float borderWidth, float borderRadius) =>
-            Record("Texture", string.IsNullOrEmpty(image?.name) && borderWidth == 0 && borderRadius > 0 && color.a >= 1 ? $"#{(int)(color.r * 255):x2}{(int)(color.g * 255):x2}{(int)(color.b * 255):x2}" : image?.name, r);
+        public static void DrawTexture(Rect r, Texture image, ScaleMode mode, bool alphaBlend, float aspect, Color color, float borderWidth, float borderRadius)
+        {
+            Color32 c = color;
+            Record("Texture", string.IsNullOrEmpty(image?.name) && borderWidth == 0 && borderRadius > 0 && color.a >= 1 ? $"#{c.r:x2}{c.g:x2}{c.b:x2}" : image?.name, r);
+        }
         public static void DrawTextureWithTexCoords(Rect r, Texture image, Rect texCoords) => Record("Texture", image?.name, r);
 
         public static void BeginGroup(Rect r) => BeginClip(r);
