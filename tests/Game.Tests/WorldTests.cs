@@ -162,6 +162,19 @@ public class WorldTests
     }
 
     [Fact]
+    public void RemovingTheLastBlockOfALayerDestroysItsMesh()
+    {
+        var world = Plains();
+        world.SetBlock(3, 60, 3, Planks, NoTurn);
+        Settle(world);
+        var mesh = LayerMesh(world, 3, 60, 3);
+
+        world.SetBlock(3, 60, 3, 0, NoTurn);
+        Settle(world);
+        Assert.True(mesh == null);
+    }
+
+    [Fact]
     public void EditorCubeFillsSolidStrokeWallsAndClear()
     {
         var world = Plains();

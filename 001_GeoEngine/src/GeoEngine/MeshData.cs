@@ -124,6 +124,7 @@ namespace GeoEngine
             Tris = null;
             Colors = null;
 
+            UnityEngine.Object.Destroy(Mesh);
             UnityEngine.Object.Destroy(GO);
         }
 
