@@ -145,8 +145,9 @@ namespace GeoEngine
                 center + Offset3.Rotate(DownLeft, rotor)
             });
 
-            // Vertex order is UL, UR, DR, DL, so the triangles are (UL, UR, DR) and (DL, DR, UR);
-            // this indexing assumes DR sits opposite UL.
+            // Callers pass the corners in order around the face (UpLeft, UpRight, DownLeft,
+            // DownRight follow each other), so UR and DR are opposite corners: the triangles
+            // (UL, UR, DR) and (DL, DR, UR) share that diagonal and wind the same way.
             Tris.AddRange(new[] {i, i + 1, i + 2, i + 3, i + 2, i + 1});
             // Water ignores the atlas and maps each quad onto the full 0-1 texture.
             if (Layer != BlockLayer.Water)
