@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Forge;
 using GeoEngine;
 using GeoEngine.Serializing;
 using GeoEngine.Shapes;
@@ -419,6 +420,29 @@ public class WorldRuleTests
         world.SetBlock(3, 61, 3, 166, NoTurn);
         Assert.Equal(6, faces(3, 60, 3, BlockLayer.Solid));
         Assert.Equal(4, faces(3, 60, 3, BlockLayer.Grass));
+    }
+
+    // ---- atlas and shapes ----
+
+    [Fact]
+    public void AtlasMarginsRepeatTheEdgesOfTheirOwnTile()
+    {
+        var world = NewWorld();
+        Color red = Color.red, blue = Color.blue;
+        var texture = new DynamicResource<Texture>("Blocks/Striped", null);
+        var striped = (Texture2D)texture.Get();
+        striped.Resize(2, 2);
+        striped.SetPixels(new[] { blue, blue, red, red });
+        var tiles = new TileSet("Striped", 2, 1);
+        Texture2D atlas = null;
+        tiles.Created += t => atlas = (Texture2D)t;
+
+        world.StartCoroutine(tiles.ComposeTexture(new[] { new BlockPrototype(1, "Striped", "", ItemCategories.Wood, texture) }));
+        Assert.True(Engine.FramesUntil(() => atlas != null));
+
+        // The missing texture and this tile fill a 2 by 2 grid of 4-pixel cells; this one is top right.
+        Assert.All(Enumerable.Range(4, 4), x =>
+            Assert.Equal(new[] { red, red, blue, blue }, new[] { 7, 6, 5, 4 }.Select(y => atlas.GetPixel(x, y))));
     }
 
     // ---- rotations ----

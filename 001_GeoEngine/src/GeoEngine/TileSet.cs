@@ -221,7 +221,7 @@ namespace GeoEngine
                             int destMoveX = xb + fx;
                             for (int fy = 0; fy < sizeWM; fy++)
                             {
-                                int destMoveY = mlimit - yb - (sizeWM - fy);
+                                int destMoveY = mlimit - yb - fy;
                                 // Source y may fall outside the tile in the margin; GetPixel then
                                 // clamps or wraps by the texture's wrap mode, which fills the
                                 // margin.
