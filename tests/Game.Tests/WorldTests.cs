@@ -445,6 +445,29 @@ public class WorldRuleTests
             Assert.Equal(new[] { red, red, blue, blue }, new[] { 7, 6, 5, 4 }.Select(y => atlas.GetPixel(x, y))));
     }
 
+    [Fact]
+    public void ACapsSlabFacesAreTexturedFromTheSideTheyFace()
+    {
+        var world = Plains();
+        var layer = new GameObject("Cap");
+        layer.AddComponent<MeshFilter>();
+        layer.AddComponent<MeshCollider>();
+        var cap = new MeshData(layer, BlockLayer.Solid);
+        new RollCapShape().Bake(3, 12, 3, world, world.Chunks.GetData().Values.First(n => n.Body != null).Body, cap, new Block { ID = 5 });
+        cap.Apply();
+        var v = layer.GetComponent<MeshFilter>().mesh.vertices;
+        var uv = layer.GetComponent<MeshFilter>().mesh.uv;
+
+        // u runs to the right of a viewer facing the face: toward -x on the front, toward +x on the back.
+        foreach (var (plane, sign) in new[] { (v.Max(p => p.z), -1), (v.Min(p => p.z), 1) })
+        {
+            var quads = Enumerable.Range(0, v.Length / 4).Where(q => Enumerable.Range(q * 4, 4).All(i => v[i].z == plane)).ToList();
+            Assert.Equal(3, quads.Count);
+            Assert.All(quads.SelectMany(q => Enumerable.Range(q * 4, 4).Select(i => (i, first: q * 4))), p =>
+                Assert.Equal(sign * (v[p.i].x - v[p.first].x), (uv[p.i].x - uv[p.first].x) / TexturePacker.MainTileSet.TileSizeRatio, 3));
+        }
+    }
+
     // ---- rotations ----
 
     [Fact]

@@ -280,26 +280,26 @@ namespace GeoEngine.Shapes
 
                 if (cullingModel.Front)
                 {
-                    // Wall segments C..F reach y = 0.4375. The slab faces at z = -0.5 then fill
+                    // Wall segments C..F reach y = 0.4375. The slab faces at z = +0.5 then fill
                     // the rest of this side up to y = 0.5.
                     context.AddQuad(center, D0, D1, C1, C0, frontUV, rotor, UVProjections.Front, MeshData.DefaultLightColors);
                     context.AddQuad(center, E0, E1, D1, D0, frontUV, rotor, UVProjections.Front, MeshData.DefaultLightColors);
                     context.AddQuad(center, F0, F1, E1, E0, frontUV, rotor, UVProjections.Front, MeshData.DefaultLightColors); // adding front side of each quad that makes up the circle
-                    context.AddQuad(center, EE0, EE1, FF1, FF0, frontUV, rotor, UVProjections.Front, MeshData.DefaultLightColors);
-                    context.AddQuad(center, GG0, GG1, HH1, HH0, frontUV, rotor, UVProjections.Front, MeshData.DefaultLightColors);
-                    context.AddQuad(center, FF2, FF1, GG1, GG2, frontUV, rotor, UVProjections.Front, MeshData.DefaultLightColors); // adding front side of each quad that makes up the cap
+                    context.AddQuad(center, AA0, AA1, BB1, BB0, frontUV, rotor, UVProjections.Front, MeshData.DefaultLightColors);
+                    context.AddQuad(center, CC0, CC1, DD1, DD0, frontUV, rotor, UVProjections.Front, MeshData.DefaultLightColors);
+                    context.AddQuad(center, BB2, BB1, CC1, CC2, frontUV, rotor, UVProjections.Front, MeshData.DefaultLightColors); // adding front side of each quad that makes up the cap
                 }
 
                 if (cullingModel.Back)
                 {
-                    // Wall segments I..L reach the cap ring. The slab faces at z = +0.5 then close
+                    // Wall segments I..L reach the cap ring. The slab faces at z = -0.5 then close
                     // the remaining span up to y = 0.5.
                     context.AddQuad(center, J0, J1, I1, I0, backUV, rotor, UVProjections.Back, MeshData.DefaultLightColors);
                     context.AddQuad(center, K0, K1, J1, J0, backUV, rotor, UVProjections.Back, MeshData.DefaultLightColors);
                     context.AddQuad(center, L0, L1, K1, K0, backUV, rotor, UVProjections.Back, MeshData.DefaultLightColors); // adding back side of each quad that makes up the circle
-                    context.AddQuad(center, AA0, AA1, BB1, BB0, backUV, rotor, UVProjections.Back, MeshData.DefaultLightColors);
-                    context.AddQuad(center, CC0, CC1, DD1, DD0, backUV, rotor, UVProjections.Back, MeshData.DefaultLightColors);
-                    context.AddQuad(center, BB2, BB1, CC1, CC2, backUV, rotor, UVProjections.Back, MeshData.DefaultLightColors); // adding back side of each quad that makes up the cap
+                    context.AddQuad(center, EE0, EE1, FF1, FF0, backUV, rotor, UVProjections.Back, MeshData.DefaultLightColors);
+                    context.AddQuad(center, GG0, GG1, HH1, HH0, backUV, rotor, UVProjections.Back, MeshData.DefaultLightColors);
+                    context.AddQuad(center, FF2, FF1, GG1, GG2, backUV, rotor, UVProjections.Back, MeshData.DefaultLightColors); // adding back side of each quad that makes up the cap
                 }
             }
         }
