@@ -163,6 +163,16 @@ public class WorldTests
     }
 
     [Fact]
+    public void ACubeOnTheWorldsOuterChunkFaceIsMeshedAndNoChunkBeyondIsMade()
+    {
+        var world = Plains();
+        world.SetBlock(-32, 60, 0, Planks, NoTurn);
+        Settle(world);
+        Assert.Equal(6, Faces(world, -32, 60, 0));
+        Assert.False(world.Chunks.ContainsKey(World.GetChunkOffset(-33, 60, 0)));
+    }
+
+    [Fact]
     public void RemovingTheLastBlockOfALayerDestroysItsMesh()
     {
         var world = Plains();

@@ -847,7 +847,7 @@ namespace GeoEngine
 
         public void UpdateChunkDelayed(ShortOffset3 Offset)
         {
-            if (!_chunksQueue.Contains(Offset))
+            if (!_chunksQueue.Contains(Offset) && IsValidChunkOffset(Offset))
             {
                 _chunksQueue.Enqueue(Offset);
             }
@@ -1267,8 +1267,8 @@ namespace GeoEngine
                 var max = CHUNK_SIZE-1; // 15
 
                 // Edge and corner blocks also change the meshes of neighbouring chunks: up to 6
-                // face, 12 edge and 8 corner neighbours are queued. Neighbours outside the world
-                // are not filtered out here, unlike in PushChunksQueue.
+                // face, 12 edge and 8 corner neighbours are queued. UpdateChunkDelayed drops
+                // neighbours outside the world, as PushChunksQueue does.
                 if (localPos.x == min) UpdateChunkDelayed(new ShortOffset3(chunkPos.x - 1, chunkPos.y, chunkPos.z));
                 if (localPos.x == max) UpdateChunkDelayed(new ShortOffset3(chunkPos.x + 1, chunkPos.y, chunkPos.z));
 
