@@ -277,6 +277,27 @@ public class WorldTests
     }
 
     [Fact]
+    public void GetPreviewMapOfAKilledWorldWithTreesDrawsTheNewWorldsPreview()
+    {
+        Color[] Preview(World world)
+        {
+            Texture2D map = null;
+            world.GetPreviewMap(32, 5, t => map = t);
+            Assert.True(Engine.FramesUntil(() => map != null));
+            return map.GetPixels();
+        }
+
+        var killed = Plains();
+        Assert.True(killed.GenerateTrees);
+        killed.Kill();
+        var after = Preview(killed);
+
+        var fresh = NewWorld();
+        fresh.LandscapeType = 1;
+        Assert.Equal(Preview(fresh), after);
+    }
+
+    [Fact]
     public void TheAtlasGivesEachBlockTextureItsOwnTileAndMeshesUseIt()
     {
         var world = Plains();

@@ -782,13 +782,14 @@ namespace GeoEngine
             {
                 for (var z = 0; z < _structureBlocks.GetLength(1); z++)
                 {
-                    // Each cell is cleared and then set to null, so reading _structureBlocks after
-                    // Kill and before the next FillStructureBlocks throws. Only GenerateBlock with
-                    // GenerateTrees on reads it.
+                    // Each cell is cleared and then set to null; the emptied array then gives way to
+                    // an empty one, so GenerateBlock's bounds check skips trees until the next
+                    // FillStructureBlocks.
                     _structureBlocks[x, z]?.Blocks?.Clear();
                     _structureBlocks[x, z] = null;
                 }
             }
+            _structureBlocks = new StructureBlocksChunk[0, 0];
         }
 
         /// <summary>
