@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace GeoEngine.Shapes{
     /// <summary>
-    /// Ramp rising from the back edge at mid-height to the full-height front edge, turned by the
+    /// Ramp rising from the floor at the back edge to the full-height front edge, turned by the
     /// block's rotation.
     /// </summary>
     public class SlopingShape : RotableShape {
