@@ -28,7 +28,7 @@ namespace GeoEngine
             }
             
             
-            int num = (int) Math.Pow(10, text.Length);
+            int num = (int) (System.Numerics.BigInteger.Pow(10, text.Length) % MaxValue);
             for (int i = 0; i < text.Length; i++)
             {
                 num += text[i];
