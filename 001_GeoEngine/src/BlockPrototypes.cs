@@ -81,7 +81,7 @@ public class BlockPrototypes
                 new BlockPrototype(51, "Клепаная сталь", "", ItemCategories.Building, T("Blocks/51")),
                 new BlockPrototype(52, "Снег", "", ItemCategories.Natural, T("Blocks/52")),
                 new BlockPrototype(53, "Ствол ореха", "", ItemCategories.Wood, T("Blocks/53"), "wood_blocks_1").SetTopSideTexture(T("Blocks/53_top")).SetBottomSideTexture(T("Blocks/53_top")),
-                new BlockPrototype(54, "Ствол клёна", "", ItemCategories.Wood, T("Blocks/54"), "wood_blocks_1").SetTopSideTexture(T("Blocks/53_top")).SetBottomSideTexture(T("Blocks/53_top")),
+                new BlockPrototype(54, "Ствол клёна", "", ItemCategories.Wood, T("Blocks/54"), "wood_blocks_1").SetTopSideTexture(T("Blocks/54_top")).SetBottomSideTexture(T("Blocks/54_top")),
                 new BlockPrototype(55, "Ствол ивы", "", ItemCategories.Wood, T("Blocks/55"), "wood_blocks_1").SetTopSideTexture(T("Blocks/55_top")).SetBottomSideTexture(T("Blocks/55_top")),
                 new BlockPrototype(56, "Ствол сосны", "", ItemCategories.Wood, T("Blocks/56"), "wood_blocks_1").SetTopSideTexture(T("Blocks/56_top")).SetBottomSideTexture(T("Blocks/56_top")),
                 new BlockPrototype(57, "Ствол ели", "", ItemCategories.Wood, T("Blocks/57"), "wood_blocks_2").SetTopSideTexture(T("Blocks/57_top")).SetBottomSideTexture(T("Blocks/57_top")),
