@@ -42,7 +42,8 @@ public class NetworkMember : MonoBehaviour
     {
         MoveTimer += Time.deltaTime;
 
-        if (MoveTimer < Duration)
+        // The frame that passes the duration still runs, and Lerp clamps it onto the target.
+        if (MoveTimer - Time.deltaTime < Duration)
         {
             transform.position = Vector3.Lerp(StartPos, TargetPos, MoveTimer / Duration);
             transform.rotation = Quaternion.Lerp(

@@ -298,8 +298,8 @@ public class NetworkTests
         var avatar = GameObject.Find("Player_bob").GetComponent<NetworkMember>();
         var way = new Vector3(target.x, target.y - 1, target.z) - avatar.transform.position;
         Engine.Frames(12);
-        Assert.InRange((new Vector3(target.x, target.y - 1, target.z) - avatar.transform.position).magnitude, 0f, way.magnitude * 0.12f);
-        Assert.InRange(avatar.transform.eulerAngles.y, 75f, 90f);
+        Assert.InRange((new Vector3(target.x, target.y - 1, target.z) - avatar.transform.position).magnitude, 0f, way.magnitude * 0.0001f);
+        Assert.InRange(avatar.transform.eulerAngles.y, 89.99f, 90.01f);
         Assert.Equal(CharacterState.Running, avatar.ThirdPerson.GetComponent<ThirdPersonController>().CharacterState);
         Assert.True(avatar.FlashLight.enabled);
         Assert.Contains(GUI.Screen, c => c.Kind == "Label" && c.Text == "bob");
