@@ -447,7 +447,7 @@ public class NetworkGame : MonoBehaviourPunCallbacks
     public void ReceivePlayerKick(string nickname, PhotonMessageInfo M)
     {
         string Sender = GetSenderNickname(M);
-        if (Sender != PhotonNetwork.NickName)
+        if (Sender != PhotonNetwork.NickName && M.Sender?.IsMasterClient == true)
         {
             if (nickname == PhotonNetwork.NickName)
             {

@@ -403,7 +403,7 @@ public class NetworkTests
     }
 
     [Fact]
-    public void OwnMessagesAreNotAppliedTwiceAndAKickedPlayerLeavesToTheMenuWithAnAlert()
+    public void OwnMessagesAreNotAppliedTwiceAKickCountsOnlyFromTheMasterAndAKickedPlayerLeavesWithAnAlert()
     {
         using var host = Fresh();
         var io = Play(host);
@@ -417,6 +417,10 @@ public class NetworkTests
 
         var bob = new Player("bob");
         PhotonNetwork.CurrentRoom.AddPlayer(bob);
+        io.NetworkGame.ReceivePlayerKick("alice", From(bob));
+        Engine.Frames(2);
+        Assert.True(PhotonNetwork.InRoom);
+        PhotonNetwork.SetMasterClient(bob);
         io.NetworkGame.ReceivePlayerKick("eve", From(bob));
         Engine.Frame();
         Assert.Contains("bob выгнал игрока eve", TestHost.Screen);
