@@ -100,10 +100,8 @@ public class APIMethods
         (data) =>
         {
             Debug.Log("Error: " + data);
-            // On a transport error this calls itself again with the same arguments, with no limit
-            // and no delay, so an unreachable server makes it retry until one call succeeds. The
-            // Web.IsBusy guard above is checked again on each retry.
-            APIMethods.SignIn(Login, Password, onError);
+            // A transport error goes to the caller, who shows it and lets the user try again.
+            onError(data);
         });
     }
 
@@ -145,8 +143,8 @@ public class APIMethods
         (data) =>
         {
             Debug.Log("Error: " + data);
-            // Retries indefinitely on transport error, in the same way as SignIn.
-            APIMethods.SignUp(Login, Password, onError);
+            // A transport error goes to the caller, in the same way as SignIn.
+            onError(data);
         });
     }
 
@@ -171,6 +169,7 @@ public class APIMethods
         (data) =>
         {
             Debug.Log("Error: " + data);
+            onFail(data);
         });
     }
 

@@ -37,6 +37,36 @@ public class StartTests
         Assert.True(TestHost.Until(() => Global.isGameReady));
         Assert.Equal("Launcher", Global.User.Nickname);
     }
+
+    [Fact]
+    public void SignInSignUpAndSocialSignInGoOnAfterTheServiceIsUnreachable()
+    {
+        using var host = new TestHost();
+        host.Server.Stop();
+        Assert.True(TestHost.Until(() => TestHost.Shows("Регистрация")));
+        TestHost.TypeInto(0, "Builder");
+        TestHost.TypeInto(1, "secret");
+        TestHost.Click("Войти");
+        Assert.True(TestHost.Until(() => TestHost.Shows("Ошибка")));
+        TestHost.Click("Назад");
+        TestHost.Click("Регистрация");
+        TestHost.TypeInto(2, "secret");
+        TestHost.Click("Создать");
+        Assert.True(TestHost.Until(() => TestHost.Shows("Ошибка")));
+        TestHost.Click("Назад");
+        Assert.True(TestHost.Shows("Придумайте ник"));
+
+        // The social sign-in keeps asking once a second.
+        var polls = 0;
+        Application.LogCallback count = (message, stack, type) => { if (message == "Called API method: account.loginWithSession") polls++; };
+        Application.logMessageReceived += count;
+        try
+        {
+            TestHost.Click("Войти через ВКонтакте");
+            Assert.True(TestHost.Until(() => polls == 3, 300));
+        }
+        finally { Application.logMessageReceived -= count; }
+    }
 }
 
 public class TestBenchTests
