@@ -369,8 +369,7 @@ public class NetworkMenu : MonoBehaviourPunCallbacks
     public override void OnCreatedRoom()
     {
         Debug.Log("OnCreatedRoom");
-        // Creating a room also raises OnJoinedRoom, so LoadLevel is called twice for the creator.
-        PhotonNetwork.LoadLevel(2);
+        // Creating a room also raises OnJoinedRoom, which loads the level for the creator too.
     }
 
     public override void OnJoinedRoom()
