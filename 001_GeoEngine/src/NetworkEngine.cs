@@ -200,10 +200,11 @@ public class NetworkEngine
         };
         Interaction.ConnectionFailed = onConnectionFailed;
 
-        // Starting a new connection first drops any existing one.
-        if (PhotonNetwork.NetworkClientState != ClientState.Disconnected)
+        // Starting a new connection first drops any existing one, and connects once it is dropped.
+        if (PhotonNetwork.IsConnected)
         {
-            PhotonNetwork.Disconnect();
+            Disconnect(() => PhotonNetwork.ConnectUsingSettings());
+            return;
         }
 
         PhotonNetwork.ConnectUsingSettings();
