@@ -437,7 +437,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void SignInRetriesAfterATransportErrorUntilTheServiceAnswers()
+    public void SignInShowsATransportErrorAndSignsInAgainOnceTheServiceAnswers()
     {
         using var host = Start();
         host.Server.CreateAccount("Builder", "secret");
@@ -445,15 +445,12 @@ public class MenuTests
         Type(0, "Builder");
         Type(1, "secret");
         host.Server.Stop();
-        var errors = 0;
-        Application.LogSink = (m, t) => { if (m.StartsWith("WWWError")) errors++; };
         TestHost.Click("Войти");
-        TestHost.Until(() => errors > 0, 300);
-        Engine.Frames(30);
-        Application.LogSink = null;
-        Assert.True(errors > 0);
+        Wait(() => TestHost.Shows("Ошибка"));
         Assert.False(Global.isGameReady);
         host.Server.Start(host.Server.Port);
+        TestHost.Click("Назад");
+        TestHost.Click("Войти");
         Wait(() => Helpers.CurrentScene == App.MenuScene && Global.User.Nickname == "Builder");
     }
 

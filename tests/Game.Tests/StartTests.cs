@@ -39,17 +39,13 @@ public class StartTests
     }
 
     [Fact]
-    public void SignInSignUpAndSocialSignInGoOnAfterTheServiceIsUnreachable()
+    public void SignUpAndSocialSignInGoOnAfterTheServiceIsUnreachable()
     {
         using var host = new TestHost();
         host.Server.Stop();
-        Assert.True(TestHost.Until(() => TestHost.Shows("Регистрация")));
+        TestHost.Click("Регистрация");
         TestHost.TypeInto(0, "Builder");
         TestHost.TypeInto(1, "secret");
-        TestHost.Click("Войти");
-        Assert.True(TestHost.Until(() => TestHost.Shows("Ошибка")));
-        TestHost.Click("Назад");
-        TestHost.Click("Регистрация");
         TestHost.TypeInto(2, "secret");
         TestHost.Click("Создать");
         Assert.True(TestHost.Until(() => TestHost.Shows("Ошибка")));
