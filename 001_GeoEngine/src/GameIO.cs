@@ -208,8 +208,7 @@ public class GameIO : MonoNavigator<GameState>
 
     /// <summary>
     /// The upload is retried on failure up to 50 more times, for 51 attempts in all, before onError
-    /// receives the last error. A serialization exception is reported, yet the upload still goes
-    /// ahead with whatever MapData holds.
+    /// receives the last error. A serialization exception is reported, and nothing is uploaded.
     /// </summary>
     void SaveMap(Action<bool> onDone, Action<string> onError, int iteration = 0)
     {
@@ -222,6 +221,7 @@ public class GameIO : MonoNavigator<GameState>
         catch (Exception ex)
         {
             onError?.Invoke(ex.ToString());
+            return;
         }
 
         if (Global.CurrentMap != null)
@@ -619,12 +619,11 @@ public class GameIO : MonoNavigator<GameState>
                     // performs at most one of these actions.
                     if (DestroyKeyPressed)
                     {
+                        // Progress is reset whether or not the action is allowed, so without
+                        // build rights a held button is refused once per break, not every frame.
+                        DestroyProgress = 0;
                         if (hasBuildPermissions)
                         {
-                            // Progress is reset only when the action is allowed. Without build
-                            // rights it keeps climbing while the button is held.
-                            DestroyProgress = 0;
-
                             if (GameMode == GameModeState.Build)
                             {
                                 if (hitisChunk)
@@ -673,15 +672,14 @@ public class GameIO : MonoNavigator<GameState>
 
                                 if (World.CanBuild(x, y, z))
                                 {
-                                    // The local block uses the prototype's forced shape, but the
-                                    // network message carries the raw Shape field. Receivers
-                                    // therefore get the selected shape rather than the forced one.
+                                    // The local block and the network message both use the
+                                    // prototype's forced shape, so receivers get the same block.
                                     int shape = Shape;
                                     BlockPrototype prototype = Prototypes.GetBlockByID(BlockID);
                                     if (prototype != null) if (prototype.forcedShape >= 0) shape = prototype.forcedShape;
 
                                     World.SetBlock(x, y, z, (byte)BlockID, rotor, (byte)shape);
-                                    NetworkGame.SendBlock(x, y, z, BlockID, rotor.x, rotor.y, rotor.z, Shape);
+                                    NetworkGame.SendBlock(x, y, z, BlockID, rotor.x, rotor.y, rotor.z, shape);
                                     Global.ExtraData.BlocksCreated++;
                                 }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using GeoEngine;
+using Photon.Pun;
 using UnityEngine;
 using WebService;
 using Xunit;
@@ -56,12 +57,13 @@ public class GameSceneTests
         return id;
     }
 
-    /// <summary>Signs in, stores the map and plays it as the menu's play button does; waits for play.</summary>
-    private static (Account acc, int map) Play(TestHost host, string data = null, Action<Account> setup = null)
+    /// <summary>Signs in, stores the map and plays it as the menu's play button does (online: in a room of one's own); waits for play.</summary>
+    private static (Account acc, int map) Play(TestHost host, string data = null, Action<Account> setup = null, bool online = false)
     {
         var acc = SignIn(host, setup);
         var id = CreateMap(host, acc, data ?? FlatMap());
-        Maps.PlayOffline(id);
+        if (online) Maps.PlayOnline(new Map { ID = id, Title = "Test map" });
+        else Maps.PlayOffline(id);
         Assert.True(TestHost.Until(() => Game?.World != null && State == GameState.Main && World.IsGenerated && !Web.IsBusy, 3000), Game == null ? "no game" : State.ToString());
         Settings.Training = false;
         return (acc, id);
@@ -198,6 +200,11 @@ public class GameSceneTests
         Key(KeyCode.F);
         Assert.Equal("1", door.State);
         Assert.True(door.GetComponent<Collider>().isTrigger);
+        // Toggled back while it opens, it closes once the opening ends.
+        Key(KeyCode.F);
+        Engine.Frames(20);
+        Assert.Equal("", door.State);
+        Assert.False(door.GetComponent<Collider>().isTrigger);
         Key(KeyCode.Mouse2);
         Assert.Equal(GameState.ObjectSelect, State);
         var yaw = door.transform.eulerAngles.y;
@@ -253,6 +260,15 @@ public class GameSceneTests
         Assert.True(TestHost.Until(() => bomb == null || !Game.ObjectMachine.GetObjects().Contains(bomb), 200));
         Assert.Equal(0, World.GetBlock(0, g, 1).ID);
 
+        // A saved world's objects load 50 a frame, in every section alike.
+        Game.ObjectMachine.CreateObject(ObjectMachine.GetObjectPrototype(1), spot, 0);
+        for (var i = 0; i < 100; i++) Game.ObjectMachine.CreateObject(ObjectMachine.GetObjectPrototype(27), spot, 0);
+        Game.SerializeMapData();
+        foreach (var o in Game.ObjectMachine.GetObjects().ToList()) Game.ObjectMachine.DestroyObject(o.gameObject);
+        Game.DeserializeMapData();
+        var loaded = new List<int> { Game.ObjectMachine.GetObjects().Count() };
+        for (var i = 0; i < 2; i++) { Engine.Frame(); loaded.Add(Game.ObjectMachine.GetObjects().Count()); }
+        Assert.Equal(new[] { 50, 100, 101 }, loaded);
     }
 
     [Fact]
@@ -329,6 +345,12 @@ public class GameSceneTests
         ClickNth(UIResources.CubeSolid.Path, 1);
         Assert.Equal(7, World.GetBlock(3, g + 3, 0).ID);
 
+        // The volume counts every block of the box, both corners' included.
+        Game.Inventory.SelectionB = new Offset3(14, g + 15, 15);
+        Engine.Frame();
+        Assert.True(TestHost.Shows("Объём: 3375 блоков"));
+        Assert.True(TestHost.Shows("максимальный объем"));
+
         // Over 3000 blocks the fills do nothing.
         Game.Inventory.SelectionB = new Offset3(60, 90, 60);
         Engine.Frame();
@@ -397,6 +419,53 @@ public class GameSceneTests
         TestHost.Click(UIResources.Save.Path);
         TestHost.Click("Выйти без сохранения");
         Assert.True(TestHost.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == App.MenuScene, 600));
+    }
+
+    [Fact]
+    public void InARoomTheOthersGetTheBlockAsPlacedAndAHeldBreakWithoutRightsIsRefusedOnceABreak()
+    {
+        using var host = new TestHost();
+        Play(host, online: true);
+        var g = Stand();
+        var forced = Prototypes.Blocks.First(b => b.forcedShape >= 0 && b.forcedShape != 4);
+        (Game.BlockID, Game.Shape) = (forced.ID, 4);
+        Key(KeyCode.F);
+        var sent = PhotonNetwork.Sent.Last(s => s.Method == nameof(NetworkGame.ReceiveBlock)).Args;
+        Assert.Equal((forced.ID, forced.forcedShape), ((int)sent[3], (int)sent[7]));
+
+        // bob's client, master now, refuses this player's building.
+        var bob = new Photon.Realtime.Player("bob");
+        PhotonNetwork.CurrentRoom.AddPlayer(bob);
+        Engine.Frame();
+        PhotonNetwork.SetMasterClient(bob);
+        PhotonNetwork.LocalPlayer.SetCustomProperties(new ExitGames.Client.Photon.Hashtable { ["BuildAccess"] = false });
+        Settings.DestroyType = 0;
+        Engine.Frames(2);
+        Input.Hold(KeyCode.Mouse0, true);
+        Engine.Frames(50); // 1.67 s: two breaks of 0.7 s
+        Input.Hold(KeyCode.Mouse0, false);
+        Engine.Frame();
+        Assert.Equal(forced.ID, World.GetBlock(0, g + 1, 1).ID);
+        // Two lines in the chat, each drawn with an outline of 8 labels.
+        Assert.Equal(2 * 9, GUI.Screen.Count(c => c.Kind == "Label" && c.Text == "У вас нет разрешения на строительство"));
+    }
+
+    [Fact]
+    public void DivingPlaysTheWholeSplashThenTheUnderwaterLoop()
+    {
+        using var host = new TestHost();
+        Play(host);
+        var unit = Game.Player;
+        (unit.WaterSplash, unit.UnderWater) = (new AudioClip { name = "Splash" }, new AudioClip { name = "UnderWater" });
+        // Under water as GameIO finds it each frame after the player's update (the stand-in's ray casts meet back faces, so its own test never does).
+        void Dive(int frames) { for (var i = 0; i < frames; i++) { Game.isUnderWater = true; Engine.Frame(); } }
+        Dive(3);
+        Assert.Same(unit.WaterSplash, unit.UnderWaterSound.clip);
+        Assert.True(unit.UnderWaterSound.isPlaying);
+        unit.UnderWaterSound.Stop(); // the splash ends
+        Dive(1);
+        Assert.Same(unit.UnderWater, unit.UnderWaterSound.clip);
+        Assert.True(unit.UnderWaterSound.isPlaying);
     }
 
     [Fact]
