@@ -274,10 +274,10 @@ public class Inventory
             if (GUI.Button(r1.Invoke(1), "B")) SelectionB = O3;
             Offset3 So = SelectionA;
             Offset3 Fo = SelectionB;
-            // These are half-extents along each axis, so Size is one eighth of the box volume. For
-            // A=(0,0,0) and B=(10,10,10) it is 5*5*5 = 125. If any axis has zero extent, Size is
-            // 0, and it is truncated to an int.
-            float Xd = Math.Abs(So.x - Fo.x) / 2F, Yd = Math.Abs(So.y - Fo.y) / 2F, Zd = Math.Abs(So.z - Fo.z) / 2F;
+            // These are the box's extents in blocks along each axis, both corners included, as the
+            // fills count them, so Size is the box volume. For A=(0,0,0) and B=(10,10,10) it is
+            // 11*11*11 = 1331.
+            float Xd = Math.Abs(So.x - Fo.x) + 1F, Yd = Math.Abs(So.y - Fo.y) + 1F, Zd = Math.Abs(So.z - Fo.z) + 1F;
             int Size = (int)(Xd * Yd * Zd);
 
             //Ограничение размера редактирования
