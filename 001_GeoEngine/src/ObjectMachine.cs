@@ -119,8 +119,9 @@ public class ObjectMachine
 
                         CreateObject(OP, new Vector3(x, y, z), rot, State);
 
-                        // count increases per section, not per item, so the yield follows the
-                        // section index. Section 0 yields after every item.
+                        // count increases per item in every section, so the load yields after
+                        // every 50 objects.
+                        count++;
                         if (count % 50 == 0)
                         {
                             yield return new WaitForEndOfFrame();
@@ -128,7 +129,6 @@ public class ObjectMachine
                     }
                 }
             }
-            count++;
         }
     }
 
