@@ -262,7 +262,7 @@ public class PlayerUnit : MonoBehaviour
         }
 
         // A splash plays once on entering or leaving the water. While the player stays submerged,
-        // the underwater loop plays.
+        // the underwater loop plays once the splash has ended.
         if(GameIO.isUnderWater)
         {
             if (!inWater)
@@ -415,7 +415,7 @@ public class PlayerUnit : MonoBehaviour
 
     public void PlayUnderWater()
     {
-        if (UnderWaterSound.clip != UnderWater)
+        if (UnderWaterSound.clip != UnderWater && !UnderWaterSound.isPlaying)
             UnderWaterSound.clip = UnderWater;
         
         if (!UnderWaterSound.isPlaying)
