@@ -18,6 +18,14 @@ public class DoorController : ObjectBehaviour
     }
 
     /// <summary>
+    /// A state change that came while a clip was playing is applied once the clip has ended.
+    /// </summary>
+    void Update()
+    {
+        Apply();
+    }
+
+    /// <summary>
     /// On enable, the animation is forced to replay, since the clip state may be out of date after
     /// reactivation.
     /// </summary>
