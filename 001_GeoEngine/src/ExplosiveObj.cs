@@ -87,6 +87,7 @@ public class ExplosiveObj : MonoBehaviour
         if (Body != null && Explosion != null)
         {
             Exploded = true;
+            StartTimer = false;
             Body.SetActive(false);
             Explosion.SetActive(true);
 
@@ -94,9 +95,9 @@ public class ExplosiveObj : MonoBehaviour
             {
                 if(OB != null)
                 {
-                    // The position is cast to int, which truncates toward zero, so negative
-                    // coordinates round up (-2.7 becomes -2).
-                    GeoEngine.Offset3 O = new GeoEngine.Offset3((int)transform.position.x, (int)transform.position.y, (int)transform.position.z);
+                    // The position is floored to the block that holds it, also on negative
+                    // coordinates (-2.7 becomes -3).
+                    GeoEngine.Offset3 O = new GeoEngine.Offset3(Mathf.FloorToInt(transform.position.x), Mathf.FloorToInt(transform.position.y), Mathf.FloorToInt(transform.position.z));
                     // Block ID 0 fills the sphere, clearing every block within Radius of the
                     // centre.
                     GameIO.World.Editor.SphereAround(O, Radius, new GeoEngine.Block() { ID = 0 }, GeoEngine.FillMethod.Solid);
