@@ -231,11 +231,12 @@ public class ObjectMachine
     {
         if (!absolute)
         {
-            // For quarter-turn steps the current angle is first snapped down to a multiple of 90.
-            // This way 95 plus 90 gives 180, not 185.
+            // For quarter-turn steps the current angle, rounded to whole degrees so 179.99 counts
+            // as 180, is first snapped down to a multiple of 90. This way 95 plus 90 gives 180,
+            // not 185.
             if (angle % 90 == 0f)
             {
-                GO.transform.rotation = Quaternion.Euler(0, Mathf.Floor(GO.transform.eulerAngles.y / 90) * 90, 0);
+                GO.transform.rotation = Quaternion.Euler(0, Mathf.Floor(Mathf.Round(GO.transform.eulerAngles.y) / 90) * 90, 0);
             }
 
             GO.transform.rotation = Quaternion.Euler(0, GO.transform.eulerAngles.y + angle, 0);
