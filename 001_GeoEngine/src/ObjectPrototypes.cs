@@ -315,10 +315,11 @@ public class ObjectPrototypes
 		// Открываем/закрываем дверь
 		DoorController DC = GO.GetComponent<DoorController>();
 		// Each handler takes the clicked object and looks up its controller component. The
-		// null-conditional call means a prefab without that component, including the default
-		// prefab used when loading fails, simply does nothing instead of throwing. The door gets
-		// the ObjectBehaviour passed on; the other handlers ignore it.
-		DC?.ToggleState(OB);
+		// null check (Unity's, which a null-conditional call would skip) means a prefab without
+		// that component, including the default prefab used when loading fails, simply does
+		// nothing instead of throwing. The door gets the ObjectBehaviour passed on; the other
+		// handlers ignore it.
+		if (DC != null) DC.ToggleState(OB);
 	}
 	
 	// Лампа
@@ -328,7 +329,7 @@ public class ObjectPrototypes
 		LightControl LC = GO.GetComponent<LightControl>();
 		// Shared by all three lamps and the pumpkin, so each of those prefabs needs a LightControl
 		// component to react.
-		LC?.ToggleState();
+		if (LC != null) LC.ToggleState();
 	}
 	
 	/// <summary>
@@ -339,7 +340,7 @@ public class ObjectPrototypes
 	{
 		// Включаем/отключаем лампу
 		FluentLightControl LC = GO.GetComponent<FluentLightControl>();
-		LC?.ToggleState();
+		if (LC != null) LC.ToggleState();
 	}
 	
 	// Табличка
@@ -348,7 +349,7 @@ public class ObjectPrototypes
 		// Открываем редактор текста
 		SignObj Sign = GO.GetComponent<SignObj>();
 		// Signs only ask for editing here; the text is not changed in this handler.
-		Sign?.RequestEdit();
+		if (Sign != null) Sign.RequestEdit();
 	}
 	
 	// Уточка
@@ -356,7 +357,7 @@ public class ObjectPrototypes
 	{
 		// Нажали на уточку; крякаем
 		DuckObj Duck = GO.GetComponent<DuckObj>();
-		Duck?.Quack();
+		if (Duck != null) Duck.Quack();
 	}
 	
 	// Автомобиль
@@ -365,7 +366,7 @@ public class ObjectPrototypes
 		// Запрашиваем место в машине для того, чтобы можно было водить ее.
 		CarObj Car = GO.GetComponent<CarObj>();
 		// Only asks for a seat; whether the player ends up driving is decided by CarObj.
-		Car?.RequestSit();
+		if (Car != null) Car.RequestSit();
 	}
 	
 	// Взрывчатка
@@ -374,7 +375,7 @@ public class ObjectPrototypes
 		// Взводим взрыватель взрывчатки
 		ExplosiveObj Explosive = GO.GetComponent<ExplosiveObj>();
 		// Arms the fuse; the explosion does not happen in this call.
-		Explosive?.WakeUp();
+		if (Explosive != null) Explosive.WakeUp();
 	}
 	
 	// Флагшток
@@ -383,7 +384,7 @@ public class ObjectPrototypes
 		// Запускаем
 		Flag F = GO.GetComponent<Flag>();
 		// Invoke is called on the Flag component.
-		F?.Invoke();
+		if (F != null) F.Invoke();
 	}
 
 	#endregion
