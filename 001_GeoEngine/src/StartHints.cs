@@ -32,7 +32,7 @@ public class StartHints
     {
         new Hint("Жмите W A S D, чтобы ходить", null, null, () => Input.GetKeyDown(KeyCode.W)),
         new Hint("Жмите Пробел, чтобы прыгнуть", null, null, () => Input.GetKeyDown(KeyCode.Space)),
-        new Hint("Жмите Shift + W, чтобы бегать", null, null, () => Input.GetKeyDown(KeyCode.W)),
+        new Hint("Жмите Shift + W, чтобы бегать", null, null, () => (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift)) && Input.GetKeyDown(KeyCode.W)),
 
         new Hint("Нажмите E, чтобы открыть инвентарь", UIResources.Blocks, UIResources.White, () => Input.GetKeyUp(KeyCode.E)),
         new Hint("Выберите блок", Prototypes.Blocks[4].MainTexture, UIResources.White, () => Input.GetKeyUp(KeyCode.Mouse0)),

@@ -604,7 +604,11 @@ public class GameSceneTests
         Key(KeyCode.U);
         Assert.True(TestHost.Shows("GUI/Textures/Primitives/Sight"));
 
-        foreach (var key in new[] { KeyCode.Space, KeyCode.W, KeyCode.E, KeyCode.Mouse0, KeyCode.E, KeyCode.Mouse1, KeyCode.Mouse0, KeyCode.M, KeyCode.M }) Key(key);
+        Key(KeyCode.Space);
+        Input.Hold(KeyCode.LeftShift, true);
+        Key(KeyCode.W);
+        Input.Hold(KeyCode.LeftShift, false);
+        foreach (var key in new[] { KeyCode.E, KeyCode.Mouse0, KeyCode.E, KeyCode.Mouse1, KeyCode.Mouse0, KeyCode.M, KeyCode.M }) Key(key);
         Assert.True(TestHost.Shows("Нажмите P, чтобы сделать скриншот"));
     }
 
