@@ -35,7 +35,9 @@ public class Chat
 	public void Draw(Action onClose = null)
 	{
 		// When the mode changes, the scroll resets to the bottom; a negative position is clamped
-		// by the scroll view.
+		// by the scroll view. The first pass after the change still has the other mode's height, so
+		// the extended view is put at the bottom again once its pass has measured the content.
+		bool reset = Changed;
 		if (Changed)
 		{
 			ScrollPos = new Vector2(0, -ScrollHeight);
@@ -92,6 +94,10 @@ public class Chat
 				// message only becomes scrollable one frame later.
 				ScrollHeight = height;
 			});
+			if (reset)
+			{
+				ScrollPos = new Vector2(0, -ScrollHeight);
+			}
 		}
 		else
 		{

@@ -495,6 +495,12 @@ public class GameSceneTests
         Engine.Frames(2);
         Assert.False(Game.Chat.Extented);
         Assert.True(TestHost.Shows("Всем привет"));
+
+        for (var i = 1; i <= 40; i++) Game.Chat.Push(new ChatMessage("Line " + i, ChatMessageType.Server));
+        Key(KeyCode.T); // opened again, the chat shows its newest lines at the bottom
+        Engine.Frame();
+        Assert.True(TestHost.Shows("Line 40"));
+        Assert.DoesNotContain("Line 1", GUI.Screen.Select(c => c.Text));
     }
 
     [Fact]
