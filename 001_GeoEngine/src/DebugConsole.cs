@@ -182,6 +182,7 @@ public class DebugConsole : MonoBehaviour
 
         Rect consoleView = win.Rect(0, 0, win.Width, win.Height - height);
         Rect globalScrollRect = new Rect(GUIUtility.GUIToScreenPoint(consoleView.position), consoleView.size);
+        float lastHeight = scrollHeight;
         scrollPos = FGUI.ScrollView(consoleView, scrollPos, new Rect(0, 0, win.Width, scrollHeight), pos =>
         {
             float y = 0;
@@ -232,8 +233,8 @@ public class DebugConsole : MonoBehaviour
         if (entries.Count != lastMessagesCount)
         {
             // Jumps to the end on new messages only when the view is within 1000 pixels of the
-            // bottom, so reading older entries is not interrupted.
-            if (-scrollPos.y < scrollHeight - 1000)
+            // bottom it was scrolled in, so reading older entries is not interrupted.
+            if (-scrollPos.y > lastHeight - 1000)
                 scrollPos = new Vector2(0, -100000000);
 
             lastMessagesCount = entries.Count;

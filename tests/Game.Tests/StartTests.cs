@@ -123,6 +123,32 @@ public class DebugConsoleTests
         Assert.True(Listed("other"));
         TestHost.Press(KeyCode.F4);
     }
+
+    [Fact]
+    public void ANewLineScrollsTheLogToItsEndUnlessOlderLinesAreBeingRead()
+    {
+        using var host = new TestHost(App.TestScene, loadScene: false);
+        Engine.RegisterScene(9, () => new GameObject("DebugConsole").AddComponent<DebugConsole>());
+        Engine.LoadSceneNow(9);
+        Engine.Frame();
+        TestHost.Press(KeyCode.F4);
+        TestHost.Click("Clear");
+        for (var i = 1; i <= 100; i++) Debug.Log("line " + i);
+        Engine.Frames(3);
+        Assert.True(Listed("line 100"));
+        Debug.Log("line 101");
+        Engine.Frames(3);
+        Assert.True(Listed("line 101"));
+
+        Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2, 0);
+        Input.ScrollBy(-1000); // up to the first lines
+        Engine.Frame();
+        Debug.Log("line 102");
+        Engine.Frames(3);
+        Assert.Contains(GUI.Screen, c => c.Kind == "Label" && c.Text.EndsWith("line 1"));
+        Assert.False(Listed("line 102"));
+        TestHost.Press(KeyCode.F4);
+    }
 }
 
 public class AlertTests
