@@ -19,12 +19,12 @@ public class DebugConsolePage
     /// </summary>
     public override bool Equals(object obj)
     {
-        return obj.ToString() == ToString();
+        return obj != null && obj.ToString() == ToString();
     }
 
     public override int GetHashCode()
     {
-        return base.GetHashCode();
+        return ToString().GetHashCode();
     }
 }
 

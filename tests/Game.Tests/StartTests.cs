@@ -149,6 +149,12 @@ public class DebugConsoleTests
         Assert.False(Listed("line 102"));
         TestHost.Press(KeyCode.F4);
     }
+
+    [Fact]
+    public void TwoPagesOfOneTypeAreOneKeyInAHashSet()
+    {
+        Assert.Single(new System.Collections.Generic.HashSet<DebugConsolePage> { new TestConsolePage(), new TestConsolePage() });
+    }
 }
 
 public class AlertTests
