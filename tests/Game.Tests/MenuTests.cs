@@ -265,6 +265,15 @@ public class MenuTests
 
         TestHost.Click("Топ игроков");
         Wait(() => TestHost.Shows("Alice"));
+        Engine.Frames(40);
+        // On the line between two rows the pointer is over a cell of each: their tooltips go when it leaves.
+        var time = Control("0 мс").Rect;
+        Input.mousePosition = new Vector3(time.center.x, Screen.height - time.yMin, 0);
+        Engine.Frames(5);
+        Assert.True(TestHost.Shows("0 ч"));
+        Input.mousePosition = Vector3.zero;
+        Engine.Frame();
+        Assert.False(TestHost.Shows("0 ч"));
         ClickLabel("Alice");
         Wait(() => TestHost.Shows("Клан MSN"));
         TestHost.Click(Close);

@@ -642,12 +642,12 @@ namespace Forge
         //绘制提示
         public static void DrawTooltips()
         {
-            // Draws only the most recently queued tooltip, one per call. Any others stay buffered
-            // for later calls.
+            // Draws only the most recently queued tooltip, one per call. The others queued with it
+            // are dropped, so none outlives its hover.
             if (TooltipBuffer.Count > 0)
             {
                 DrawTooltip(TooltipBuffer[TooltipBuffer.Count - 1]);
-                TooltipBuffer.RemoveAt(TooltipBuffer.Count - 1);
+                TooltipBuffer.Clear();
             }
         }
         #endregion
