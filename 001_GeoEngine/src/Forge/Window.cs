@@ -41,11 +41,12 @@ namespace Forge
             onCreate?.Invoke(this);
         }
 
-        public Window(string Title, int Width, int Height, Action<Window> onCreate = null) : this(onCreate)
+        public Window(string Title, int Width, int Height, Action<Window> onCreate = null)
         {
             this.Title = Title;
             this.Width = Width;
             this.Height = Height;
+            onCreate?.Invoke(this);
         }
 
         /// <summary>
