@@ -61,12 +61,20 @@ namespace Forge
             SpriteSets = new Dictionary<int, BorderSpriteSet>();
         }
 
+        /// <summary>
+        /// Textures of collected styles. The finalizer thread may not destroy Unity objects, so it
+        /// leaves them here for the main thread, which destroys them in its next GetMainSprite.
+        /// </summary>
+        private static readonly System.Collections.Concurrent.ConcurrentQueue<Texture> Released = new System.Collections.Concurrent.ConcurrentQueue<Texture>();
+
         ~FGUIStyle()
         {
-            UnityEngine.Object.Destroy(mainSprite);
+            Released.Enqueue(mainSprite);
             foreach (var spriteSet in SpriteSets.Values)
             {
-                spriteSet.Destroy();
+                Released.Enqueue(spriteSet.corner);
+                Released.Enqueue(spriteSet.left);
+                Released.Enqueue(spriteSet.top);
             }
         }
 
@@ -144,6 +152,10 @@ namespace Forge
         /// </summary>
         public Texture GetMainSprite()
         {
+            while (Released.TryDequeue(out var released))
+            {
+                UnityEngine.Object.Destroy(released);
+            }
             if (mainSprite == null)
             {
                 var texture = CreateTexture(1, 1);
