@@ -8,7 +8,9 @@ public class AlertHost : UnityEngine.MonoBehaviour {
 	public Action OnClose { get; set; }
 	public Action OnQuit { get; set; }
 	
-	public AlertHost () {
+	// Awake, not the constructor: the engine may construct a component off the main thread or for
+	// an instance it discards, and the delayed alerts must go to the host that draws them.
+	void Awake () {
 		while (DelayedAlerts.Count > 0) {
 			Alerts.Enqueue (DelayedAlerts.Dequeue ());
 		}
