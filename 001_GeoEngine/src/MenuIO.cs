@@ -122,8 +122,8 @@ public class MenuIO : MonoNavigator<MenuState>
                     UI.BeginWindow(width, 180, "Ежедневный бонус", () => Global.User.Bonus = false);
                     string text = "Вы получили бонус: {0} {1}!";
                     // The template has one pair of placeholders, so the first non-zero currency
-                    // fills it; if both are non-zero the emerald format finds nothing left to
-                    // replace.
+                    // fills it; if both are non-zero the coins leave a second pair for the
+                    // emeralds.
                     if (Global.User.BonusObject.Coins != 0) {
                         text = string.Format(
                             text, 
@@ -133,7 +133,7 @@ public class MenuIO : MonoNavigator<MenuState>
                                 "монета",
                                 "монеты",
                                 "монет"
-                            )
+                            ) + (Global.User.BonusObject.Emeralds != 0 ? " и {0} {1}" : "")
                         );
                     }
                     if (Global.User.BonusObject.Emeralds != 0) {
