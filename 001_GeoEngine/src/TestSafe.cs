@@ -12,20 +12,20 @@ public class TestSafe
 }
 
 /// <summary>
-/// Keeps the value offset by a random key, so it is never stored as-is in memory. Get subtracts the
-/// key again. Every operator builds a new value with a new key.
+/// Keeps the value's bits mixed with a random key, so it is never stored as-is in memory. Get
+/// unmixes them again, exactly. Every operator builds a new value with a new key.
 /// </summary>
 public struct SafeFloat : ISafe<float>
 {
-    private readonly float key;
-    private readonly float value;
+    private readonly int key;
+    private readonly int value;
 
     public SafeFloat(float value = 0f)
     {
         // The int overload of Range excludes the upper bound, so the key is a whole number from
         // -100 to 99.
         this.key = UnityEngine.Random.Range(-100, 100);
-        this.value = value + key;
+        this.value = BitConverter.SingleToInt32Bits(value) ^ key;
     }
 
     public static SafeFloat operator +(SafeFloat A, SafeFloat B) => new SafeFloat(A.Get() + B.Get());
@@ -36,7 +36,7 @@ public struct SafeFloat : ISafe<float>
     public static SafeFloat operator --(SafeFloat A) => new SafeFloat(A.Get() - 1);
 
 
-    public float Get() => value - key;
+    public float Get() => BitConverter.Int32BitsToSingle(value ^ key);
     public override string ToString() => Get().ToString();
 
     public static implicit operator float(SafeFloat A) => A.Get();
