@@ -86,6 +86,7 @@ public class UpdaterCore
             onError?.Invoke("Не удалось создать папку для загрузки установщика. Запустите игру от имени Администратора. (" +
                     ex.GetType().Name + " / " + ex.Message + ")" 
                 );
+            return;
         }
 
         Download(InstallerURL, destPath, onDone =>
