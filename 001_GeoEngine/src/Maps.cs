@@ -365,7 +365,7 @@ public class Maps : Navigator<MapsState>
                 // The slider works in pairs, so the player count is always even, from 2 to 10. The
                 // float is truncated before it is doubled, so a slider value of 3.7 gives 6
                 // players.
-                PlayersInRoom = (byte)(GUI.HorizontalSlider(win.Rect(0, 30, win.Width, 30), PlayersInRoom / 2, 1, 5) * 2);
+                PlayersInRoom = (byte)((int)GUI.HorizontalSlider(win.Rect(0, 30, win.Width, 30), PlayersInRoom / 2, 1, 5) * 2);
 
                 if (FGUI.Button(win.Rect(win.Width / 2 - TopStep, win.Height - 40, 120, 40), "СОЗДАТЬ"))
                 {
