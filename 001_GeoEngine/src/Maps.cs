@@ -473,7 +473,7 @@ public class Maps : Navigator<MapsState>
 
         if (hover || selected)
         {
-            DrawColor(new Rect(rect.x, rect.y, 5, rect.height), FGUIColors.Orange);
+            DrawColor(new Rect(0, 0, 5, rect.height), FGUIColors.Orange);
         }
 
         Color titleTextColor = FGUIColors.Parse(map.Color, FGUIColors.Gray);
