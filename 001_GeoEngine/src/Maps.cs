@@ -291,7 +291,7 @@ public class Maps : Navigator<MapsState>
                             // Top view, and takes no space otherwise.
                             if (State == MapsState.Top)
                             {
-                                if (FGUI.Button(win.Rect(rect.width / 2 - 60, rect.height - 40, 120, 30), "Загрузить ещё", ButtonStyle.Green))
+                                if (FGUI.Button(win.Rect(rect.width / 2 - 60, rect.height - 40, 120, 30), "Загрузить ещё", ButtonStyle.Green) && !Web.IsBusy)
                                 {
                                     GetMapsTop(CurrentCategory);
                                 }

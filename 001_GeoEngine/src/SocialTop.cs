@@ -124,7 +124,7 @@ public class SocialTop
                         return DrawProfile(MenuIO, place, state.item, state.rect);
                     }, onPostRender: (rect) =>
                     {
-                        if (Button(win.Rect(rect.width / 2 - 60, rect.height - 40, 120, 30), "Загрузить ещё", ButtonStyle.SecondaryMini))
+                        if (Button(win.Rect(rect.width / 2 - 60, rect.height - 40, 120, 30), "Загрузить ещё", ButtonStyle.SecondaryMini) && !Web.IsBusy)
                             LoadProfiles();
 
                         // Reserves 50 units below the last row for the load-more button, which is
@@ -156,7 +156,7 @@ public class SocialTop
                         return DrawClan(MenuIO, place, state.item, state.rect);
                     }, onPostRender: (rect) =>
                     {
-                        if (Button(win.Rect(rect.width / 2 - 60, rect.height - 40, 120, 30), "Загрузить ещё", ButtonStyle.SecondaryMini))
+                        if (Button(win.Rect(rect.width / 2 - 60, rect.height - 40, 120, 30), "Загрузить ещё", ButtonStyle.SecondaryMini) && !Web.IsBusy)
                             LoadClans();
 
                         return new Rect(0, 0, 0, 50);
