@@ -11,8 +11,8 @@ public class StoreAd
 
     public void Draw(Rect rect, Store Store, Action onOpen, Action onOrderFail, Action onPremium)
     {
-        // This runs once per GUI call, so the timer advances by deltaTime on every OnGUI event,
-        // not just once per frame.
+        // This runs once per GUI call; the timer advances by deltaTime only in the repaint event,
+        // so once per frame.
         PopItem();
 
         try
@@ -74,6 +74,9 @@ public class StoreAd
             RefreshTimer = 0;
         }
 
-        RefreshTimer += Time.deltaTime;
+        if (Event.current.type == EventType.Repaint)
+        {
+            RefreshTimer += Time.deltaTime;
+        }
     }
 }
