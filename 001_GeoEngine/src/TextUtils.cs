@@ -57,9 +57,9 @@ public class TextUtils
         string genitive
     ) {
         number = Math.Abs(number);
-        // Numbers from 11 to 20 always take the third form whatever the last digit; 111 still
-        // takes the first form since only this range is checked.
-        if (number >= 11 && number <= 20) {
+        // Numbers whose last two digits are 11 to 20 (11, 112, 214) always take the third form
+        // whatever the last digit.
+        if (number % 100 >= 11 && number % 100 <= 20) {
             return genitive;
         }
         var t = number % 10;
