@@ -86,7 +86,7 @@ public class UserExtraDataUnsafe
 
 /// <summary>
 /// Every instance registers itself in Instances and gets a tick from Update; the finalizer cannot
-/// run while the list still holds it, so instances stay there.
+/// run while the list still holds it, so UserDataObject.Apply takes out the one it replaces.
 /// </summary>
 public class UserExtraData
 {
@@ -228,6 +228,7 @@ public class UserDataObject
     {
         Global.User = User;
         GameData.Load();
+        UserExtraData.Instances.Remove(Global.ExtraData);
         Global.ExtraData = UserExtraData.Create(Extra);
         Global.StoreItems = new System.Collections.Generic.List<StoreItem>(Store);
         Global.BankItems = new System.Collections.Generic.List<BankItem>(Bank);
