@@ -194,12 +194,12 @@ public class UserView : IEntityView
                             }
                             else
                             {
-                                MenuIO.Alert("Ошибка", "Неверный формат текста", AlertButtons.OK);
+                                MenuIO?.Alert("Ошибка", "Неверный формат текста", AlertButtons.OK);
                             }
                         },
                         (error) =>
                         {
-                            MenuIO.Alert("Ошибка", error, AlertButtons.OK);
+                            MenuIO?.Alert("Ошибка", error, AlertButtons.OK);
                         });
                     });
 
