@@ -291,7 +291,7 @@ public class Maps : Navigator<MapsState>
                             // Top view, and takes no space otherwise.
                             if (State == MapsState.Top)
                             {
-                                if (FGUI.Button(win.Rect(rect.width / 2 - 60, rect.height - 40, 120, 30), "Загрузить ещё", ButtonStyle.Green))
+                                if (FGUI.Button(win.Rect(rect.width / 2 - 60, rect.height - 40, 120, 30), "Загрузить ещё", ButtonStyle.Green) && !Web.IsBusy)
                                 {
                                     GetMapsTop(CurrentCategory);
                                 }
@@ -365,7 +365,7 @@ public class Maps : Navigator<MapsState>
                 // The slider works in pairs, so the player count is always even, from 2 to 10. The
                 // float is truncated before it is doubled, so a slider value of 3.7 gives 6
                 // players.
-                PlayersInRoom = (byte)(GUI.HorizontalSlider(win.Rect(0, 30, win.Width, 30), PlayersInRoom / 2, 1, 5) * 2);
+                PlayersInRoom = (byte)((int)GUI.HorizontalSlider(win.Rect(0, 30, win.Width, 30), PlayersInRoom / 2, 1, 5) * 2);
 
                 if (FGUI.Button(win.Rect(win.Width / 2 - TopStep, win.Height - 40, 120, 40), "СОЗДАТЬ"))
                 {
@@ -473,7 +473,7 @@ public class Maps : Navigator<MapsState>
 
         if (hover || selected)
         {
-            DrawColor(new Rect(rect.x, rect.y, 5, rect.height), FGUIColors.Orange);
+            DrawColor(new Rect(0, 0, 5, rect.height), FGUIColors.Orange);
         }
 
         Color titleTextColor = FGUIColors.Parse(map.Color, FGUIColors.Gray);
