@@ -96,13 +96,20 @@ public class DebugConsoleTests
 {
     private static bool Listed(string text) => GUI.Screen.Any(c => c.Kind == "Label" && c.Text.Contains(text));
 
-    [Fact]
-    public void F4OpensTheLogClearEmptiesItAndBackquoteClosesIt()
+    /// <summary>A scene that holds the debug console alone, one frame run.</summary>
+    private static TestHost Console()
     {
-        using var host = new TestHost(App.TestScene, loadScene: false);
+        var host = new TestHost(App.TestScene, loadScene: false);
         Engine.RegisterScene(9, () => new GameObject("DebugConsole").AddComponent<DebugConsole>());
         Engine.LoadSceneNow(9);
         Engine.Frame();
+        return host;
+    }
+
+    [Fact]
+    public void F4OpensTheLogClearEmptiesItAndBackquoteClosesIt()
+    {
+        using var host = Console();
         Debug.Log("first line");
         Debug.LogWarning("a warning");
         TimeMachine.Start("nap");
@@ -125,10 +132,7 @@ public class DebugConsoleTests
     [Fact]
     public void CollapseFoldsRepeatsAndAClickedRowShowsItsStackTrace()
     {
-        using var host = new TestHost(App.TestScene, loadScene: false);
-        Engine.RegisterScene(9, () => new GameObject("DebugConsole").AddComponent<DebugConsole>());
-        Engine.LoadSceneNow(9);
-        Engine.Frame();
+        using var host = Console();
         TestHost.Press(KeyCode.F4);
         TestHost.Click("Clear");
         Debug.Log("again");
@@ -153,10 +157,7 @@ public class DebugConsoleTests
     [Fact]
     public void ANewLineScrollsTheLogToItsEndUnlessOlderLinesAreBeingRead()
     {
-        using var host = new TestHost(App.TestScene, loadScene: false);
-        Engine.RegisterScene(9, () => new GameObject("DebugConsole").AddComponent<DebugConsole>());
-        Engine.LoadSceneNow(9);
-        Engine.Frame();
+        using var host = Console();
         TestHost.Press(KeyCode.F4);
         TestHost.Click("Clear");
         for (var i = 1; i <= 100; i++) Debug.Log("line " + i);

@@ -62,19 +62,18 @@ namespace Forge
         }
 
         /// <summary>
-        /// Textures of collected styles. The finalizer thread may not destroy Unity objects, so it
-        /// leaves them here for the main thread, which destroys them in its next GetMainSprite.
+        /// Releases of collected styles' textures. The finalizer thread may not destroy Unity objects,
+        /// so it leaves them here for the main thread, which runs them in its next GetMainSprite.
         /// </summary>
-        private static readonly System.Collections.Concurrent.ConcurrentQueue<Texture> Released = new System.Collections.Concurrent.ConcurrentQueue<Texture>();
+        private static readonly System.Collections.Concurrent.ConcurrentQueue<Action> Released = new System.Collections.Concurrent.ConcurrentQueue<Action>();
 
         ~FGUIStyle()
         {
-            Released.Enqueue(mainSprite);
+            var sprite = mainSprite;
+            Released.Enqueue(() => UnityEngine.Object.Destroy(sprite));
             foreach (var spriteSet in SpriteSets.Values)
             {
-                Released.Enqueue(spriteSet.corner);
-                Released.Enqueue(spriteSet.left);
-                Released.Enqueue(spriteSet.top);
+                Released.Enqueue(spriteSet.Destroy);
             }
         }
 
@@ -152,9 +151,9 @@ namespace Forge
         /// </summary>
         public Texture GetMainSprite()
         {
-            while (Released.TryDequeue(out var released))
+            while (Released.TryDequeue(out var release))
             {
-                UnityEngine.Object.Destroy(released);
+                release();
             }
             if (mainSprite == null)
             {
