@@ -369,13 +369,16 @@ public class NetworkMenu : MonoBehaviourPunCallbacks
     public override void OnCreatedRoom()
     {
         Debug.Log("OnCreatedRoom");
-        // Creating a room also raises OnJoinedRoom, which loads the level for the creator too.
+        // Creating a room also raises OnJoinedRoom, which loads the level only for the others, so
+        // the creator (the master of the new room) loads it once, here.
+        PhotonNetwork.LoadLevel(2);
     }
 
     public override void OnJoinedRoom()
     {
         Debug.Log("OnJoinedRoom");
-        PhotonNetwork.LoadLevel(2);
+        if (!PhotonNetwork.IsMasterClient)
+            PhotonNetwork.LoadLevel(2);
     }
 
     public override void OnCreateRoomFailed(short returnCode, string message)

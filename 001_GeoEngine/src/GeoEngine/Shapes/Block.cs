@@ -408,8 +408,8 @@ namespace GeoEngine.Shapes
         private const int ShapeMask = 1;
 
         /// <summary>
-        /// Top = 0 keeps neighbours from treating this shape's top as a full face. All other sides
-        /// stay at 1, as on the cube.
+        /// Top = 0: this shape's top, at half height, is drawn whatever lies above it. All other sides
+        /// stay at 1, as on the cube: only a cube beside them hides them.
         /// </summary>
         private CullingSides sides = new CullingSides(1) { Top = 0 };
 
