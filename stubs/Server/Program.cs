@@ -25,14 +25,14 @@ static class Program
         return 0;
     }
 
-    /// <summary>The port of "Domain" in 001_GeoEngine/Resources/Dynamic/ForgeBuildSettings.json,
+    /// <summary>The port of "Domain" in Resources/Dynamic/ForgeBuildSettings.json,
     /// looked for upwards from the program's and the current directory; 8787 when not found.</summary>
     static int DefaultPort()
     {
         foreach (var start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
             for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
             {
-                var file = Path.Combine(dir.FullName, "001_GeoEngine", "Resources", "Dynamic", "ForgeBuildSettings.json");
+                var file = Path.Combine(dir.FullName, "Resources", "Dynamic", "ForgeBuildSettings.json");
                 if (!File.Exists(file)) continue;
                 var domain = (string)JsonNode.Parse(File.ReadAllText(file))?["Domain"] ?? "";
                 int colon = domain.LastIndexOf(':');
