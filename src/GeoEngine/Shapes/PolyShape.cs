@@ -111,32 +111,32 @@ namespace GeoEngine.Shapes
 
             // The seven cells checked are the neighbours that touch this corner, not counting the
             // block itself.
-            bool gx = chunk.IsAirNoSplit(x + directionX, y + directionY, z, ShapeMask);
-            bool bgx = chunk.IsAirNoSplit(x, y + directionY, z, ShapeMask);
-            bool bxz = chunk.IsAirNoSplit(x, y + directionY, z + directionZ, ShapeMask);
-            bool gxz = chunk.IsAirNoSplit(x + directionX, y + directionY, z + directionZ, ShapeMask);
-            bool bxt = chunk.IsAirNoSplit(x + directionX, y, z + directionZ, ShapeMask);
-            bool xt = chunk.IsAirNoSplit(x + directionX, y, z, ShapeMask);
-            bool gt = chunk.IsAirNoSplit(x, y, z + directionZ, ShapeMask);
+            bool airXY = chunk.IsAirNoSplit(x + directionX, y + directionY, z, ShapeMask);
+            bool airY = chunk.IsAirNoSplit(x, y + directionY, z, ShapeMask);
+            bool airYZ = chunk.IsAirNoSplit(x, y + directionY, z + directionZ, ShapeMask);
+            bool airXYZ = chunk.IsAirNoSplit(x + directionX, y + directionY, z + directionZ, ShapeMask);
+            bool airXZ = chunk.IsAirNoSplit(x + directionX, y, z + directionZ, ShapeMask);
+            bool airX = chunk.IsAirNoSplit(x + directionX, y, z, ShapeMask);
+            bool airZ = chunk.IsAirNoSplit(x, y, z + directionZ, ShapeMask);
 
             // When the four cells on a plane around the corner are air, that axis pulls in to 0.3.
-            if (gx && bgx && bxz && gxz) { nearCornerY = true; }
-            if (gx && xt && bxt && gxz) { nearCornerX = true; }
-            if (gt && bxt && bxz && gxz) { nearCornerZ = true; }
+            if (airXY && airY && airYZ && airXYZ) { nearCornerY = true; }
+            if (airXY && airX && airXZ && airXYZ) { nearCornerX = true; }
+            if (airZ && airXZ && airYZ && airXYZ) { nearCornerZ = true; }
 
             // A corner with one open corner cell and three open edges also halves both axes in
             // this plane, to 0.5.
-            if (gx && xt && bgx && bxt && bxz && gxz) {  // OneCorner and three edges
+            if (airXY && airX && airY && airXZ && airYZ && airXYZ) {  // OneCorner and three edges
                 farCornerX = true;
                 farCornerY = true;
             }
 
-            if (bxt && xt && gt && gx && bxz && gxz) {  // OneCorner and three edges
+            if (airXZ && airX && airZ && airXY && airYZ && airXYZ) {  // OneCorner and three edges
                 farCornerX = true;
                 farCornerZ = true;
             }
 
-            if (bxz && bgx && gt && gx && bxt && gxz) {  // OneCorner and three edges
+            if (airYZ && airY && airZ && airXY && airXZ && airXYZ) {  // OneCorner and three edges
                 farCornerY = true;
                 farCornerZ = true;
             }
