@@ -42,7 +42,7 @@ namespace GeoEngine.Shapes{
             // skipped.
             if(model.Any){
                 LightCharge charge = chunk.LightData.Get(x, y, z, rot);
-                Vector2 tryPos = TexturePacker.MainTileSet.GetTilePosition(block.ID, TileSet.Side.Default);
+                Vector2 side = TexturePacker.MainTileSet.GetTilePosition(block.ID, TileSet.Side.Default);
                 // Top and bottom both take the Top tile; the four sides take the Default tile.
                 Vector2 top = TexturePacker.MainTileSet.GetTilePosition(block.ID, TileSet.Side.Top);
                                     
@@ -79,7 +79,7 @@ namespace GeoEngine.Shapes{
                     TopRightBack,
                     TopRightForward,
                     BottomRightForward,
-                    tryPos,
+                    side,
                     rot,
                     UVProjections.Right,
                     charge.Right()
@@ -91,7 +91,7 @@ namespace GeoEngine.Shapes{
                     TopLeftForward,
                     TopLeftBack,
                     BottomLeftBack,
-                    tryPos,
+                    side,
                     rot,
                     UVProjections.Left,
                     charge.Left()
@@ -103,7 +103,7 @@ namespace GeoEngine.Shapes{
                     TopRightForward,
                     TopLeftForward,
                     BottomLeftForward,
-                    tryPos,
+                    side,
                     rot,
                     UVProjections.Front,
                     charge.Forward()
@@ -116,7 +116,7 @@ namespace GeoEngine.Shapes{
                     TopLeftBack,
                     TopRightBack,
                     BottomRightBack,
-                    tryPos,
+                    side,
                     rot,
                     UVProjections.Back,
                     charge.Back()

@@ -36,7 +36,7 @@ namespace GeoEngine.Shapes{
             // Light and tiles are fetched only when at least one face survives culling.
             if(model.Any){
                 LightCharge charge = chunk.LightData.Get(x, y, z, rot);
-                Vector2 tryPos = TexturePacker.MainTileSet.GetTilePosition(block.ID, TileSet.Side.Default);
+                Vector2 side = TexturePacker.MainTileSet.GetTilePosition(block.ID, TileSet.Side.Default);
                 // Top and bottom use the Top tile; sides use the Default tile.
                 Vector2 top = TexturePacker.MainTileSet.GetTilePosition(block.ID, TileSet.Side.Top);
                                     
@@ -71,7 +71,7 @@ namespace GeoEngine.Shapes{
                     TopRightBack,
                     TopRightForward,
                     BottomRightForward,
-                    tryPos,
+                    side,
                     rot,
                     UVProjections.Right,
                     charge.Right()
@@ -83,7 +83,7 @@ namespace GeoEngine.Shapes{
                     TopLeftForward,
                     TopLeftBack,
                     BottomLeftBack,
-                    tryPos,
+                    side,
                     rot,
                     UVProjections.Left,
                     charge.Left()
@@ -95,7 +95,7 @@ namespace GeoEngine.Shapes{
                     TopRightForward,
                     TopLeftForward,
                     BottomLeftForward,
-                    tryPos,
+                    side,
                     rot,
                     UVProjections.Front,
                     charge.Forward()
@@ -108,7 +108,7 @@ namespace GeoEngine.Shapes{
                     TopLeftBack,
                     TopRightBack,
                     BottomRightBack,
-                    tryPos,
+                    side,
                     rot,
                     UVProjections.Back,
                     charge.Back()

@@ -45,7 +45,7 @@ namespace GeoEngine.Shapes{
                 bool RightCorner = chunk.IsAir(x + rotation.rotX.x, y + rotation.rotX.y, z + rotation.rotX.z, cornerMask);
                 
                 
-                Vector2 tryPos = TexturePacker.MainTileSet.GetTilePosition(block.ID, TileSet.Side.Default);
+                Vector2 uv = TexturePacker.MainTileSet.GetTilePosition(block.ID, TileSet.Side.Default);
                                     
                 if(model.Bottom) context.AddQuad(
                     center, 
@@ -53,7 +53,7 @@ namespace GeoEngine.Shapes{
                     D1,
                     C1,
                     B1,
-                    tryPos,
+                    uv,
                     rot,
                     UVProjections.Bottom,
                     MeshData.DefaultLightColors
@@ -69,7 +69,7 @@ namespace GeoEngine.Shapes{
                         XX,
                         A2,
                         B1,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Right,
                         MeshData.DefaultLightColors
@@ -82,7 +82,7 @@ namespace GeoEngine.Shapes{
                         B2,
                         B2,
                         B1,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Right,
                         MeshData.DefaultLightColors
@@ -95,7 +95,7 @@ namespace GeoEngine.Shapes{
                         XX,
                         A2,
                         B2,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Back,
                         MeshData.DefaultLightColors
@@ -113,7 +113,7 @@ namespace GeoEngine.Shapes{
                         A2,
                         A2,
                         D1,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Left,
                         MeshData.DefaultLightColors
@@ -125,7 +125,7 @@ namespace GeoEngine.Shapes{
                             A2,
                             D2,
                             D1,
-                            tryPos,
+                            uv,
                             rot,
                             UVProjections.Left,
                             MeshData.DefaultLightColors
@@ -144,7 +144,7 @@ namespace GeoEngine.Shapes{
                         A2,
                         A2,
                         A1,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Front,
                         MeshData.DefaultLightColors
@@ -156,7 +156,7 @@ namespace GeoEngine.Shapes{
                         B2,
                         A2,
                         A1,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Front,
                         MeshData.DefaultLightColors
@@ -176,7 +176,7 @@ namespace GeoEngine.Shapes{
                         A2,
                         XX,
                         C1,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Back,
                         MeshData.DefaultLightColors
@@ -190,7 +190,7 @@ namespace GeoEngine.Shapes{
                         D2,
                         D2,
                         C1,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Back,
                         MeshData.DefaultLightColors
@@ -204,7 +204,7 @@ namespace GeoEngine.Shapes{
                         A2,
                         XX,
                         C1,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Right,
                         MeshData.DefaultLightColors

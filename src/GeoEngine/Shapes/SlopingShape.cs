@@ -38,7 +38,7 @@ namespace GeoEngine.Shapes{
             
             // Ramps are drawn with the default light colours, not the chunk light data.
             if(model.Any){
-                Vector2 tryPos = TexturePacker.MainTileSet.GetTilePosition(block.ID, TileSet.Side.Default);
+                Vector2 uv = TexturePacker.MainTileSet.GetTilePosition(block.ID, TileSet.Side.Default);
                 
                 // Top joins the mid-height back edge to the full-height front edge, giving the
                 // slope.
@@ -48,7 +48,7 @@ namespace GeoEngine.Shapes{
                     TopLeftForward, 
                     TopRightForward, 
                     TopRightBack, 
-                    tryPos, 
+                    uv, 
                     rot, 
                     UVProjections.Top,
                     MeshData.DefaultLightColors
@@ -59,7 +59,7 @@ namespace GeoEngine.Shapes{
                     BottomLeftBack,
                     BottomRightBack,
                     BottomRightForward,
-                    tryPos,
+                    uv,
                     rot,
                     UVProjections.Bottom,
                     MeshData.DefaultLightColors
@@ -72,7 +72,7 @@ namespace GeoEngine.Shapes{
                     TopRightBack,
                     TopRightForward,
                     BottomRightForward,
-                    tryPos,
+                    uv,
                     rot,
                     UVProjections.Right,
                     MeshData.DefaultLightColors
@@ -86,7 +86,7 @@ namespace GeoEngine.Shapes{
                     TopLeftForward,
                     TopLeftBack,
                     BottomLeftBack,
-                    tryPos,
+                    uv,
                     rot,
                     UVProjections.Left,
                     MeshData.DefaultLightColors
@@ -98,7 +98,7 @@ namespace GeoEngine.Shapes{
                     TopRightForward,
                     TopLeftForward,
                     BottomLeftForward,
-                    tryPos,
+                    uv,
                     rot,
                     UVProjections.Front,
                     MeshData.DefaultLightColors
@@ -113,7 +113,7 @@ namespace GeoEngine.Shapes{
                     TopLeftBack,
                     TopRightBack,
                     BottomRightBack,
-                    tryPos,
+                    uv,
                     rot,
                     UVProjections.Back,
                     MeshData.DefaultLightColors

@@ -67,7 +67,7 @@ namespace GeoEngine.Shapes{
                 bool RightCorner = chunk.IsAir(x + rotation.rotX.x, y + rotation.rotX.y, z + rotation.rotX.z, CornerMask);
                 
                 
-                Vector2 tryPos = TexturePacker.MainTileSet.GetTilePosition(block.ID, TileSet.Side.Default);
+                Vector2 uv = TexturePacker.MainTileSet.GetTilePosition(block.ID, TileSet.Side.Default);
                                     
                 if(model.Bottom) context.AddQuad(
                     center, 
@@ -75,7 +75,7 @@ namespace GeoEngine.Shapes{
                     G1,
                     E1,
                     C1,
-                    tryPos,
+                    uv,
                     rot,
                     UVProjections.Bottom,
                     MeshData.DefaultLightColors
@@ -90,7 +90,7 @@ namespace GeoEngine.Shapes{
                     A3,
                     B3,
                     K3,
-                    tryPos,
+                    uv,
                     rot,
                     UVProjections.Top,
                     MeshData.DefaultLightColors
@@ -102,7 +102,7 @@ namespace GeoEngine.Shapes{
                         K2,
                         D2,
                         E2,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Top,
                         MeshData.DefaultLightColors
@@ -117,7 +117,7 @@ namespace GeoEngine.Shapes{
                             B2,
                             C2,
                             D2,
-                            tryPos,
+                            uv,
                             rot,
                             UVProjections.Top,
                             MeshData.DefaultLightColors
@@ -129,7 +129,7 @@ namespace GeoEngine.Shapes{
                             B3,
                             C3,
                             D3,
-                            tryPos,
+                            uv,
                             rot,
                             UVProjections.Top,
                             MeshData.DefaultLightColors
@@ -145,7 +145,7 @@ namespace GeoEngine.Shapes{
                             H2,
                             K2,
                             F2,
-                            tryPos,
+                            uv,
                             rot,
                             UVProjections.Top,
                             MeshData.DefaultLightColors
@@ -157,7 +157,7 @@ namespace GeoEngine.Shapes{
                             H3,
                             K3,
                             F3,
-                            tryPos,
+                            uv,
                             rot,
                             UVProjections.Top,
                             MeshData.DefaultLightColors
@@ -173,7 +173,7 @@ namespace GeoEngine.Shapes{
                     C2,
                     A2,
                     A1,
-                    tryPos,
+                    uv,
                     rot,
                     UVProjections.Front,
                     MeshData.DefaultLightColors
@@ -185,7 +185,7 @@ namespace GeoEngine.Shapes{
                     B3,
                     A3,
                     A2,
-                    tryPos,
+                    uv,
                     rot,
                     UVProjections.Front,
                     MeshData.DefaultLightColors
@@ -204,7 +204,7 @@ namespace GeoEngine.Shapes{
                         G2,
                         E2,
                         E1,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Back,
                         MeshData.DefaultLightColors
@@ -217,7 +217,7 @@ namespace GeoEngine.Shapes{
                         H3,
                         K3,
                         K2,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Back,
                         MeshData.DefaultLightColors
@@ -231,7 +231,7 @@ namespace GeoEngine.Shapes{
                         G3,
                         F3,
                         F2,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Back,
                         MeshData.DefaultLightColors
@@ -243,7 +243,7 @@ namespace GeoEngine.Shapes{
                         H3,
                         G3,
                         G2,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Left,
                         MeshData.DefaultLightColors
@@ -255,7 +255,7 @@ namespace GeoEngine.Shapes{
                         F3,
                         K3,
                         K2,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Right,
                         MeshData.DefaultLightColors
@@ -272,7 +272,7 @@ namespace GeoEngine.Shapes{
                         E2,
                         C2,
                         C1,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Right,
                         MeshData.DefaultLightColors
@@ -285,7 +285,7 @@ namespace GeoEngine.Shapes{
                             K3,
                             B3,
                             B2,
-                            tryPos,
+                            uv,
                             rot,
                             UVProjections.Right,
                             MeshData.DefaultLightColors
@@ -297,7 +297,7 @@ namespace GeoEngine.Shapes{
                             D3,
                             C3,
                             C2,
-                            tryPos,
+                            uv,
                             rot,
                             UVProjections.Right,
                             MeshData.DefaultLightColors
@@ -311,7 +311,7 @@ namespace GeoEngine.Shapes{
                             K3,
                             D3,
                             D2,
-                            tryPos,
+                            uv,
                             rot,
                             UVProjections.Back,
                             MeshData.DefaultLightColors
@@ -323,7 +323,7 @@ namespace GeoEngine.Shapes{
                             C3,
                             B3,
                             B2,
-                            tryPos,
+                            uv,
                             rot,
                             UVProjections.Front,
                             MeshData.DefaultLightColors
@@ -340,7 +340,7 @@ namespace GeoEngine.Shapes{
                         A2,
                         G2,
                         G1,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Left,
                         MeshData.DefaultLightColors
@@ -352,7 +352,7 @@ namespace GeoEngine.Shapes{
                         A3,
                         H3,
                         H2,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Left,
                         MeshData.DefaultLightColors

@@ -44,7 +44,7 @@ namespace GeoEngine.Shapes{
             // Stairs are drawn with the default light colours, not the chunk light data.
             if(model.Any){
                 
-                Vector2 tryPos = TexturePacker.MainTileSet.GetTilePosition(block.ID, TileSet.Side.Default);
+                Vector2 uv = TexturePacker.MainTileSet.GetTilePosition(block.ID, TileSet.Side.Default);
 
                 if(model.Bottom) context.AddQuad(
                     center, 
@@ -52,7 +52,7 @@ namespace GeoEngine.Shapes{
                     BottomLeftBack,
                     BottomRightBack,
                     BottomRightForward,
-                    tryPos,
+                    uv,
                     rot,
                     UVProjections.Bottom,
                     MeshData.DefaultLightColors
@@ -64,7 +64,7 @@ namespace GeoEngine.Shapes{
                     TopRightForward,
                     TopLeftForward,
                     BottomLeftForward,
-                    tryPos,
+                    uv,
                     rot,
                     UVProjections.Front,
                     MeshData.DefaultLightColors
@@ -79,7 +79,7 @@ namespace GeoEngine.Shapes{
                         TopLeftForward,
                         TopRightForward,
                         TopRightMiddle,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Top,
                         MeshData.DefaultLightColors
@@ -91,7 +91,7 @@ namespace GeoEngine.Shapes{
                         MiddleLeft,
                         MiddleRight,
                         MiddleRightBack,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Top,
                         MeshData.DefaultLightColors
@@ -107,7 +107,7 @@ namespace GeoEngine.Shapes{
                         MiddleLeftBack,
                         MiddleRightBack,
                         BottomRightBack,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Back,
                         MeshData.DefaultLightColors
@@ -119,7 +119,7 @@ namespace GeoEngine.Shapes{
                         TopLeftMiddle,
                         TopRightMiddle,
                         MiddleRight,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Back,
                         MeshData.DefaultLightColors
@@ -136,7 +136,7 @@ namespace GeoEngine.Shapes{
                         TopRightMiddle,
                         TopRightForward,
                         BottomRightForward,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Right,
                         MeshData.DefaultLightColors
@@ -148,7 +148,7 @@ namespace GeoEngine.Shapes{
                         MiddleRightBack,
                         MiddleRight,
                         BottomRightMiddle,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Right,
                         MeshData.DefaultLightColors
@@ -162,7 +162,7 @@ namespace GeoEngine.Shapes{
                         TopLeftForward,
                         TopLeftMiddle,
                         BottomLeftMiddle,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Left,
                         MeshData.DefaultLightColors
@@ -174,7 +174,7 @@ namespace GeoEngine.Shapes{
                         MiddleLeft,
                         MiddleLeftBack,
                         BottomLeftBack,
-                        tryPos,
+                        uv,
                         rot,
                         UVProjections.Left,
                         MeshData.DefaultLightColors
