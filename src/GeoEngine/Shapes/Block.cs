@@ -28,18 +28,18 @@ namespace GeoEngine.Shapes
         /// Top ring at y = 0.5, in the same order as the bottom ring. Side quads pair each of these
         /// with the bottom point at the same angle.
         /// </summary>
-        protected UnityEngine.Vector3 lh = new UnityEngine.Vector3(-0.5f, 0.5f, 0f); // L
-        protected UnityEngine.Vector3 li = new UnityEngine.Vector3(-0.433f, 0.5f, 0.25f); // LLF
-        protected UnityEngine.Vector3 lj = new UnityEngine.Vector3(-0.25f, 0.5f, 0.433f); // LF
-        protected UnityEngine.Vector3 lk = new UnityEngine.Vector3(0f, 0.5f, 0.5f); // F
-        protected UnityEngine.Vector3 ll = new UnityEngine.Vector3(0.25f, 0.5f, 0.433f); // RF
-        protected UnityEngine.Vector3 lm = new UnityEngine.Vector3(0.433f, 0.5f, 0.25f); // RRF
-        protected UnityEngine.Vector3 ln = new UnityEngine.Vector3(0.5f, 0.5f, 0f); // R
-        protected UnityEngine.Vector3 lo = new UnityEngine.Vector3(0.433f, 0.5f, -0.25f); // RRB
-        protected UnityEngine.Vector3 lp = new UnityEngine.Vector3(0.25f, 0.5f, -0.433f); // RB
-        protected UnityEngine.Vector3 lq = new UnityEngine.Vector3(0f, 0.5f, -0.5f); // B
-        protected UnityEngine.Vector3 lr = new UnityEngine.Vector3(-0.25f, 0.5f, -0.433f); // LB
-        protected UnityEngine.Vector3 ls = new UnityEngine.Vector3(-0.433f, 0.5f, -0.25f); // LLB
+        protected UnityEngine.Vector3 TopA = new UnityEngine.Vector3(-0.5f, 0.5f, 0f); // L
+        protected UnityEngine.Vector3 TopB = new UnityEngine.Vector3(-0.433f, 0.5f, 0.25f); // LLF
+        protected UnityEngine.Vector3 TopC = new UnityEngine.Vector3(-0.25f, 0.5f, 0.433f); // LF
+        protected UnityEngine.Vector3 TopD = new UnityEngine.Vector3(0f, 0.5f, 0.5f); // F
+        protected UnityEngine.Vector3 TopE = new UnityEngine.Vector3(0.25f, 0.5f, 0.433f); // RF
+        protected UnityEngine.Vector3 TopF = new UnityEngine.Vector3(0.433f, 0.5f, 0.25f); // RRF
+        protected UnityEngine.Vector3 TopG = new UnityEngine.Vector3(0.5f, 0.5f, 0f); // R
+        protected UnityEngine.Vector3 TopH = new UnityEngine.Vector3(0.433f, 0.5f, -0.25f); // RRB
+        protected UnityEngine.Vector3 TopI = new UnityEngine.Vector3(0.25f, 0.5f, -0.433f); // RB
+        protected UnityEngine.Vector3 TopJ = new UnityEngine.Vector3(0f, 0.5f, -0.5f); // B
+        protected UnityEngine.Vector3 TopK = new UnityEngine.Vector3(-0.25f, 0.5f, -0.433f); // LB
+        protected UnityEngine.Vector3 TopL = new UnityEngine.Vector3(-0.433f, 0.5f, -0.25f); // LLB
 
         protected const float V = 0.5f; // radius of the circle of the shape wall
         /// <summary>
@@ -53,7 +53,7 @@ namespace GeoEngine.Shapes
         /// Only Top and Bottom are set to 1 here. CubeShape passes 1 for every side, so the roll is
         /// culled by neighbours differently from a full cube.
         /// </summary>
-        protected CullingSides lt = new CullingSides()
+        protected CullingSides rollSides = new CullingSides()
         {
             Top = 1,
             Bottom = 1,
@@ -74,7 +74,7 @@ namespace GeoEngine.Shapes
             var rotationModel = new RotationModel(rotor);
             // The culling model works on the rotated frame, so after rotation the Top/Right/...
             // flags refer to the shape's own faces.
-            var cullingModel = new CullingModel(x, y, z, chunk, rotationModel, lt);
+            var cullingModel = new CullingModel(x, y, z, chunk, rotationModel, rollSides);
 
             // When no face is visible, nothing is looked up or emitted for this block.
             if (cullingModel.Any)
@@ -92,11 +92,11 @@ namespace GeoEngine.Shapes
                 if (cullingModel.Top)
                 {
                     // Roll faces use the default light colours rather than sampled chunk light.
-                    context.AddQuad(center, ls, lj, lm, lp, topUV, rotor, UVProjections.Top, MeshData.DefaultLightColors);
-                    context.AddQuad(center, lh, li, lj, ls, topUV, rotor, UVProjections.Top, MeshData.DefaultLightColors);
-                    context.AddQuad(center, lj, lk, ll, lm, topUV, rotor, UVProjections.Top, MeshData.DefaultLightColors);
-                    context.AddQuad(center, lm, ln, lo, lp, topUV, rotor, UVProjections.Top, MeshData.DefaultLightColors);
-                    context.AddQuad(center, lp, lq, lr, ls, topUV, rotor, UVProjections.Top, MeshData.DefaultLightColors);
+                    context.AddQuad(center, TopL, TopC, TopF, TopI, topUV, rotor, UVProjections.Top, MeshData.DefaultLightColors);
+                    context.AddQuad(center, TopA, TopB, TopC, TopL, topUV, rotor, UVProjections.Top, MeshData.DefaultLightColors);
+                    context.AddQuad(center, TopC, TopD, TopE, TopF, topUV, rotor, UVProjections.Top, MeshData.DefaultLightColors);
+                    context.AddQuad(center, TopF, TopG, TopH, TopI, topUV, rotor, UVProjections.Top, MeshData.DefaultLightColors);
+                    context.AddQuad(center, TopI, TopJ, TopK, TopL, topUV, rotor, UVProjections.Top, MeshData.DefaultLightColors);
                 }
 
                 if (cullingModel.Bottom)
@@ -114,32 +114,32 @@ namespace GeoEngine.Shapes
                 // A..C plus L..A, Front C..F, and Back I..L.
                 if (cullingModel.Right)
                 {
-                    context.AddQuad(center, G0, ln, lm, F0, rightUV, rotor, UVProjections.Right, MeshData.DefaultLightColors);
-                    context.AddQuad(center, H0, lo, ln, G0, rightUV, rotor, UVProjections.Right, MeshData.DefaultLightColors);
-                    context.AddQuad(center, I0, lp, lo, H0, rightUV, rotor, UVProjections.Right, MeshData.DefaultLightColors);
+                    context.AddQuad(center, G0, TopG, TopF, F0, rightUV, rotor, UVProjections.Right, MeshData.DefaultLightColors);
+                    context.AddQuad(center, H0, TopH, TopG, G0, rightUV, rotor, UVProjections.Right, MeshData.DefaultLightColors);
+                    context.AddQuad(center, I0, TopI, TopH, H0, rightUV, rotor, UVProjections.Right, MeshData.DefaultLightColors);
                 }
 
                 if (cullingModel.Left)
                 {
-                    // The first quad wraps around the ring from L0/ls back to A0/lh, closing the
+                    // The first quad wraps around the ring from L0/TopL back to A0/TopA, closing the
                     // circle.
-                    context.AddQuad(center, A0, lh, ls, L0, leftUV, rotor, UVProjections.Left, MeshData.DefaultLightColors);
-                    context.AddQuad(center, B0, li, lh, A0, leftUV, rotor, UVProjections.Left, MeshData.DefaultLightColors);
-                    context.AddQuad(center, C0, lj, li, B0, leftUV, rotor, UVProjections.Left, MeshData.DefaultLightColors);
+                    context.AddQuad(center, A0, TopA, TopL, L0, leftUV, rotor, UVProjections.Left, MeshData.DefaultLightColors);
+                    context.AddQuad(center, B0, TopB, TopA, A0, leftUV, rotor, UVProjections.Left, MeshData.DefaultLightColors);
+                    context.AddQuad(center, C0, TopC, TopB, B0, leftUV, rotor, UVProjections.Left, MeshData.DefaultLightColors);
                 }
 
                 if (cullingModel.Front)
                 {
-                    context.AddQuad(center, D0, lk, lj, C0, frontUV, rotor, UVProjections.Front, MeshData.DefaultLightColors);
-                    context.AddQuad(center, E0, ll, lk, D0, frontUV, rotor, UVProjections.Front, MeshData.DefaultLightColors);
-                    context.AddQuad(center, F0, lm, ll, E0, frontUV, rotor, UVProjections.Front, MeshData.DefaultLightColors);
+                    context.AddQuad(center, D0, TopD, TopC, C0, frontUV, rotor, UVProjections.Front, MeshData.DefaultLightColors);
+                    context.AddQuad(center, E0, TopE, TopD, D0, frontUV, rotor, UVProjections.Front, MeshData.DefaultLightColors);
+                    context.AddQuad(center, F0, TopF, TopE, E0, frontUV, rotor, UVProjections.Front, MeshData.DefaultLightColors);
                 }
 
                 if (cullingModel.Back)
                 {
-                    context.AddQuad(center, J0, lq, lp, I0, backUV, rotor, UVProjections.Back, MeshData.DefaultLightColors);
-                    context.AddQuad(center, K0, lr, lq, J0, backUV, rotor, UVProjections.Back, MeshData.DefaultLightColors);
-                    context.AddQuad(center, L0, ls, lr, K0, backUV, rotor, UVProjections.Back, MeshData.DefaultLightColors);
+                    context.AddQuad(center, J0, TopJ, TopI, I0, backUV, rotor, UVProjections.Back, MeshData.DefaultLightColors);
+                    context.AddQuad(center, K0, TopK, TopJ, J0, backUV, rotor, UVProjections.Back, MeshData.DefaultLightColors);
+                    context.AddQuad(center, L0, TopL, TopK, K0, backUV, rotor, UVProjections.Back, MeshData.DefaultLightColors);
                 }
             }
         }
