@@ -11,7 +11,7 @@ namespace GeoEngine.Serializing
         /// Local x, y, z (0..15 each), then ID, Shape (World.MAX_SHAPES_COUNT) and Rotation
         /// (an index into World.BlockRotations, which has 12 entries).
         /// </summary>
-        private static readonly int[] Radices = { 16, 16, 16, 256, World.MAX_SHAPES_COUNT, 16 };
+        private static readonly int[] Radices = { World.CHUNK_SIZE, World.CHUNK_SIZE, World.CHUNK_SIZE, 256, World.MAX_SHAPES_COUNT, 16 };
 
         public ShortOffset3 Position;
         public Block Block;
