@@ -30,9 +30,9 @@ namespace SkyEngine
             }
         }
 
-        void Spawn(int c)
+        void Spawn(int roll)
         {
-            if (c == 1)
+            if (roll == 1)
             {
                 // Jitters only x by up to 0.6 either way.
                 Vector3 pos = new Vector3(transform.position.x + Random.Range(-0.6f, 0.6f), transform.position.y, transform.position.z);
