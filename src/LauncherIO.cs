@@ -30,7 +30,7 @@ public class LauncherIO : MonoBehaviour
 
         if (Global.isGameReady && DynamicResourcesLoader.IsDone && !menuRequested) {
             menuRequested = true;
-            Helpers.LoadScene(1);
+            Helpers.LoadScene(App.MenuScene);
         }
     }
 
@@ -51,7 +51,7 @@ public class LauncherIO : MonoBehaviour
             System.Action OnAuthRestart = () => {
                 Global.isGameError = false;
                 Secure.CallAuthData();
-                Helpers.LoadScene(0);
+                Helpers.LoadScene(App.LauncherScene);
             };
             
             UI.BeginWindow(400, 170, "Ошибка получения данных", OnAuthRestart);

@@ -180,7 +180,7 @@ public class UserExtraData
                     data.Experience++;
 
                 // Average FPS is recorded only while scene index 2 is loaded.
-                if (Helpers.CurrentScene == 2)
+                if (Helpers.CurrentScene == App.GameScene)
                     data.FPSAverage = FPS.GetAvarageFPS();
 
                 if (Global.User.Coins > data.CoinsMax)
