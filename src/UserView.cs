@@ -124,67 +124,67 @@ public class UserView : IEntityView
             {
                 float y = 0;
 
-                var rect1 = new Rect(0, y, win.ContentWidth, 110 + win.Padding);
+                var headerRect = new Rect(0, y, win.ContentWidth, 110 + win.Padding);
                 y += 110 + win.Padding;
 
-                var rect2 = new Rect(0, y, win.ContentWidth, 60);
+                var statsRect = new Rect(0, y, win.ContentWidth, 60);
                 y += 60;
 
-                var rect3 = new Rect(0, y, win.ContentWidth, win.Height + win.Padding - y);
+                var infoRect = new Rect(0, y, win.ContentWidth, win.Height + win.Padding - y);
 
                 var bgColor = FGUIColors.Parse(User.Card.color, FGUIColors.Orange);
-                FGUI.DrawColor(rect1, bgColor);
+                FGUI.DrawColor(headerRect, bgColor);
 
-                GUI.BeginGroup(rect1);
+                GUI.BeginGroup(headerRect);
                 FGUI.Draw(win.Rect(win.Width / 2 - 30, 10, 60, 60), User.Card.GetAvatar());
                 string nickname = Helpers.StripTags(User.Nickname);
 
                 var NicknameStyle = FGUIStyles.LabelMiddleCenter;
                 var size = FGUI.CalcSize(NicknameStyle, nickname);
                 var rect = win.Rect(win.Width / 2 - size.x / 2, 70, size.x, 30);
-                Color color = new Color(0,0,0, 0.4f);
-                FGUI.LabelOutline(rect, nickname, NicknameStyle, color);
+                Color shadowColor = new Color(0,0,0, 0.4f);
+                FGUI.LabelOutline(rect, nickname, NicknameStyle, shadowColor);
                 FGUI.Label(rect, nickname, NicknameStyle);
 
                 if(User.Card.vip)
-                    NicknameUI.DrawBadge("VIP", rect, 6, FGUIColors.Orange, Color.white, color, NicknameStyle);
+                    NicknameUI.DrawBadge("VIP", rect, 6, FGUIColors.Orange, Color.white, shadowColor, NicknameStyle);
 
                 var clientID = ClientUserID.Parse(User.ID);
                 if (clientID.Platform == "vk")
                 {
-                    if (FGUI.Button(new Rect(rect1.width - 40, rect1.height - 40, 35, 35), "VK", ButtonStyle.White))
+                    if (FGUI.Button(new Rect(headerRect.width - 40, headerRect.height - 40, 35, 35), "VK", ButtonStyle.White))
                     {
                         Application.OpenURL("https://vk.com/id" + clientID.ID);
                     }
                 }
                 GUI.EndGroup();
 
-                FGUI.DrawColor(rect2, bgColor);
-                FGUI.DrawColor(rect2, color);
-                EntityViewsCore.DrawStats(rect2, Stats);
+                FGUI.DrawColor(statsRect, bgColor);
+                FGUI.DrawColor(statsRect, shadowColor);
+                EntityViewsCore.DrawStats(statsRect, Stats);
 
                 if (InfoState == ProfileInfoState.Maps)
                 {
-                    var listSize = new Vector2(rect3.width, 65);
+                    var listSize = new Vector2(infoRect.width, 65);
                     if (User.Maps.Length > 0)
                     {
-                        FGUI.ListScrollView(rect3, ref ScrollOffset, listSize, User.Maps,
+                        FGUI.ListScrollView(infoRect, ref ScrollOffset, listSize, User.Maps,
                             state => Maps.DrawMap(MenuIO, state.rect, state.item, ref SelectedMap)
                         );
                     }
                     else
                     {
-                        FGUI.Label(rect3, "Нет опубликованных карт", FGUIStyles.LabelMiddleCenter);
+                        FGUI.Label(infoRect, "Нет опубликованных карт", FGUIStyles.LabelMiddleCenter);
                     }
                 }
 
                 if (InfoState == ProfileInfoState.About)
                 {
-                    GUI.BeginGroup(rect3);
+                    GUI.BeginGroup(infoRect);
 
-                    var dsr = new Rect(0, 0, rect3.width, rect3.height - 40);
+                    var descriptionRect = new Rect(0, 0, infoRect.width, infoRect.height - 40);
 
-                    Description.Draw(dsr, User.Profile.Bio, User.IsOwned(), () =>
+                    Description.Draw(descriptionRect, User.Profile.Bio, User.IsOwned(), () =>
                     {
                         APIMethods.SetUserBio(User.Profile, Description.Value, (result)=>
                         {
@@ -203,9 +203,9 @@ public class UserView : IEntityView
                         });
                     });
 
-                    var cu = FGUIColors.Parse("#888");
+                    var labelColor = FGUIColors.Parse("#888");
                     var idSize = FGUI.CalcSize(GUI.skin.label, User.ID);
-                    FGUI.Label(new Rect(10, rect3.height - 30, idSize.x, 30), User.ID, FGUIStyles.LabelMiddleCenter, cu);
+                    FGUI.Label(new Rect(10, infoRect.height - 30, idSize.x, 30), User.ID, FGUIStyles.LabelMiddleCenter, labelColor);
 
                     GUI.EndGroup();
                 }
