@@ -252,8 +252,7 @@ public class UserView : IEntityView
 
     public static Rect DrawTable(Rect rect, TableRow[] rows)
     {
-        var skin = GUI.skin.label;
-        GUIStyle style = new GUIStyle(skin);
+        GUIStyle style = new GUIStyle(GUI.skin.label);
 
         float y = 0;
 
