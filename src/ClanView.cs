@@ -148,8 +148,8 @@ public class ClanView : IEntityView {
                     FGUI.DrawColor(ownerNickRect, FGUIColors.TransparentHover);
 
                     if (UI.Click(ownerNickRect)) {
-                        APIMethods.GetUser(Clan.Owner, (profile_) => {
-                            MenuIO.Nav(new UserView(profile_, MenuIO));
+                        APIMethods.GetUser(Clan.Owner, (user) => {
+                            MenuIO.Nav(new UserView(user, MenuIO));
                         }, (error) => MenuIO.Alert("Ошибка получения профиля", error));
                     }
                 }

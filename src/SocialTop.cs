@@ -274,9 +274,9 @@ public class SocialTop
                 {
                     // The click fetches the full user before navigating. A failure shows an alert
                     // instead.
-                    APIMethods.GetUser(profile.ID, (profile_) =>
+                    APIMethods.GetUser(profile.ID, (user) =>
                     {
-                        MenuIO.Nav(new UserView(profile_, MenuIO));
+                        MenuIO.Nav(new UserView(user, MenuIO));
                     }, (error) =>
                     {
                         MenuIO.Alert("Ошибка получения профиля", error, AlertButtons.OK);
@@ -342,9 +342,9 @@ public class SocialTop
             DrawColor(hoverRect, FGUIColors.TransparentHover);
             if (UI.Click(hoverRect))
             {
-                WebAPI.Clans.Get(clan.ID, (clan_) =>
+                WebAPI.Clans.Get(clan.ID, (loadedClan) =>
                 {
-                    MenuIO.Nav(new ClanView(clan_, MenuIO));
+                    MenuIO.Nav(new ClanView(loadedClan, MenuIO));
                 }, (error) =>
                 {
                     MenuIO.Alert("Ошибка получения клана", error, AlertButtons.OK);

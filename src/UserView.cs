@@ -78,7 +78,7 @@ public class UserView : IEntityView
                     items.Add(new MenuItem("Клан " + clanName, () =>
                     {
                         WebAPI.Clans.Get(clanID,
-                            (clan_) => { MenuIO.Nav(new ClanView(clan_, MenuIO)); },
+                            (clan) => { MenuIO.Nav(new ClanView(clan, MenuIO)); },
                             (error)=>
                             {
                                 MenuIO.Alert(
