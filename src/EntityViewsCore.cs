@@ -80,14 +80,14 @@ public class EntityViewsCore {
 
             Rect rect = new Rect(x, y, width - padding, height);
             Rect iconRect = new Rect(rect.x, rect.y, rect.width, rect.height * 0.6666666f);
-            Rect texteRect = new Rect(rect.x, rect.y + iconRect.height, rect.width, rect.height - iconRect.height);
-            Rect textRect = new Rect(iconRect.center.x - padding, iconRect.center.y - padding, padding * 2, padding * 2);
+            Rect textRect = new Rect(rect.x, rect.y + iconRect.height, rect.width, rect.height - iconRect.height);
+            Rect iconImageRect = new Rect(iconRect.center.x - padding, iconRect.center.y - padding, padding * 2, padding * 2);
 
             FGUI.DrawColor(rect, Color.white, 8, 1);
-            FGUI.Draw(textRect, stat.icon);
-            FGUI.Label(texteRect, stat.text, FGUIStyles.LabelSmallMiddleCenter, Color.white);
+            FGUI.Draw(iconImageRect, stat.icon);
+            FGUI.Label(textRect, stat.text, FGUIStyles.LabelSmallMiddleCenter, Color.white);
             FGUI.Tooltip(iconRect, stat.iconTooltip, TooltipSide.Top);
-            FGUI.Tooltip(texteRect, stat.tooltip);
+            FGUI.Tooltip(textRect, stat.tooltip);
         }
     }
 }
