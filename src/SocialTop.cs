@@ -112,12 +112,12 @@ public class SocialTop
                 {
                     var headerHeight = 30f;
                     var listRect = new Rect(0, headerHeight, win.ContentWidth, win.Height + win.Padding - headerHeight);
-                    var viewRect = new Vector2(listRect.width, 40);
+                    var itemSize = new Vector2(listRect.width, 40);
 
                     DrawHeader(new Rect(0, 0, win.ContentWidth, headerHeight), usersHeaderColumns);
                     // Rows are 40 high and take the full list width. The header band of
                     // headerHeight is reserved above them.
-                    ListScrollView(listRect, ref ScrollOffset, viewRect, profiles, state =>
+                    ListScrollView(listRect, ref ScrollOffset, itemSize, profiles, state =>
                     {
                         // Rank is 1-based, so the first loaded player is place 1.
                         var place = profiles.IndexOf(state.item) + 1;
@@ -147,10 +147,10 @@ public class SocialTop
                 {
                     var headerHeight = 30f;
                     var listRect = new Rect(0, headerHeight, win.ContentWidth, win.Height + win.Padding - headerHeight);
-                    var viewRect = new Vector2(listRect.width, 40);
+                    var itemSize = new Vector2(listRect.width, 40);
 
                     DrawHeader(new Rect(0, 0, win.ContentWidth, headerHeight), clansHeaderColumns);
-                    ListScrollView(listRect, ref ScrollOffset, viewRect, clans, state =>
+                    ListScrollView(listRect, ref ScrollOffset, itemSize, clans, state =>
                     {
                         var place = clans.IndexOf(state.item) + 1;
                         return DrawClan(MenuIO, place, state.item, state.rect);
