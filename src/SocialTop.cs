@@ -296,7 +296,7 @@ public class SocialTop
         if (place <= limit)
         {
             var placeRect = new Rect(x, rect.height / 2 - 8, 28, 16);
-            var color = FGUIColors.LerpHSV(FGUIColors.Red, FGUIColors.Blue, (float)place / limit);
+            var color = FGUIColors.LerpHSV(FGUIColors.Red, FGUIColors.Blue, place / limit);
             // Shifts the name right by the 28-wide badge plus a 5 gap.
             x += 33;
             DrawColor(placeRect, color, radius: 10);
@@ -358,7 +358,7 @@ public class SocialTop
         if (place <= limit)
         {
             var placeRect = new Rect(x, rect.height / 2 - 8, 28, 16);
-            var color = FGUIColors.LerpHSV(FGUIColors.Red, FGUIColors.Blue, (float)place / limit);
+            var color = FGUIColors.LerpHSV(FGUIColors.Red, FGUIColors.Blue, place / limit);
             x += 33;
             DrawColor(placeRect, color, radius: 10);
             Label(placeRect, place.ToString(), FGUIStyles.LabelSmallMiddleCenter, FGUIColors.White);
