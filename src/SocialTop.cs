@@ -42,10 +42,10 @@ public class SocialTop
     /// </summary>
     public void LoadProfiles()
     {
-        APIMethods.GetUsersTop(100, profilesOffset, (r) =>
+        APIMethods.GetUsersTop(100, profilesOffset, (page) =>
         {
-            profiles.AddRange(r);
-            profilesOffset += r.Length;
+            profiles.AddRange(page);
+            profilesOffset += page.Length;
         });
     }
     /// <summary>
@@ -53,10 +53,10 @@ public class SocialTop
     /// </summary>
     public void LoadClans()
     {
-        WebAPI.Clans.GetTop(100, clansOffset, (r) =>
+        WebAPI.Clans.GetTop(100, clansOffset, (page) =>
        {
-           clans.AddRange(r);
-           clansOffset += r.Length;
+           clans.AddRange(page);
+           clansOffset += page.Length;
        });
     }
 
