@@ -141,10 +141,10 @@ public class UpdaterCore
     public void Download(string address, string fileName, Action<UnityWebRequest> onDone, Action<string> onError)
     {
         Web.InitInteraction();
-        Web.Interaction.StartCoroutine(DownloadRountine(address, fileName, onDone, onError));
+        Web.Interaction.StartCoroutine(DownloadRoutine(address, fileName, onDone, onError));
     }
 
-    public IEnumerator DownloadRountine(string uri, string fileName, Action<UnityWebRequest> onDone, Action<string> onError)
+    public IEnumerator DownloadRoutine(string uri, string fileName, Action<UnityWebRequest> onDone, Action<string> onError)
     {
         using(UnityWebRequest www = UnityWebRequest.Get(uri))
         {
