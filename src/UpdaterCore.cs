@@ -89,7 +89,7 @@ public class UpdaterCore
             return;
         }
 
-        Download(InstallerURL, destPath, onDone =>
+        Download(InstallerURL, destPath, request =>
         {
             UnityEngine.Debug.Log("Download complete!");
             if (File.Exists(destPath))
