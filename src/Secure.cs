@@ -195,10 +195,10 @@ public struct ClientUserID
     public static ClientUserID Parse(string userID)
     {
         userID = userID != "" ? userID : "std_0";
-        var vector = userID.Split('_');
+        var parts = userID.Split('_');
 
         // Expects at least one '_'; text after a second '_' is dropped, and an ID without one
         // throws IndexOutOfRangeException.
-        return new ClientUserID() { ID = vector[1], Platform = vector[0] };
+        return new ClientUserID() { ID = parts[1], Platform = parts[0] };
     }
 }
