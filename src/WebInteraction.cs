@@ -26,10 +26,10 @@ public class WebInteraction : MonoBehaviour
 			string argument = args[1];
 			if(target == "map")
 			{
-				int map = 0;
-				if(int.TryParse(argument, out map))
+				int mapID = 0;
+				if(int.TryParse(argument, out mapID))
 				{
-					Global.NeedleMapID = map;
+					Global.NeedleMapID = mapID;
 				}
 			}
 		}
