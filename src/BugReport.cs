@@ -40,8 +40,8 @@ public class BugReport
 			GUI.enabled = this.title.Length > 10 && this.message.Length > 20;
 			if (FGUI.Button(win.Rect(win.Width / 2 - 50, win.Height - 40, 100, 40), "ОТПРАВИТЬ", null, null))
 			{
-				string message = this.title + "\n----------------------------------------\n" + this.message;
-				WebAPI.Bugs.Report("HUMAN", message, delegate(bool state)
+				string report = this.title + "\n----------------------------------------\n" + this.message;
+				WebAPI.Bugs.Report("HUMAN", report, delegate(bool state)
 				{
 					if (state)
 					{
