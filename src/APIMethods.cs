@@ -805,7 +805,7 @@ public class APIMethods
 
     public static void GetChangeLog(Action<ChangeLogVersion[]> result)
     {
-        Web.CallMethod("utils.getChangeLog", new Dictionary<string, string>() {  }, new Action<string>((data) =>
+        Web.CallMethod("utils.getChangeLog", new Dictionary<string, string>() {  }, (data) =>
         {
             try
             {
@@ -818,6 +818,6 @@ public class APIMethods
             {
                 Debug.Log(e);
             }
-        }));
+        });
     }
 }
