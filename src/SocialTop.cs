@@ -42,10 +42,10 @@ public class SocialTop
     /// </summary>
     public void LoadProfiles()
     {
-        APIMethods.GetUsersTop(100, profilesOffset, (r) =>
+        APIMethods.GetUsersTop(100, profilesOffset, (page) =>
         {
-            profiles.AddRange(r);
-            profilesOffset += r.Length;
+            profiles.AddRange(page);
+            profilesOffset += page.Length;
         });
     }
     /// <summary>
@@ -53,10 +53,10 @@ public class SocialTop
     /// </summary>
     public void LoadClans()
     {
-        WebAPI.Clans.GetTop(100, clansOffset, (r) =>
+        WebAPI.Clans.GetTop(100, clansOffset, (page) =>
        {
-           clans.AddRange(r);
-           clansOffset += r.Length;
+           clans.AddRange(page);
+           clansOffset += page.Length;
        });
     }
 
@@ -112,12 +112,12 @@ public class SocialTop
                 {
                     var headerHeight = 30f;
                     var listRect = new Rect(0, headerHeight, win.ContentWidth, win.Height + win.Padding - headerHeight);
-                    var viewRect = new Vector2(listRect.width, 40);
+                    var itemSize = new Vector2(listRect.width, 40);
 
                     DrawHeader(new Rect(0, 0, win.ContentWidth, headerHeight), usersHeaderColumns);
                     // Rows are 40 high and take the full list width. The header band of
                     // headerHeight is reserved above them.
-                    ListScrollView(listRect, ref ScrollOffset, viewRect, profiles, state =>
+                    ListScrollView(listRect, ref ScrollOffset, itemSize, profiles, state =>
                     {
                         // Rank is 1-based, so the first loaded player is place 1.
                         var place = profiles.IndexOf(state.item) + 1;
@@ -147,10 +147,10 @@ public class SocialTop
                 {
                     var headerHeight = 30f;
                     var listRect = new Rect(0, headerHeight, win.ContentWidth, win.Height + win.Padding - headerHeight);
-                    var viewRect = new Vector2(listRect.width, 40);
+                    var itemSize = new Vector2(listRect.width, 40);
 
                     DrawHeader(new Rect(0, 0, win.ContentWidth, headerHeight), clansHeaderColumns);
-                    ListScrollView(listRect, ref ScrollOffset, viewRect, clans, state =>
+                    ListScrollView(listRect, ref ScrollOffset, itemSize, clans, state =>
                     {
                         var place = clans.IndexOf(state.item) + 1;
                         return DrawClan(MenuIO, place, state.item, state.rect);
@@ -274,9 +274,9 @@ public class SocialTop
                 {
                     // The click fetches the full user before navigating. A failure shows an alert
                     // instead.
-                    APIMethods.GetUser(profile.ID, (profile_) =>
+                    APIMethods.GetUser(profile.ID, (user) =>
                     {
-                        MenuIO.Nav(new UserView(profile_, MenuIO));
+                        MenuIO.Nav(new UserView(user, MenuIO));
                     }, (error) =>
                     {
                         MenuIO.Alert("Ошибка получения профиля", error, AlertButtons.OK);
@@ -296,7 +296,7 @@ public class SocialTop
         if (place <= limit)
         {
             var placeRect = new Rect(x, rect.height / 2 - 8, 28, 16);
-            var color = FGUIColors.LerpHSV(FGUIColors.Red, FGUIColors.Blue, (float)place / limit);
+            var color = FGUIColors.LerpHSV(FGUIColors.Red, FGUIColors.Blue, place / limit);
             // Shifts the name right by the 28-wide badge plus a 5 gap.
             x += 33;
             DrawColor(placeRect, color, radius: 10);
@@ -342,9 +342,9 @@ public class SocialTop
             DrawColor(hoverRect, FGUIColors.TransparentHover);
             if (UI.Click(hoverRect))
             {
-                WebAPI.Clans.Get(clan.ID, (clan_) =>
+                WebAPI.Clans.Get(clan.ID, (loadedClan) =>
                 {
-                    MenuIO.Nav(new ClanView(clan_, MenuIO));
+                    MenuIO.Nav(new ClanView(loadedClan, MenuIO));
                 }, (error) =>
                 {
                     MenuIO.Alert("Ошибка получения клана", error, AlertButtons.OK);
@@ -358,7 +358,7 @@ public class SocialTop
         if (place <= limit)
         {
             var placeRect = new Rect(x, rect.height / 2 - 8, 28, 16);
-            var color = FGUIColors.LerpHSV(FGUIColors.Red, FGUIColors.Blue, (float)place / limit);
+            var color = FGUIColors.LerpHSV(FGUIColors.Red, FGUIColors.Blue, place / limit);
             x += 33;
             DrawColor(placeRect, color, radius: 10);
             Label(placeRect, place.ToString(), FGUIStyles.LabelSmallMiddleCenter, FGUIColors.White);
