@@ -28,17 +28,17 @@ namespace GeoEngine
             }
             
             
-            int num = (int) (System.Numerics.BigInteger.Pow(10, text.Length) % MaxValue);
+            int hash = (int) (System.Numerics.BigInteger.Pow(10, text.Length) % MaxValue);
             for (int i = 0; i < text.Length; i++)
             {
-                num += text[i];
+                hash += text[i];
             }
-            if (num < 0)
+            if (hash < 0)
             {
-                num *= -1;
+                hash *= -1;
             }
-            num %= MaxValue;
-            return num;
+            hash %= MaxValue;
+            return hash;
         }
     }
 }
