@@ -70,7 +70,7 @@ namespace GeoEngine
                     break;
                 case 4:
                     // Rocks rise in terraces of flat tops and sheer steps.
-                    var rock = Mathf.Max(0f, _noise.RockyMauntains.Get(x, z)) * (1f + _noise.RockyMauntainsHeight.Get(x, z));
+                    var rock = Mathf.Max(0f, _noise.RockyMountains.Get(x, z)) * (1f + _noise.RockyMountainsHeight.Get(x, z));
                     height = 0.28f + terrain * 0.05f + ground * 0.01f + Mathf.Floor(rock * 6f) / 6f * 0.25f;
                     break;
                 default:

@@ -6,8 +6,8 @@ namespace GeoEngine
         public readonly NoiseNode Hills;
         public readonly NoiseNode PeakMountains;
         public readonly NoiseNode Ground;
-        public readonly NoiseNode RockyMauntains;
-        public readonly NoiseNode RockyMauntainsHeight;
+        public readonly NoiseNode RockyMountains;
+        public readonly NoiseNode RockyMountainsHeight;
 
         public readonly NoiseNode Trees;
         public readonly NoiseNode TreesFactor;
@@ -27,8 +27,8 @@ namespace GeoEngine
             Hills = new NoiseNode(seed * 2, 100, 5, 1);
             PeakMountains = new NoiseNode(seed * 3, 400, 5, 1);
             Ground = new NoiseNode(seed * 4, 60, 5, 1);
-            RockyMauntains = new NoiseNode(seed * 5, 50, 5, 1);
-            RockyMauntainsHeight = new NoiseNode(seed * 6, 50, 5, 1);
+            RockyMountains = new NoiseNode(seed * 5, 50, 5, 1);
+            RockyMountainsHeight = new NoiseNode(seed * 6, 50, 5, 1);
 
             // Trees and TreesFactor offset the seed by addition, while the other layers multiply
             // it.
