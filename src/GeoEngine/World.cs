@@ -547,7 +547,7 @@ namespace GeoEngine
                         
                         var block = GenerateBlock(xx, height, yy, value);
 
-                        var color = height < 24 && GenerateWater ? Color.blue : blocks[block.ID];
+                        var color = height < Generator.SeaLevel && GenerateWater ? Color.blue : blocks[block.ID];
 
                         // Only hue and saturation are kept from the block colour; the value is
                         // replaced by the slope shading.
@@ -998,7 +998,7 @@ namespace GeoEngine
                         }
                         // A block at or above the surface but not above y 24 can hold water, so
                         // the chunk counts as visible.
-                        if (y >= height && y <= 24)
+                        if (y >= height && y <= Generator.SeaLevel)
                         {
                             HasAir = true;
                             NoAir = true;
@@ -1099,7 +1099,7 @@ namespace GeoEngine
                         switch (SurfaceType)
                         {
                             case 0:
-                                if (y < 24) ID = 4;
+                                if (y < Generator.SeaLevel) ID = 4;
                                 else ID = 1;
                                 break;
                             case 1:
@@ -1115,7 +1115,7 @@ namespace GeoEngine
                     else ID = 2;
                 }
             }
-            else if (GenerateWater && y < 24)
+            else if (GenerateWater && y < Generator.SeaLevel)
             {
                 // Positions above the ground and below y 24 become water when water generation is
                 // on; SurfaceType 2 puts ID 206 on the top water row, y 23.
