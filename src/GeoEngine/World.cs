@@ -581,7 +581,7 @@ namespace GeoEngine
             // so neighbour lookups at the world edge (IsAirChunk scans -1..16 around each chunk)
             // stay inside the array. Example: Width 16 gives 258 x 258 samples, and index 129 is
             // world coordinate 0.
-            var size = 16 * Width + 2;
+            var size = CHUNK_SIZE * Width + 2;
             _heightMap = new float[size, size];
 
             for (var x = 0; x < size; x++)
