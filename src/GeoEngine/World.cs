@@ -525,8 +525,8 @@ namespace GeoEngine
             {
                 for (var y = 0; y < HMap.height; y++)
                 {
-                    var xx = (int)(x * scaleRate);
-                    var yy = (int)(y * scaleRate);
+                    var xx = x * scaleRate;
+                    var yy = y * scaleRate;
                     
                     var sample = 0f;
                     // The neighbour one step in +x and -y is sampled to shade slopes. It stays 0
