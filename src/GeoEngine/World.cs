@@ -907,14 +907,14 @@ namespace GeoEngine
         }
         public ChunkNode AddChunk(ShortOffset3 offset)
         {
-            var chndata = new ChunkNode()
+            var chunk = new ChunkNode()
             {
                 Offset = offset,
                 Position = new Offset3(offset.x * CHUNK_SIZE, offset.y * CHUNK_SIZE, offset.z * CHUNK_SIZE)
             };
 
-            Chunks.Add(offset, chndata);
-            return chndata;
+            Chunks.Add(offset, chunk);
+            return chunk;
         }
         public void RemoveChunk(ChunkNode chunk)
         {
