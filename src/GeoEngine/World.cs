@@ -1405,9 +1405,9 @@ namespace GeoEngine
                 }
                 else
                 {
-                    var random = LastRotor;
-                    if (random == block.Rotation) random = (byte)((random + 1) % BlockRotations.Length);
-                    _newRotor = BlockRotations[random];
+                    var rotation = LastRotor;
+                    if (rotation == block.Rotation) rotation = (byte)((rotation + 1) % BlockRotations.Length);
+                    _newRotor = BlockRotations[rotation];
                 }
             }
             else
