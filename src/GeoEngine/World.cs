@@ -930,7 +930,7 @@ namespace GeoEngine
             
             var cpos = new Offset3(chunk.Offset.x * CHUNK_SIZE, chunk.Offset.y * CHUNK_SIZE, chunk.Offset.z * CHUNK_SIZE);
 
-            // Scans the chunk plus a one-block border. The early return at 854 is checked after
+            // Scans the chunk plus a one-block border. The early return is checked after
             // each z column; a water block (ID 255) returns true immediately.
             for (var _x = -1; _x < s; _x++)
             {
