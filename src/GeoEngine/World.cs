@@ -932,13 +932,13 @@ namespace GeoEngine
 
             // Scans the chunk plus a one-block border. The early return is checked after
             // each z column; a water block (ID 255) returns true immediately.
-            for (var _x = -1; _x < s; _x++)
+            for (var x = -1; x < s; x++)
             {
                 for (var z = -1; z < s; z++)
                 {
                     for (var y = -1; y < s; y++)
                     {
-                        var block = GetBlock(cpos.x + _x, cpos.y + y, cpos.z + z);
+                        var block = GetBlock(cpos.x + x, cpos.y + y, cpos.z + z);
                         if (block.ID == 0)
                         {
                             HasAir = true;
