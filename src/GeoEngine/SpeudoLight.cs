@@ -113,7 +113,7 @@ namespace GeoEngine
             o = new Offset3(1, -1, -1);
             BRB = Norm(o.Rotate(rotor));
 
-            var charge = new LightCharge()
+            return new LightCharge()
             {
                 TLB = _verts[x + TLB.x, y + TLB.y, z + TLB.z],
                 TLF = _verts[x + TLF.x, y + TLF.y, z + TLF.z],
@@ -124,8 +124,6 @@ namespace GeoEngine
                 BRF = _verts[x + BRF.x, y + BRF.y, z + BRF.z],
                 BRB = _verts[x + BRB.x, y + BRB.y, z + BRB.z]
             };
-
-            return charge;
         }
 
         private Offset3 Norm(Offset3 O)

@@ -117,8 +117,7 @@ namespace GeoEngine
         {
             if (LightBlocks.ContainsKey(ID))
             {
-                var p = LightBlocks[ID];
-                CreateLight(pos, p);
+                CreateLight(pos, LightBlocks[ID]);
             }
         }
 

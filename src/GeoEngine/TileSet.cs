@@ -123,8 +123,7 @@ namespace GeoEngine
                         }
                         else
                         {
-                            var t = tiles[textureID];
-                            t.Ids.Add(realTileID);
+                            tiles[textureID].Ids.Add(realTileID);
                         }
                     }
                 }

@@ -1126,12 +1126,11 @@ namespace GeoEngine
             // Air always has shape 0, so an empty block never keeps the landscape shape.
             if (ID == 0) shape = 0;
 
-            var block = new Block()
+            return new Block()
             {
                 ID = ID,
                 Shape = shape,
             };
-            return block;
         }
         public Block[,,] GenerateBlocks(ShortOffset3 offset)
         {
