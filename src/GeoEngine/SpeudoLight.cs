@@ -43,7 +43,7 @@ namespace GeoEngine
                 {
                     for (int z = 0; z < _blocks.GetLength(2) - 1; z++)
                     {
-                        byte[] b =
+                        byte[] blocks =
                         {
                             _blocks[x, y, z],
                             _blocks[x + 1, y, z],
@@ -54,24 +54,24 @@ namespace GeoEngine
                             _blocks[x, y + 1, z + 1],
                             _blocks[x + 1, y + 1, z + 1]
                         };
-                        byte l = 0;
-                        foreach (var bf in b) {
-                            // Counting stops at four empty blocks, so l ranges from 0 to 4.
-                            if (l >= 4)
+                        byte emptyCount = 0;
+                        foreach (var block in blocks) {
+                            // Counting stops at four empty blocks, so emptyCount ranges from 0 to 4.
+                            if (emptyCount >= 4)
                             {
                                 break;
                             }
                             
-                            if (bf == 0)
+                            if (block == 0)
                             {
-                                l++;
+                                emptyCount++;
                             }
                         }
 
-                        // When l is 4 the modulo wraps it to index 0, giving the same full 0xFF as
+                        // When emptyCount is 4 the modulo wraps it to index 0, giving the same full 0xFF as
                         // a fully enclosed vertex.
-                        l %= (byte) _lightCharges.Length;
-                        _verts[x, y, z] = _lightCharges[l];
+                        emptyCount %= (byte) _lightCharges.Length;
+                        _verts[x, y, z] = _lightCharges[emptyCount];
                     }
                 }
             }
