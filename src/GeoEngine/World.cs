@@ -525,8 +525,8 @@ namespace GeoEngine
             {
                 for (var y = 0; y < HMap.height; y++)
                 {
-                    var xx = (int)(x * scaleRate);
-                    var yy = (int)(y * scaleRate);
+                    var xx = x * scaleRate;
+                    var yy = y * scaleRate;
                     
                     var sample = 0f;
                     // The neighbour one step in +x and -y is sampled to shade slopes. It stays 0
@@ -547,7 +547,7 @@ namespace GeoEngine
                         
                         var block = GenerateBlock(xx, height, yy, value);
 
-                        var color = height < 24 && GenerateWater ? Color.blue : blocks[block.ID];
+                        var color = height < Generator.SeaLevel && GenerateWater ? Color.blue : blocks[block.ID];
 
                         // Only hue and saturation are kept from the block colour; the value is
                         // replaced by the slope shading.
@@ -581,7 +581,7 @@ namespace GeoEngine
             // so neighbour lookups at the world edge (IsAirChunk scans -1..16 around each chunk)
             // stay inside the array. Example: Width 16 gives 258 x 258 samples, and index 129 is
             // world coordinate 0.
-            var size = 16 * Width + 2;
+            var size = CHUNK_SIZE * Width + 2;
             _heightMap = new float[size, size];
 
             for (var x = 0; x < size; x++)
@@ -907,14 +907,14 @@ namespace GeoEngine
         }
         public ChunkNode AddChunk(ShortOffset3 offset)
         {
-            var chndata = new ChunkNode()
+            var chunk = new ChunkNode()
             {
                 Offset = offset,
                 Position = new Offset3(offset.x * CHUNK_SIZE, offset.y * CHUNK_SIZE, offset.z * CHUNK_SIZE)
             };
 
-            Chunks.Add(offset, chndata);
-            return chndata;
+            Chunks.Add(offset, chunk);
+            return chunk;
         }
         public void RemoveChunk(ChunkNode chunk)
         {
@@ -930,15 +930,15 @@ namespace GeoEngine
             
             var cpos = new Offset3(chunk.Offset.x * CHUNK_SIZE, chunk.Offset.y * CHUNK_SIZE, chunk.Offset.z * CHUNK_SIZE);
 
-            // Scans the chunk plus a one-block border. The early return at 854 is checked after
+            // Scans the chunk plus a one-block border. The early return is checked after
             // each z column; a water block (ID 255) returns true immediately.
-            for (var _x = -1; _x < s; _x++)
+            for (var x = -1; x < s; x++)
             {
                 for (var z = -1; z < s; z++)
                 {
                     for (var y = -1; y < s; y++)
                     {
-                        var block = GetBlock(cpos.x + _x, cpos.y + y, cpos.z + z);
+                        var block = GetBlock(cpos.x + x, cpos.y + y, cpos.z + z);
                         if (block.ID == 0)
                         {
                             HasAir = true;
@@ -998,7 +998,7 @@ namespace GeoEngine
                         }
                         // A block at or above the surface but not above y 24 can hold water, so
                         // the chunk counts as visible.
-                        if (y >= height && y <= 24)
+                        if (y >= height && y <= Generator.SeaLevel)
                         {
                             HasAir = true;
                             NoAir = true;
@@ -1099,7 +1099,7 @@ namespace GeoEngine
                         switch (SurfaceType)
                         {
                             case 0:
-                                if (y < 24) ID = 4;
+                                if (y < Generator.SeaLevel) ID = 4;
                                 else ID = 1;
                                 break;
                             case 1:
@@ -1115,7 +1115,7 @@ namespace GeoEngine
                     else ID = 2;
                 }
             }
-            else if (GenerateWater && y < 24)
+            else if (GenerateWater && y < Generator.SeaLevel)
             {
                 // Positions above the ground and below y 24 become water when water generation is
                 // on; SurfaceType 2 puts ID 206 on the top water row, y 23.
@@ -1126,12 +1126,11 @@ namespace GeoEngine
             // Air always has shape 0, so an empty block never keeps the landscape shape.
             if (ID == 0) shape = 0;
 
-            var block = new Block()
+            return new Block()
             {
                 ID = ID,
                 Shape = shape,
             };
-            return block;
         }
         public Block[,,] GenerateBlocks(ShortOffset3 offset)
         {
@@ -1405,9 +1404,9 @@ namespace GeoEngine
                 }
                 else
                 {
-                    var random = LastRotor;
-                    if (random == block.Rotation) random = (byte)((random + 1) % BlockRotations.Length);
-                    _newRotor = BlockRotations[random];
+                    var rotation = LastRotor;
+                    if (rotation == block.Rotation) rotation = (byte)((rotation + 1) % BlockRotations.Length);
+                    _newRotor = BlockRotations[rotation];
                 }
             }
             else
