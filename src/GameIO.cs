@@ -1568,7 +1568,7 @@ public class GameIO : MonoNavigator<GameState>
         // runs by hand, because a scene load does not raise OnApplicationQuit.
         NetworkGame.LeaveRoom();
         World.Kill();
-        LoadSceneQuit(1);
+        LoadSceneQuit(App.MenuScene);
     }
 
     public void LoadSceneQuit(int id)

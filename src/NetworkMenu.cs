@@ -371,14 +371,14 @@ public class NetworkMenu : MonoBehaviourPunCallbacks
         Debug.Log("OnCreatedRoom");
         // Creating a room also raises OnJoinedRoom, which loads the level only for the others, so
         // the creator (the master of the new room) loads it once, here.
-        PhotonNetwork.LoadLevel(2);
+        PhotonNetwork.LoadLevel(App.GameScene);
     }
 
     public override void OnJoinedRoom()
     {
         Debug.Log("OnJoinedRoom");
         if (!PhotonNetwork.IsMasterClient)
-            PhotonNetwork.LoadLevel(2);
+            PhotonNetwork.LoadLevel(App.GameScene);
     }
 
     public override void OnCreateRoomFailed(short returnCode, string message)
