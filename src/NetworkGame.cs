@@ -92,12 +92,12 @@ public class NetworkGame : MonoBehaviourPunCallbacks
     }
 
     // Получить логин отправителя или анонима
-    public string GetSenderNickname(PhotonMessageInfo M)
+    public string GetSenderNickname(PhotonMessageInfo info)
     {
         string Sender = "anonymous";
-        if (M.Sender != null)
+        if (info.Sender != null)
         {
-            Sender = M.Sender.NickName ?? $"player_{M.Sender.ActorNumber}";
+            Sender = info.Sender.NickName ?? $"player_{info.Sender.ActorNumber}";
         }
         return Sender;
     }
@@ -117,9 +117,9 @@ public class NetworkGame : MonoBehaviourPunCallbacks
 
     // Получить чат-сообщение
     [PunRPC]
-    public void ReceiveChatMessage(string text, PhotonMessageInfo M)
+    public void ReceiveChatMessage(string text, PhotonMessageInfo info)
     {
-        string sender = GetSenderNickname(M);
+        string sender = GetSenderNickname(info);
         GameIO.Chat.Push(new ChatMessage(sender, text, ChatMessageType.User));
     }
 
@@ -131,9 +131,9 @@ public class NetworkGame : MonoBehaviourPunCallbacks
 
     // Получить установку/удаление блока
     [PunRPC]
-    public void ReceiveBlock(int x, int y, int z, int BlockID, int rx, int ry, int rz, int Shape, PhotonMessageInfo M)
+    public void ReceiveBlock(int x, int y, int z, int BlockID, int rx, int ry, int rz, int Shape, PhotonMessageInfo info)
     {
-        if (GetSenderNickname(M) != PhotonNetwork.NickName && GameIO.World.IsStarted)
+        if (GetSenderNickname(info) != PhotonNetwork.NickName && GameIO.World.IsStarted)
         {
             GameIO.World.SetBlock(x, y, z, (byte)BlockID, new(rx, ry, rz), (byte)Shape);
         }
@@ -147,9 +147,9 @@ public class NetworkGame : MonoBehaviourPunCallbacks
 
     // Получить вращение блока
     [PunRPC]
-    public void ReceiveRotateBlock(int x, int y, int z, int rx, int ry, int rz, PhotonMessageInfo M)
+    public void ReceiveRotateBlock(int x, int y, int z, int rx, int ry, int rz, PhotonMessageInfo info)
     {
-        if (GetSenderNickname(M) != PhotonNetwork.NickName && GameIO.World.IsStarted)
+        if (GetSenderNickname(info) != PhotonNetwork.NickName && GameIO.World.IsStarted)
         {
             var block = GameIO.World.GetBlock(x, y, z);
             GameIO.World.SetBlock(x, y, z, block.ID, new(rx, ry, rz), block.Shape, true);
@@ -164,9 +164,9 @@ public class NetworkGame : MonoBehaviourPunCallbacks
 
     // Получить действие редактора
     [PunRPC]
-    public void ApplyEditorSync(int AX, int AY, int AZ, int BX, int BY, int BZ, string ShapeName, string MethodName, byte BlockID, byte ShapeID, PhotonMessageInfo M)
+    public void ApplyEditorSync(int AX, int AY, int AZ, int BX, int BY, int BZ, string ShapeName, string MethodName, byte BlockID, byte ShapeID, PhotonMessageInfo info)
     {
-        if (GetSenderNickname(M) != PhotonNetwork.NickName)
+        if (GetSenderNickname(info) != PhotonNetwork.NickName)
         {
             Offset3 A = new(AX, AY, AZ);
             Offset3 B = new(BX, BY, BZ);
@@ -202,9 +202,9 @@ public class NetworkGame : MonoBehaviourPunCallbacks
 
     // Получить спавн объекта по ID прототипа
     [PunRPC]
-    public void ReceiveObject(int ObjectID, float x, float y, float z, float r, string State, int ID, PhotonMessageInfo M)
+    public void ReceiveObject(int ObjectID, float x, float y, float z, float r, string State, int ID, PhotonMessageInfo info)
     {
-        if (GetSenderNickname(M) != PhotonNetwork.NickName)
+        if (GetSenderNickname(info) != PhotonNetwork.NickName)
         {
             ObjectPrototype proto = ObjectMachine.GetObjectPrototype(ObjectID);
             if (proto != null)
@@ -220,9 +220,9 @@ public class NetworkGame : MonoBehaviourPunCallbacks
         RPC(nameof(ReceiveObjectDestroy), RpcTarget.All, ID);
     }
     [PunRPC]
-    public void ReceiveObjectDestroy(int ID, PhotonMessageInfo M)
+    public void ReceiveObjectDestroy(int ID, PhotonMessageInfo info)
     {
-        if (GetSenderNickname(M) != PhotonNetwork.NickName)
+        if (GetSenderNickname(info) != PhotonNetwork.NickName)
         {
             ObjectBehaviour obj = GameIO.ObjectMachine.FindObjectByID(ID);
             if (obj != null) GameIO.ObjectMachine.DestroyObject(obj.gameObject);
@@ -235,9 +235,9 @@ public class NetworkGame : MonoBehaviourPunCallbacks
         RPC(nameof(ReceiveObjectRotation), RpcTarget.All, ID, angle);
     }
     [PunRPC]
-    public void ReceiveObjectRotation(int ID, float angle, PhotonMessageInfo M)
+    public void ReceiveObjectRotation(int ID, float angle, PhotonMessageInfo info)
     {
-        if (GetSenderNickname(M) != PhotonNetwork.NickName)
+        if (GetSenderNickname(info) != PhotonNetwork.NickName)
         {
             ObjectBehaviour obj = GameIO.ObjectMachine.FindObjectByID(ID);
             if (obj != null) GameIO.ObjectMachine.RotateObject(obj.gameObject, angle, true);
@@ -250,9 +250,9 @@ public class NetworkGame : MonoBehaviourPunCallbacks
         RPC(nameof(ReceiveObjectState), RpcTarget.All, ID, state);
     }
     [PunRPC]
-    public void ReceiveObjectState(int ID, string state, PhotonMessageInfo M)
+    public void ReceiveObjectState(int ID, string state, PhotonMessageInfo info)
     {
-        if (GetSenderNickname(M) != PhotonNetwork.NickName)
+        if (GetSenderNickname(info) != PhotonNetwork.NickName)
         {
             ObjectBehaviour obj = GameIO.ObjectMachine.FindObjectByID(ID);
             if (obj != null) obj.State = state;
@@ -265,9 +265,9 @@ public class NetworkGame : MonoBehaviourPunCallbacks
         RPC(nameof(ReceiveObjectExplosion), RpcTarget.All, ID, Pos.x, Pos.y, Pos.z);
     }
     [PunRPC]
-    public void ReceiveObjectExplosion(int ID, float x, float y, float z, PhotonMessageInfo M)
+    public void ReceiveObjectExplosion(int ID, float x, float y, float z, PhotonMessageInfo info)
     {
-        if (GetSenderNickname(M) != PhotonNetwork.NickName)
+        if (GetSenderNickname(info) != PhotonNetwork.NickName)
         {
             ObjectBehaviour obj = GameIO.ObjectMachine.FindObjectByID(ID);
             if (obj != null)
@@ -291,7 +291,7 @@ public class NetworkGame : MonoBehaviourPunCallbacks
         }
     }
     [PunRPC]
-    public void ReceiveSkyState(float Timer, int WeatherID, PhotonMessageInfo M)
+    public void ReceiveSkyState(float Timer, int WeatherID, PhotonMessageInfo info)
     {
         Sky.Timer = Timer;
         Sky.WeatherID = WeatherID;
@@ -318,15 +318,15 @@ public class NetworkGame : MonoBehaviourPunCallbacks
 
     // Отправить карту (RPC)
     [PunRPC]
-    public void ReceiveMapRequest(PhotonMessageInfo M)
+    public void ReceiveMapRequest(PhotonMessageInfo info)
     {
-        string Sender = GetSenderNickname(M);
+        string Sender = GetSenderNickname(info);
         if (Sender == PhotonNetwork.NickName)
             return;
 
         Debug.Log("Network Game: ReceiveMapRequest");
 
-        if (IsMaster || M.Sender.IsMasterClient || PhotonNetwork.MasterClient == null)
+        if (IsMaster || info.Sender.IsMasterClient || PhotonNetwork.MasterClient == null)
             if (GameIO.World.IsStarted)
             {
                 GameIO.SerializeMapData();
@@ -387,10 +387,10 @@ public class NetworkGame : MonoBehaviourPunCallbacks
 
     // Получить карту (RPC)
     [PunRPC]
-    public void ReceiveMap(string data, int offset, int chunks, int randomID, PhotonMessageInfo M)
+    public void ReceiveMap(string data, int offset, int chunks, int randomID, PhotonMessageInfo info)
     {
         // Именуем отправителя и проверяем, что это не мы
-        string Sender = GetSenderNickname(M);
+        string Sender = GetSenderNickname(info);
 
         // Запрос карты не был запущен
         if (MapTransmission == null)
@@ -444,10 +444,10 @@ public class NetworkGame : MonoBehaviourPunCallbacks
 
     // Получить приказ на выгон игрока (RPC)
     [PunRPC]
-    public void ReceivePlayerKick(string nickname, PhotonMessageInfo M)
+    public void ReceivePlayerKick(string nickname, PhotonMessageInfo info)
     {
-        string Sender = GetSenderNickname(M);
-        if (Sender != PhotonNetwork.NickName && M.Sender?.IsMasterClient == true)
+        string Sender = GetSenderNickname(info);
+        if (Sender != PhotonNetwork.NickName && info.Sender?.IsMasterClient == true)
         {
             if (nickname == PhotonNetwork.NickName)
             {

@@ -126,16 +126,16 @@ public class NetworkPlayers : MonoBehaviourPunCallbacks
     }
 
     [PunRPC]
-    public void ReceivePlayerData(float x, float y, float z, float r, int AnimationID, bool FlashLightEnabled, float SendRate, PhotonMessageInfo M)
+    public void ReceivePlayerData(float x, float y, float z, float r, int AnimationID, bool FlashLightEnabled, float SendRate, PhotonMessageInfo info)
     {
         // Creates the remote avatar on its first packet, so players appear without a separate join
         // message.
-        var player_name = NetworkGame.GetSenderNickname(M);
+        var player_name = NetworkGame.GetSenderNickname(info);
         if (player_name != PhotonNetwork.NickName)
         {
             if (!IsPlayerExists(player_name))
             {
-                CreatePlayer(M.Sender);
+                CreatePlayer(info.Sender);
             }
 
             if (IsPlayerExists(player_name))
@@ -155,9 +155,9 @@ public class NetworkPlayers : MonoBehaviourPunCallbacks
     }
 
     [PunRPC]
-    public void ReceivePlayerQuit(PhotonMessageInfo M)
+    public void ReceivePlayerQuit(PhotonMessageInfo info)
     {
-        var player_name = NetworkGame.GetSenderNickname(M);
+        var player_name = NetworkGame.GetSenderNickname(info);
         if (player_name != PhotonNetwork.NickName)
         {
             if (IsPlayerExists(player_name))
