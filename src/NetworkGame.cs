@@ -509,10 +509,9 @@ public class NetworkGame : MonoBehaviourPunCallbacks
     {
         if (PhotonNetwork.IsMasterClient)
         {
-            var player_2 = player;
             ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable();
             hash.Add("BuildAccess", state);
-            player_2.SetCustomProperties(hash);
+            player.SetCustomProperties(hash);
         }
     }
 
@@ -540,10 +539,9 @@ public class NetworkGame : MonoBehaviourPunCallbacks
         try
         {
             string JSON = JsonUtility.ToJson(card);
-            var player_2 = player;
             ExitGames.Client.Photon.Hashtable hash = new ExitGames.Client.Photon.Hashtable();
             hash.Add("Card", JSON);
-            player_2.SetCustomProperties(hash);
+            player.SetCustomProperties(hash);
         }
         catch (Exception ex)
         {
