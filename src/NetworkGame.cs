@@ -427,8 +427,8 @@ public class NetworkGame : MonoBehaviourPunCallbacks
             // Все пакеты получены
             if (state.IsFullyReceived())
             {
-                string data_2 = string.Join("", state.Batches);
-                state.OnDone?.Invoke(data_2);
+                string mapData = string.Join("", state.Batches);
+                state.OnDone?.Invoke(mapData);
 
                 Debug.Log("ReceiveMap done!");
             }
