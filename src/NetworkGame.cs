@@ -559,8 +559,8 @@ public class NetworkGame : MonoBehaviourPunCallbacks
     {
         Debug.Log("OnMasterClientSwitched: " + player);
 
-        string cmd_str = (player.IsLocal ? "Вы теперь мастер" : "Игрок '" + player.NickName + "' теперь мастер");
-        GameIO.Chat.Push(new ChatMessage("", cmd_str, ChatMessageType.ServerWarning));
+        string message = (player.IsLocal ? "Вы теперь мастер" : "Игрок '" + player.NickName + "' теперь мастер");
+        GameIO.Chat.Push(new ChatMessage("", message, ChatMessageType.ServerWarning));
     }
 
     // Игрок приходит в сеть (на клиенте)
