@@ -118,11 +118,11 @@ public class NetworkPlayers : MonoBehaviourPunCallbacks
 
         bool FlashLight = NetworkGame.GameIO.Player.FlashLightEnabled;
 
-        object[] array = new object[] {
+        object[] data = new object[] {
             pos.x, pos.y, pos.z, y, AnimationID, FlashLight, SendRate
         };
 
-        NetworkGame.RPC("ReceivePlayerData", RpcTarget.Others, array);
+        NetworkGame.RPC("ReceivePlayerData", RpcTarget.Others, data);
     }
 
     [PunRPC]
