@@ -76,9 +76,9 @@ public class NetworkPlayers : MonoBehaviourPunCallbacks
         p.name = name;
         // Finds the tag by path right after naming the clone; an existing player object with the
         // same name could be found instead.
-        var Name = GameObject.Find($"{name}/PlayerName").GetComponent<TextMesh>();
+        var nameTag = GameObject.Find($"{name}/PlayerName").GetComponent<TextMesh>();
 
-        Name.text = player.NickName;
+        nameTag.text = player.NickName;
 
         if(p.GetComponent<NetworkMember>() != null)
         {
