@@ -468,11 +468,11 @@ public class GameIO : MonoNavigator<GameState>
 
             bool DrawMenuButton(Rect rect, Texture texture, string Tooltip)
             {
-                bool clked = GUI.Button(rect, "", "SlimButton");
+                bool clicked = GUI.Button(rect, "", "SlimButton");
                 UI.Draw(new Rect(rect.x + 16, rect.y + 16, rect.width - 32, rect.height - 32), texture);
                 if (UI.Hover(rect)) UI.Draw(new Rect(rect.x, rect.y + rect.height - 3, rect.width, 3), UIResources.White);
                 UI.Tooltip(rect, Tooltip, TooltipSide.Top);
-                return clked;
+                return clicked;
             }
         }
         else
