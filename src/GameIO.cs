@@ -644,11 +644,11 @@ public class GameIO : MonoNavigator<GameState>
                                 }
                                 else if (hitisObject)
                                 {
-                                    GameObject hittedffObject = hit.collider.gameObject;
+                                    GameObject hitObject = hit.collider.gameObject;
 
-                                    ObjectMachine.DestroyObject(hittedffObject);
+                                    ObjectMachine.DestroyObject(hitObject);
 
-                                    ObjectBehaviour beh = hittedffObject.GetComponent<ObjectBehaviour>();
+                                    ObjectBehaviour beh = hitObject.GetComponent<ObjectBehaviour>();
                                     if (beh != null)
                                     {
                                         NetworkGame.SendObjectDestroy(beh.ID);
