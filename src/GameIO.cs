@@ -1474,9 +1474,9 @@ public class GameIO : MonoNavigator<GameState>
             if (GUI.Button(UI.Rect(UI.WindowWidth / 2 - 40f, UI.WindowHeight - 40f, 80f, 40f), "ОК") && Sign != null)
             {
                 Sign.SetText(SignText);
-                ObjectBehaviour sen = Sign.GetComponent<ObjectBehaviour>();
-                if(sen != null){
-                    NetworkGame.SendObjectState(sen.ID, SignText);
+                ObjectBehaviour signObject = Sign.GetComponent<ObjectBehaviour>();
+                if(signObject != null){
+                    NetworkGame.SendObjectState(signObject.ID, SignText);
                 }
                 SignText = "";
                 Nav(GameState.Main);
