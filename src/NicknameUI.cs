@@ -165,10 +165,10 @@ public class NicknameUI
     {
         if (Camera.main != null)
         {
-            Vector3 toCam = Camera.main.transform.forward;
-            Vector3 pToCam = pos - Camera.main.transform.position;
+            Vector3 camForward = Camera.main.transform.forward;
+            Vector3 camToPoint = pos - Camera.main.transform.position;
 
-            if (Dot(toCam, pToCam) >= 0) return true;
+            if (Dot(camForward, camToPoint) >= 0) return true;
         }
         return false;
     }
