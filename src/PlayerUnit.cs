@@ -249,16 +249,16 @@ public class PlayerUnit : MonoBehaviour
             // Sprint multipliers stack: base 1 becomes 1.3, then 3.9 with fast sprint as well.
             // They are applied from the base speed every frame, so they never compound across
             // frames.
-            float Acceleration = Speed;
+            float maxSpeed = Speed;
 
             if (SprintEnabled)
-                Acceleration *= 1.3f;
+                maxSpeed *= 1.3f;
             if (FastSprintEnabled)
-                Acceleration *= 3f;
+                maxSpeed *= 3f;
 
-            Motor.movement.maxForwardSpeed = Acceleration;
-            Motor.movement.maxSidewaysSpeed = Acceleration;
-            Motor.movement.maxBackwardsSpeed = Acceleration;
+            Motor.movement.maxForwardSpeed = maxSpeed;
+            Motor.movement.maxSidewaysSpeed = maxSpeed;
+            Motor.movement.maxBackwardsSpeed = maxSpeed;
         }
 
         // A splash plays once on entering or leaving the water. While the player stays submerged,
