@@ -228,13 +228,13 @@ public class NetworkEngine
             string name = "NetworkInteraction";
             if (GameObject.Find(name) == null)
             {
-                GameObject obj = new GameObject()
+                GameObject interactionObject = new GameObject()
                 {
                     name = name
                 };
-                Interaction = obj.AddComponent<NetworkEngineInteraction>();
+                Interaction = interactionObject.AddComponent<NetworkEngineInteraction>();
 
-                UnityEngine.Object.DontDestroyOnLoad(obj);
+                UnityEngine.Object.DontDestroyOnLoad(interactionObject);
             }
             else
             {
