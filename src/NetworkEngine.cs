@@ -142,9 +142,9 @@ public class NetworkEngine
 
     public static void ConnectBest()
     {
-        var svs = ServersList.OrderByDescending(server => server.Online);
+        var serversByOnline = ServersList.OrderByDescending(server => server.Online);
 
-        foreach (var server in svs)
+        foreach (var server in serversByOnline)
         {
             // Requires at least two free slots. Servers are ordered busiest first, so players
             // gather on the fullest server that still has room.
