@@ -468,11 +468,11 @@ public class GameIO : MonoNavigator<GameState>
 
             bool DrawMenuButton(Rect rect, Texture texture, string Tooltip)
             {
-                bool clked = GUI.Button(rect, "", "SlimButton");
+                bool clicked = GUI.Button(rect, "", "SlimButton");
                 UI.Draw(new Rect(rect.x + 16, rect.y + 16, rect.width - 32, rect.height - 32), texture);
                 if (UI.Hover(rect)) UI.Draw(new Rect(rect.x, rect.y + rect.height - 3, rect.width, 3), UIResources.White);
                 UI.Tooltip(rect, Tooltip, TooltipSide.Top);
-                return clked;
+                return clicked;
             }
         }
         else
@@ -644,11 +644,11 @@ public class GameIO : MonoNavigator<GameState>
                                 }
                                 else if (hitisObject)
                                 {
-                                    GameObject hittedffObject = hit.collider.gameObject;
+                                    GameObject hitObject = hit.collider.gameObject;
 
-                                    ObjectMachine.DestroyObject(hittedffObject);
+                                    ObjectMachine.DestroyObject(hitObject);
 
-                                    ObjectBehaviour beh = hittedffObject.GetComponent<ObjectBehaviour>();
+                                    ObjectBehaviour beh = hitObject.GetComponent<ObjectBehaviour>();
                                     if (beh != null)
                                     {
                                         NetworkGame.SendObjectDestroy(beh.ID);
@@ -1474,9 +1474,9 @@ public class GameIO : MonoNavigator<GameState>
             if (GUI.Button(UI.Rect(UI.WindowWidth / 2 - 40f, UI.WindowHeight - 40f, 80f, 40f), "ОК") && Sign != null)
             {
                 Sign.SetText(SignText);
-                ObjectBehaviour sen = Sign.GetComponent<ObjectBehaviour>();
-                if(sen != null){
-                    NetworkGame.SendObjectState(sen.ID, SignText);
+                ObjectBehaviour signObject = Sign.GetComponent<ObjectBehaviour>();
+                if(signObject != null){
+                    NetworkGame.SendObjectState(signObject.ID, SignText);
                 }
                 SignText = "";
                 Nav(GameState.Main);
@@ -1568,7 +1568,7 @@ public class GameIO : MonoNavigator<GameState>
         // runs by hand, because a scene load does not raise OnApplicationQuit.
         NetworkGame.LeaveRoom();
         World.Kill();
-        LoadSceneQuit(1);
+        LoadSceneQuit(App.MenuScene);
     }
 
     public void LoadSceneQuit(int id)

@@ -76,9 +76,9 @@ public class NetworkPlayers : MonoBehaviourPunCallbacks
         p.name = name;
         // Finds the tag by path right after naming the clone; an existing player object with the
         // same name could be found instead.
-        var Name = GameObject.Find($"{name}/PlayerName").GetComponent<TextMesh>();
+        var nameTag = GameObject.Find($"{name}/PlayerName").GetComponent<TextMesh>();
 
-        Name.text = player.NickName;
+        nameTag.text = player.NickName;
 
         if(p.GetComponent<NetworkMember>() != null)
         {
@@ -118,24 +118,24 @@ public class NetworkPlayers : MonoBehaviourPunCallbacks
 
         bool FlashLight = NetworkGame.GameIO.Player.FlashLightEnabled;
 
-        object[] array = new object[] {
+        object[] data = new object[] {
             pos.x, pos.y, pos.z, y, AnimationID, FlashLight, SendRate
         };
 
-        NetworkGame.RPC("ReceivePlayerData", RpcTarget.Others, array);
+        NetworkGame.RPC("ReceivePlayerData", RpcTarget.Others, data);
     }
 
     [PunRPC]
-    public void ReceivePlayerData(float x, float y, float z, float r, int AnimationID, bool FlashLightEnabled, float SendRate, PhotonMessageInfo M)
+    public void ReceivePlayerData(float x, float y, float z, float r, int AnimationID, bool FlashLightEnabled, float SendRate, PhotonMessageInfo info)
     {
         // Creates the remote avatar on its first packet, so players appear without a separate join
         // message.
-        var player_name = NetworkGame.GetSenderNickname(M);
+        var player_name = NetworkGame.GetSenderNickname(info);
         if (player_name != PhotonNetwork.NickName)
         {
             if (!IsPlayerExists(player_name))
             {
-                CreatePlayer(M.Sender);
+                CreatePlayer(info.Sender);
             }
 
             if (IsPlayerExists(player_name))
@@ -155,9 +155,9 @@ public class NetworkPlayers : MonoBehaviourPunCallbacks
     }
 
     [PunRPC]
-    public void ReceivePlayerQuit(PhotonMessageInfo M)
+    public void ReceivePlayerQuit(PhotonMessageInfo info)
     {
-        var player_name = NetworkGame.GetSenderNickname(M);
+        var player_name = NetworkGame.GetSenderNickname(info);
         if (player_name != PhotonNetwork.NickName)
         {
             if (IsPlayerExists(player_name))
