@@ -11,11 +11,11 @@ namespace Forge
     {
         public const float DefaultPadding = 8.0f;
 
-        public static readonly WindowRenderer DafaultRenderer = new WindowRenderer();
+        public static readonly WindowRenderer DefaultRenderer = new WindowRenderer();
 
         private int state;
 
-        public WindowRenderer Renderer { get; set; } = DafaultRenderer;
+        public WindowRenderer Renderer { get; set; } = DefaultRenderer;
 
         public string Title { get; set; }
         public Action OnClose { get; set; }
@@ -96,7 +96,7 @@ namespace Forge
 
             Rect win = new Rect(x, y, Width, Height);
 
-            var renderer = Renderer ?? DafaultRenderer;
+            var renderer = Renderer ?? DefaultRenderer;
             renderer.CreateLayout(this, win);
             renderer.Draw();
 
@@ -149,7 +149,7 @@ namespace Forge
     }
 
     /// <summary>
-    /// Lays out and draws a window frame. Layout is stored per call and DafaultRenderer is shared,
+    /// Lays out and draws a window frame. Layout is stored per call and DefaultRenderer is shared,
     /// so CreateLayout must run right before each Draw.
     /// </summary>
     public class WindowRenderer
