@@ -229,8 +229,8 @@ namespace Forge
 
             // Adds the 45-pixel header row above the menu, the same height Draw uses for
             // headerHeight.
-            y -= 45;
-            height += 45;
+            y -= headerHeight;
+            height += headerHeight;
 
             winRect = new Rect(x, y, width, height);
         }
