@@ -18,7 +18,7 @@ namespace Forge
         /// </summary>
         public static void Box(Rect rect, bool shadow = true, FGUIStyle style = null, FGUIStyle shadowStyle = null)
         {
-            rect = NomalizeRect(rect);
+            rect = NormalizeRect(rect);
             style = style == null ? FGUIStyles.Box : style;
             shadowStyle = shadowStyle == null ? FGUIStyles.BoxShadow : shadowStyle;
             if (shadow)
@@ -805,7 +805,7 @@ namespace Forge
         /// Flips a negative width or height into a positive one without moving the covered area.
         /// For example x 10 with w -4 becomes x 6 with w 4.
         /// </summary>
-        public static Rect NomalizeRect(Rect rect)
+        public static Rect NormalizeRect(Rect rect)
         {
             var x = rect.x;
             var y = rect.y;
