@@ -425,13 +425,13 @@ namespace Forge
         }
 
         /// <summary>
-        /// Dir 1 is horizontal and -1 is vertical. Min is the view length and max is the content
-        /// length. Bar length is view²/content: a view of 100 and content of 400 gives a 25 bar.
+        /// Dir 1 is horizontal and -1 is vertical. Bar length is view²/content: a view of 100 and
+        /// content of 400 gives a 25 bar.
         /// </summary>
-        public static float DrawScrollBar(int dir, Rect rect, float offset, float min, float max, FGUIStyle style)
+        public static float DrawScrollBar(int dir, Rect rect, float offset, float viewLength, float contentLength, FGUIStyle style)
         {
-            var factor = min / max;
-            var length = min * factor;
+            var factor = viewLength / contentLength;
+            var length = viewLength * factor;
 
             var barSize = Vector2.zero;
             if (dir == 1)
@@ -446,15 +446,15 @@ namespace Forge
 
             // The thumb position is scroll/content of the track. Scroll 200 of 400 puts it
             // halfway.
-            var temp = offset / max;
+            var ratio = offset / contentLength;
             Vector2 barOffset = Vector2.zero;
             if (dir == 1)
             {
-                barOffset = new Vector2(rect.width * temp, 0);
+                barOffset = new Vector2(rect.width * ratio, 0);
             }
             if (dir == -1)
             {
-                barOffset = new Vector2(0, rect.height * temp);
+                barOffset = new Vector2(0, rect.height * ratio);
             }
             barOffset += new Vector2(rect.x, rect.y);
             var barRect = new Rect(barOffset, barSize);
@@ -477,11 +477,11 @@ namespace Forge
                     {
                         // The thumb is centred under the cursor, and the track position is mapped
                         // back to scroll units by content/view.
-                        offset = (p.x - barRect.width / 2) * max / min;
+                        offset = (p.x - barRect.width / 2) * contentLength / viewLength;
                     }
                     if (dir == -1)
                     {
-                        offset = ((p.y - barRect.height / 2) * max / min);
+                        offset = ((p.y - barRect.height / 2) * contentLength / viewLength);
                     }
                 }
             }
