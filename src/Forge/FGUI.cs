@@ -325,7 +325,7 @@ namespace Forge
 
             var thumb = FGUIStyles.ScrollThumb;
 
-            var thout = 5f;
+            var barThickness = 5f;
             var width = viewRect.width;
             var height = viewRect.height;
 
@@ -398,12 +398,12 @@ namespace Forge
 
                     if (_displayX)
                     {
-                        pos_x = DrawScrollBar(1, new Rect(rect.x, rect.y + rect.height - thout, rect.width, thout), pos_x, rect.width, width, thumb);
+                        pos_x = DrawScrollBar(1, new Rect(rect.x, rect.y + rect.height - barThickness, rect.width, barThickness), pos_x, rect.width, width, thumb);
                     }
 
                     if (_displayY)
                     {
-                        pos_y = DrawScrollBar(-1, new Rect(rect.x + rect.width - thout, rect.y, thout, rect.height), pos_y, rect.height, height, thumb);
+                        pos_y = DrawScrollBar(-1, new Rect(rect.x + rect.width - barThickness, rect.y, barThickness, rect.height), pos_y, rect.height, height, thumb);
                     }
 
                     offset = new Vector2(-pos_x, -pos_y);
