@@ -129,7 +129,7 @@ namespace Forge
         public static bool Button(Rect rect, GUIContent content, ButtonStyle style)
         {
             var isModern = style.HasFlag(ButtonStyle.Modern);
-            var isFull = style.HasFlag(ButtonStyle.Fill);
+            var isFill = style.HasFlag(ButtonStyle.Fill);
 
             var frontStyle = isModern ? FGUIStyles.ModernButtonFront : FGUIStyles.ButtonFront;
             var backStyle = isModern ? FGUIStyles.ModernButtonBack : FGUIStyles.ButtonBack;
@@ -151,7 +151,7 @@ namespace Forge
             // transparent background and uses the main colour for its text.
             void setAll(Color main, Color hover, Color border, Color fore)
             {
-                if (isFull)
+                if (isFill)
                 {
                     backColor = main;
                     backColorHover = hover;
@@ -173,7 +173,7 @@ namespace Forge
             // The None and Transparent flags win over every colour flag.
             if (style.HasFlag(ButtonStyle.None) || style.HasFlag(ButtonStyle.Transparent))
             {
-                isFull = true;
+                isFill = true;
                 setAll(FGUIColors.Transparent, FGUIColors.TransparentHover, FGUIColors.Transparent, FGUIColors.Gray);
             }
             //Default
@@ -225,7 +225,7 @@ namespace Forge
             frontStyle.active.textColor = textColor_;
 
 
-            var re = Button(rect, content, backStyle, frontStyle);
+            var clicked = Button(rect, content, backStyle, frontStyle);
 
             backStyle.MainColor = mainColor;
             backStyle.HoverColor = hoverColor;
@@ -235,7 +235,7 @@ namespace Forge
             frontStyle.hover.textColor = textHColor;
             frontStyle.active.textColor = textAColor;
 
-            return re;
+            return clicked;
         }
 
         public static void Label(Rect rect, string text)
