@@ -568,8 +568,8 @@ namespace Forge
         /// </summary>
         public static bool Tooltip(Rect rect, string text, TooltipSide side = TooltipSide.Top, int margin = 6)
         {
-            var b = UI.Hover(rect);
-            if (b && (!string.IsNullOrEmpty(text)))
+            var hovered = UI.Hover(rect);
+            if (hovered && (!string.IsNullOrEmpty(text)))
             {
                 TooltipBuffer.Add(new TooltipEntity()
                 {
@@ -579,7 +579,7 @@ namespace Forge
                     margin = margin,
                 });
             }
-            return b;
+            return hovered;
         }
 
         public static void DrawTooltip(TooltipEntity tooltip)
