@@ -728,12 +728,12 @@ namespace Forge
         }
         public static Texture2D CreateColorPixel(Color color)
         {
-            var a = new Texture2D(1, 1);
+            var texture = new Texture2D(1, 1);
             // A 1x1 texture meant to be stretched or tinted for flat colour fills.
-            a.wrapMode = TextureWrapMode.Repeat;
-            a.SetPixel(0, 0, color);
-            a.Apply();
-            return a;
+            texture.wrapMode = TextureWrapMode.Repeat;
+            texture.SetPixel(0, 0, color);
+            texture.Apply();
+            return texture;
         }
 
         public static void Draw(Rect rect, Texture texture, Color color)
