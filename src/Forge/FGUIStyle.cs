@@ -207,18 +207,18 @@ namespace Forge
         /// </summary>
         private (Texture2D, Texture2D) RenderSides(int radius)
         {
-            var topSide = CreateTexture(radius, 1);
-            var leftSide = CreateTexture(1, radius);
+            var leftSide = CreateTexture(radius, 1);
+            var topSide = CreateTexture(1, radius);
 
             for (int i = 0; i < radius; i++)
             {
                 var color = GetRadialColor(i, radius, BorderWidth, MainColor, BorderColor);
-                topSide.SetPixel(topSide.width - i - 1, 0, color);
-                leftSide.SetPixel(0, i, color);
+                leftSide.SetPixel(leftSide.width - i - 1, 0, color);
+                topSide.SetPixel(0, i, color);
             }
-            topSide.Apply();
             leftSide.Apply();
-            return (topSide, leftSide);
+            topSide.Apply();
+            return (leftSide, topSide);
         }
 
         /// <summary>
