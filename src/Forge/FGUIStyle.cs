@@ -160,7 +160,6 @@ namespace Forge
                 var texture = CreateTexture(1, 1);
                 texture.SetPixel(0, 0, MainColor);
                 texture.Apply();
-                mainSprite = null;
                 mainSprite = texture;
             }
             return mainSprite;
