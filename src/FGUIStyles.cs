@@ -55,7 +55,7 @@ public class FGUIStyles
     public static readonly GUIStyle LabelMiddleRight = new GUIStyle(CommonSkin.label) { alignment = TextAnchor.MiddleRight };
     public static readonly GUIStyle LabelSmall = new GUIStyle(CommonSkin.label)
     {
-        fontSize = (int)((float)CommonSkin.label.fontSize * 0.85f),
+        fontSize = (int)(CommonSkin.label.fontSize * 0.85f),
     };
     public static readonly GUIStyle LabelSmallMiddleCenter = new GUIStyle(LabelSmall) { alignment = TextAnchor.MiddleCenter };
     public static readonly GUIStyle LabelSmallMiddleLeft = new GUIStyle(LabelSmall) { alignment = TextAnchor.MiddleLeft };
