@@ -12,7 +12,7 @@ public class TestVertexColors : MonoBehaviour
         for (int i = 0; i < Vertices.Length; i++)
         {
             // Every vertex gets full red with random alpha between 0 and 255.
-            colors[i] = (Color)Color32.Lerp(new Color32(255, 0, 0, 255), new Color32(255, 0, 0, 0), Random.Range(0.0f, 1.0f));
+            colors[i] = Color32.Lerp(new Color32(255, 0, 0, 255), new Color32(255, 0, 0, 0), Random.Range(0.0f, 1.0f));
         }
         mesh.colors = colors;
     }
