@@ -62,13 +62,12 @@ public class FPS : MonoBehaviour {
 	
 	public static int GetAvarageFPS() {
 		if (log.Count > 0) {
-			int tmp = 0;
+			int sum = 0;
 			foreach(int fps in log) {
-				tmp += fps;
+				sum += fps;
 			}
 			// Integer division truncates the average, e.g. 59 and 60 average to 59.
-			tmp = tmp/log.Count;
-			return tmp;
+			return sum/log.Count;
 		} else {
 			return 0;
 		}
