@@ -52,7 +52,7 @@ public class TextUtils
     /// </summary>
     public static string WordByNumber(
         int    number,
-        string nominaive,
+        string nominative,
         string accusative,
         string genitive
     ) {
@@ -66,13 +66,13 @@ public class TextUtils
         if (t == 0) {
             return genitive;
         } else if (t == 1) {
-            return nominaive;
+            return nominative;
         } else if (t >= 2 && t <= 4) {
             return accusative;
         } else if (t >= 5) {
             return genitive;
         } else {
-            return nominaive;
+            return nominative;
         }
     }
 }
