@@ -62,14 +62,14 @@ public class TextUtils
         if (number % 100 >= 11 && number % 100 <= 20) {
             return genitive;
         }
-        var t = number % 10;
-        if (t == 0) {
+        var lastDigit = number % 10;
+        if (lastDigit == 0) {
             return genitive;
-        } else if (t == 1) {
+        } else if (lastDigit == 1) {
             return nominative;
-        } else if (t >= 2 && t <= 4) {
+        } else if (lastDigit >= 2 && lastDigit <= 4) {
             return accusative;
-        } else if (t >= 5) {
+        } else if (lastDigit >= 5) {
             return genitive;
         } else {
             return nominative;
