@@ -251,11 +251,11 @@ public class DebugConsole : MonoBehaviour
                 string messageStr = string.Format("<b>{0}:</b> {1}\n\nStack trace:\n{2}", entry.time, entry.message, entry.stackTrace);
                 // The detail text is measured so its scroll area fits the full message and stack
                 // trace.
-                float height2 = FGUI.CalcHeight(GUI.skin.label, messageStr, win.Width);
+                float textHeight = FGUI.CalcHeight(GUI.skin.label, messageStr, win.Width);
 
-                scrollHeightMessage = height2;
+                scrollHeightMessage = textHeight;
 
-                FGUI.Label(new Rect(0, 0, win.Width, height2), messageStr, Color.white);
+                FGUI.Label(new Rect(0, 0, win.Width, textHeight), messageStr, Color.white);
             }
         });
     }
