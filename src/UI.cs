@@ -157,8 +157,8 @@ public class UI
         var windowRect = new Rect(WindowOffset.x + x, WindowOffset.y + y, width, height);
         // The content area is 8 pixels inside the frame and below the 41-pixel title. For a
         // 400x300 window, it is 384 wide and 300-16-41 = 243 high.
-        WindowContentOffset = new Vector2(windowRect.x + 8, windowRect.y + titleHeight + 8);
-        WindowContentSize = new Vector2(windowRect.width - 16, windowRect.height - 16 - titleHeight);
+        WindowContentOffset = new Vector2(windowRect.x + WindowPadding, windowRect.y + titleHeight + WindowPadding);
+        WindowContentSize = new Vector2(windowRect.width - WindowPadding * 2, windowRect.height - WindowPadding * 2 - titleHeight);
         // Origin and size are rounded to whole pixels so that content drawn through Rect() lands
         // on pixel boundaries.
         WindowContentOffset = new Vector2(Mathf.Round(WindowContentOffset.x), Mathf.Round(WindowContentOffset.y));
