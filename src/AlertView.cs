@@ -44,8 +44,7 @@ public static class AlertView
         if (Window == null)
             Window = new Window("", 400, 100);
 
-        var Rect = FGUI.ScreenRect;
-        FGUI.DrawColor(Rect, new Color(0, 0, 0, 0.8f));
+        FGUI.DrawColor(FGUI.ScreenRect, new Color(0, 0, 0, 0.8f));
 
         Window.Title = info.Title;
 
