@@ -52,7 +52,7 @@ public class TextUtils
     /// </summary>
     public static string WordByNumber(
         int    number,
-        string nominaive,
+        string nominative,
         string accusative,
         string genitive
     ) {
@@ -62,17 +62,17 @@ public class TextUtils
         if (number % 100 >= 11 && number % 100 <= 20) {
             return genitive;
         }
-        var t = number % 10;
-        if (t == 0) {
+        var lastDigit = number % 10;
+        if (lastDigit == 0) {
             return genitive;
-        } else if (t == 1) {
-            return nominaive;
-        } else if (t >= 2 && t <= 4) {
+        } else if (lastDigit == 1) {
+            return nominative;
+        } else if (lastDigit >= 2 && lastDigit <= 4) {
             return accusative;
-        } else if (t >= 5) {
+        } else if (lastDigit >= 5) {
             return genitive;
         } else {
-            return nominaive;
+            return nominative;
         }
     }
 }

@@ -18,7 +18,7 @@ namespace Forge
         /// </summary>
         public static void Box(Rect rect, bool shadow = true, FGUIStyle style = null, FGUIStyle shadowStyle = null)
         {
-            rect = NomalizeRect(rect);
+            rect = NormalizeRect(rect);
             style = style == null ? FGUIStyles.Box : style;
             shadowStyle = shadowStyle == null ? FGUIStyles.BoxShadow : shadowStyle;
             if (shadow)
@@ -129,7 +129,7 @@ namespace Forge
         public static bool Button(Rect rect, GUIContent content, ButtonStyle style)
         {
             var isModern = style.HasFlag(ButtonStyle.Modern);
-            var isFull = style.HasFlag(ButtonStyle.Fill);
+            var isFill = style.HasFlag(ButtonStyle.Fill);
 
             var frontStyle = isModern ? FGUIStyles.ModernButtonFront : FGUIStyles.ButtonFront;
             var backStyle = isModern ? FGUIStyles.ModernButtonBack : FGUIStyles.ButtonBack;
@@ -151,7 +151,7 @@ namespace Forge
             // transparent background and uses the main colour for its text.
             void setAll(Color main, Color hover, Color border, Color fore)
             {
-                if (isFull)
+                if (isFill)
                 {
                     backColor = main;
                     backColorHover = hover;
@@ -173,7 +173,7 @@ namespace Forge
             // The None and Transparent flags win over every colour flag.
             if (style.HasFlag(ButtonStyle.None) || style.HasFlag(ButtonStyle.Transparent))
             {
-                isFull = true;
+                isFill = true;
                 setAll(FGUIColors.Transparent, FGUIColors.TransparentHover, FGUIColors.Transparent, FGUIColors.Gray);
             }
             //Default
@@ -225,7 +225,7 @@ namespace Forge
             frontStyle.active.textColor = textColor_;
 
 
-            var re = Button(rect, content, backStyle, frontStyle);
+            var clicked = Button(rect, content, backStyle, frontStyle);
 
             backStyle.MainColor = mainColor;
             backStyle.HoverColor = hoverColor;
@@ -235,7 +235,7 @@ namespace Forge
             frontStyle.hover.textColor = textHColor;
             frontStyle.active.textColor = textAColor;
 
-            return re;
+            return clicked;
         }
 
         public static void Label(Rect rect, string text)
@@ -325,7 +325,7 @@ namespace Forge
 
             var thumb = FGUIStyles.ScrollThumb;
 
-            var thout = 5f;
+            var barThickness = 5f;
             var width = viewRect.width;
             var height = viewRect.height;
 
@@ -398,12 +398,12 @@ namespace Forge
 
                     if (_displayX)
                     {
-                        pos_x = DrawScrollBar(1, new Rect(rect.x, rect.y + rect.height - thout, rect.width, thout), pos_x, rect.width, width, thumb);
+                        pos_x = DrawScrollBar(1, new Rect(rect.x, rect.y + rect.height - barThickness, rect.width, barThickness), pos_x, rect.width, width, thumb);
                     }
 
                     if (_displayY)
                     {
-                        pos_y = DrawScrollBar(-1, new Rect(rect.x + rect.width - thout, rect.y, thout, rect.height), pos_y, rect.height, height, thumb);
+                        pos_y = DrawScrollBar(-1, new Rect(rect.x + rect.width - barThickness, rect.y, barThickness, rect.height), pos_y, rect.height, height, thumb);
                     }
 
                     offset = new Vector2(-pos_x, -pos_y);
@@ -425,13 +425,13 @@ namespace Forge
         }
 
         /// <summary>
-        /// Dir 1 is horizontal and -1 is vertical. Min is the view length and max is the content
-        /// length. Bar length is view²/content: a view of 100 and content of 400 gives a 25 bar.
+        /// Dir 1 is horizontal and -1 is vertical. Bar length is view²/content: a view of 100 and
+        /// content of 400 gives a 25 bar.
         /// </summary>
-        public static float DrawScrollBar(int dir, Rect rect, float offset, float min, float max, FGUIStyle style)
+        public static float DrawScrollBar(int dir, Rect rect, float offset, float viewLength, float contentLength, FGUIStyle style)
         {
-            var factor = min / max;
-            var length = min * factor;
+            var factor = viewLength / contentLength;
+            var length = viewLength * factor;
 
             var barSize = Vector2.zero;
             if (dir == 1)
@@ -446,15 +446,15 @@ namespace Forge
 
             // The thumb position is scroll/content of the track. Scroll 200 of 400 puts it
             // halfway.
-            var temp = offset / max;
+            var ratio = offset / contentLength;
             Vector2 barOffset = Vector2.zero;
             if (dir == 1)
             {
-                barOffset = new Vector2(rect.width * temp, 0);
+                barOffset = new Vector2(rect.width * ratio, 0);
             }
             if (dir == -1)
             {
-                barOffset = new Vector2(0, rect.height * temp);
+                barOffset = new Vector2(0, rect.height * ratio);
             }
             barOffset += new Vector2(rect.x, rect.y);
             var barRect = new Rect(barOffset, barSize);
@@ -477,11 +477,11 @@ namespace Forge
                     {
                         // The thumb is centred under the cursor, and the track position is mapped
                         // back to scroll units by content/view.
-                        offset = (p.x - barRect.width / 2) * max / min;
+                        offset = (p.x - barRect.width / 2) * contentLength / viewLength;
                     }
                     if (dir == -1)
                     {
-                        offset = ((p.y - barRect.height / 2) * max / min);
+                        offset = ((p.y - barRect.height / 2) * contentLength / viewLength);
                     }
                 }
             }
@@ -568,8 +568,8 @@ namespace Forge
         /// </summary>
         public static bool Tooltip(Rect rect, string text, TooltipSide side = TooltipSide.Top, int margin = 6)
         {
-            var b = UI.Hover(rect);
-            if (b && (!string.IsNullOrEmpty(text)))
+            var hovered = UI.Hover(rect);
+            if (hovered && (!string.IsNullOrEmpty(text)))
             {
                 TooltipBuffer.Add(new TooltipEntity()
                 {
@@ -579,7 +579,7 @@ namespace Forge
                     margin = margin,
                 });
             }
-            return b;
+            return hovered;
         }
 
         public static void DrawTooltip(TooltipEntity tooltip)
@@ -728,12 +728,12 @@ namespace Forge
         }
         public static Texture2D CreateColorPixel(Color color)
         {
-            var a = new Texture2D(1, 1);
+            var texture = new Texture2D(1, 1);
             // A 1x1 texture meant to be stretched or tinted for flat colour fills.
-            a.wrapMode = TextureWrapMode.Repeat;
-            a.SetPixel(0, 0, color);
-            a.Apply();
-            return a;
+            texture.wrapMode = TextureWrapMode.Repeat;
+            texture.SetPixel(0, 0, color);
+            texture.Apply();
+            return texture;
         }
 
         public static void Draw(Rect rect, Texture texture, Color color)
@@ -805,7 +805,7 @@ namespace Forge
         /// Flips a negative width or height into a positive one without moving the covered area.
         /// For example x 10 with w -4 becomes x 6 with w 4.
         /// </summary>
-        public static Rect NomalizeRect(Rect rect)
+        public static Rect NormalizeRect(Rect rect)
         {
             var x = rect.x;
             var y = rect.y;
