@@ -7,15 +7,13 @@ public class Grass : MonoBehaviour
 {
     void Start()
     {
-        var r = Quaternion.Euler(0, 0, 0);
-        transform.rotation = r;
+        transform.rotation = Quaternion.Euler(0, 0, 0);
     }
     void Update()
     {
         if (transform.eulerAngles.y != 0)
         {
-            var r = Quaternion.Euler(0, 0, 0);
-            transform.rotation = r;
+            transform.rotation = Quaternion.Euler(0, 0, 0);
         }
     }
 }

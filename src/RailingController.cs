@@ -32,8 +32,7 @@ public class RailingController : MonoBehaviour
     {
         if (transform.eulerAngles.y != 0)
         {
-            var r = Quaternion.Euler(0, 0, 0);
-            transform.rotation = r;
+            transform.rotation = Quaternion.Euler(0, 0, 0);
         }
 
         UpdateTimer = UpdateTimer + Time.deltaTime;
