@@ -45,7 +45,7 @@ public class RailingController : MonoBehaviour
 
     public void Gen()
     {
-        int s = 0;
+        int straightWings = 0;
         for(int i = 0; i < Wings.Length; i++)
         {
             Wings[i].SetActive(false);
@@ -55,7 +55,7 @@ public class RailingController : MonoBehaviour
         {
             // Diagonals are tried only while fewer than two straight wings have connected, so a
             // railing linked straight on two sides shows no diagonals.
-            if (i <= 3 || s < 2)
+            if (i <= 3 || straightWings < 2)
             {
                 float maxdist = 1.1f;
                 if (i > 3)
@@ -66,7 +66,7 @@ public class RailingController : MonoBehaviour
                     if (hit.collider.tag == "RailingObj" || hit.collider.tag == "Railing2Obj" || hit.collider.tag == "Chunk")
                     {
                         if (i <= 3)
-                            s = s + 1;
+                            straightWings = straightWings + 1;
                         Wings[i].SetActive(true);
                         continue;
                     }
