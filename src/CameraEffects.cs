@@ -28,9 +28,9 @@ public class CameraEffects : MonoBehaviour
         Blur = GetComponent<Blur>();
         Vignette = GetComponent<VignetteAndChromaticAberration>(); // 3
 
-        var obj = GameObject.Find("Player");
-        if (obj != null)
-            GameIO = obj.GetComponent<GameIO>();
+        var player = GameObject.Find("Player");
+        if (player != null)
+            GameIO = player.GetComponent<GameIO>();
     }
 
     void Update()
