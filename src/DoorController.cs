@@ -54,13 +54,13 @@ public class DoorController : ObjectBehaviour
 
     void Open(bool force)
     {
-        Animation a = DoorCenter.GetComponent<Animation>();
+        Animation doorAnimation = DoorCenter.GetComponent<Animation>();
         // Without force, a clip is not restarted while one is playing or when it is already the
         // current one.
-        if((!a.isPlaying && a.clip != OpenAnim) || force)
+        if((!doorAnimation.isPlaying && doorAnimation.clip != OpenAnim) || force)
         {
-            a.clip = OpenAnim;
-            a.Play();
+            doorAnimation.clip = OpenAnim;
+            doorAnimation.Play();
 
             // When open, the frame collider becomes a trigger and the door panel is solid; closing
             // swaps them.
@@ -71,11 +71,11 @@ public class DoorController : ObjectBehaviour
 
     void Close(bool force)
     {
-        Animation a = DoorCenter.GetComponent<Animation>();
-        if ((!a.isPlaying && a.clip != CloseAnim) || force)
+        Animation doorAnimation = DoorCenter.GetComponent<Animation>();
+        if ((!doorAnimation.isPlaying && doorAnimation.clip != CloseAnim) || force)
         {
-            a.clip = CloseAnim;
-            a.Play();
+            doorAnimation.clip = CloseAnim;
+            doorAnimation.Play();
 
             GetComponent<Collider>().isTrigger = false;
             DoorCenter.GetComponent<Collider>().isTrigger = true;
