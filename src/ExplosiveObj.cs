@@ -97,10 +97,10 @@ public class ExplosiveObj : MonoBehaviour
                 {
                     // The position is floored to the block that holds it, also on negative
                     // coordinates (-2.7 becomes -3).
-                    GeoEngine.Offset3 O = new GeoEngine.Offset3(Mathf.FloorToInt(transform.position.x), Mathf.FloorToInt(transform.position.y), Mathf.FloorToInt(transform.position.z));
+                    GeoEngine.Offset3 center = new GeoEngine.Offset3(Mathf.FloorToInt(transform.position.x), Mathf.FloorToInt(transform.position.y), Mathf.FloorToInt(transform.position.z));
                     // Block ID 0 fills the sphere, clearing every block within Radius of the
                     // centre.
-                    GameIO.World.Editor.SphereAround(O, Radius, new GeoEngine.Block() { ID = 0 }, GeoEngine.FillMethod.Solid);
+                    GameIO.World.Editor.SphereAround(center, Radius, new GeoEngine.Block() { ID = 0 }, GeoEngine.FillMethod.Solid);
                     // A coroutine cannot start on an inactive object, so an inactive explosive is
                     // destroyed straight away.
                     if (gameObject.activeInHierarchy)
@@ -132,8 +132,8 @@ public class ExplosiveObj : MonoBehaviour
             // The sine rises from 0 to 1 at mid-duration and falls back to 0. With Radius 3 the
             // scale peaks at 6 * 1.2 = 7.2.
             float ratio = Mathf.Sin(timer * Mathf.PI / duration);
-            float s = Mathf.Lerp(1, (this.Radius * 2), ratio) * 1.2f;
-            Explosion.transform.localScale = new Vector3(s, s, s);
+            float scale = Mathf.Lerp(1, (this.Radius * 2), ratio) * 1.2f;
+            Explosion.transform.localScale = new Vector3(scale, scale, scale);
             timer += Time.deltaTime;
             yield return new WaitForEndOfFrame();
         }
