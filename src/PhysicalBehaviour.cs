@@ -60,13 +60,13 @@ public class PhysicalBehaviour : ObjectBehaviour
 
         if (this.GameIO != null)
         {
-            var Mul = GameIO.World.GetWorldBounds();
-            // Mul is read as left, top, right, bottom. X is clamped between entries 0 and 2, and Z
+            var bounds = GameIO.World.GetWorldBounds();
+            // bounds is read as left, top, right, bottom. X is clamped between entries 0 and 2, and Z
             // between entries 1 and 3, each inset by BoundingZone.
-            float WLeft = (Mul[0] + BoundingZone);
-            float WTop = (Mul[1] + BoundingZone);
-            float WRight = (Mul[2] - BoundingZone);
-            float WBottom = (Mul[3] - BoundingZone);
+            float WLeft = (bounds[0] + BoundingZone);
+            float WTop = (bounds[1] + BoundingZone);
+            float WRight = (bounds[2] - BoundingZone);
+            float WBottom = (bounds[3] - BoundingZone);
 
             if (WLeft > this.transform.position.x)
             {
@@ -97,16 +97,16 @@ public class PhysicalBehaviour : ObjectBehaviour
     {
         if (State != null)
         {
-            var DC = State.Split('/');
+            var parts = State.Split('/');
             // States with fewer than four parts are ignored. This includes the save format's
             // default of an empty string.
-            if (DC.Length >= 4)
+            if (parts.Length >= 4)
             {
                 KeySet.CorrectNumberFormat();
-                int.TryParse(DC[0], out int id);
-                float.TryParse(DC[1], out float rx);
-                float.TryParse(DC[2], out float ry);
-                float.TryParse(DC[3], out float rz);
+                int.TryParse(parts[0], out int id);
+                float.TryParse(parts[1], out float rx);
+                float.TryParse(parts[2], out float ry);
+                float.TryParse(parts[3], out float rz);
 
                 // A parsed ID overrides the one from Awake, so a loaded object keeps its networked
                 // ID.
