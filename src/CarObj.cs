@@ -19,7 +19,7 @@ public class CarObj : MonoBehaviour
     public Material OriginalLightMat;
     public Material LightMat;
 
-    public bool IsControled { get; private set; }
+    public bool IsControlled { get; private set; }
     public bool LightsEnabled { get; private set; }
 
     GameIO GameIO;
@@ -45,7 +45,7 @@ public class CarObj : MonoBehaviour
         if (GameIO != null && OB != null && CarUserControl != null)
         {
             CarUserControl.canControl = GameIO.ControlledCar == gameObject;
-            IsControled = CarUserControl.canControl;
+            IsControlled = CarUserControl.canControl;
 
             if (CarUserControl.canControl)
             {

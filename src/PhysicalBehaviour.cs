@@ -141,6 +141,6 @@ public class PhysicalBehaviour : ObjectBehaviour
             Car = GetComponent<CarObj>();
             TriedGetCar = true;
         }
-        return Car == null ? false : Car.IsControled;
+        return Car == null ? false : Car.IsControlled;
     }
 }
