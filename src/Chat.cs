@@ -43,7 +43,7 @@ public class Chat
 			ScrollPos = new Vector2(0, -ScrollHeight);
 			Changed = false;
 		}
-		RefrechMessages();
+		RefreshMessages();
 		Rect area = new Rect(10, Screen.height - 500, 400, 400);
 		Rect globalRect = new Rect(
 			GUIUtility.GUIToScreenPoint(area.position), area.size);
@@ -169,7 +169,7 @@ public class Chat
 		Messages.Insert(0, message);
 	}
 
-	public void RefrechMessages()
+	public void RefreshMessages()
 	{
 		foreach (var message in Messages)
 		{
