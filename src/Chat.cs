@@ -74,8 +74,7 @@ public class Chat
 					}
 					var msgText = message.ToString();
 					var color = GetColor(message);
-					var h = FGUI.CalcHeight(GUI.skin.label, msgText, area.width);
-					height += h;
+					height += FGUI.CalcHeight(GUI.skin.label, msgText, area.width);
 					// Each message is placed above the previous one, since height counts up from
 					// the bottom; the rect is 20 px high whatever the measured height.
 					var msgRect = new Rect(0, ScrollHeight - height, area.width, 20);
@@ -112,8 +111,7 @@ public class Chat
 					}
 					var msgText = message.ToString();
 					var color = GetColor(message);
-					var h = FGUI.CalcHeight(GUI.skin.label, msgText, area.width);
-					height += h;
+					height += FGUI.CalcHeight(GUI.skin.label, msgText, area.width);
 					var msgRect = new Rect(0, ScrollHeight - height, area.width, 20);
 
 					if (!FGUI.ContainsRect(globalRect, msgRect))
