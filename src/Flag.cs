@@ -107,8 +107,8 @@ public class FlagUI : ICustomSection
             GUI.BeginGroup(groupRect);
             Forge.FGUI.DrawColor(new Rect(Vector2.zero, groupRect.size), new Color(0, 0, 0, 0.8f), 10);
 
-            int width = 3;
-            float buttonWidth = groupRect.width / width;
+            int columns = 3;
+            float buttonWidth = groupRect.width / columns;
             // This sets the height as a fixed fraction of the width, so each icon keeps the same
             // aspect ratio.
             float buttonHeight = buttonWidth * 0.621118f;
@@ -123,14 +123,14 @@ public class FlagUI : ICustomSection
                     // row height.
                     for (int row = 0; row < mats.Length && !done; row++)
                     {
-                        for (int j = 0; j < width; j++)
+                        for (int j = 0; j < columns; j++)
                         {
-                            int i = row * width + j;
+                            int i = row * columns + j;
                             if (i < mats.Length)
                             {
-                                var mat2 = mats[i];
+                                var mat = mats[i];
                                 var iconRect = new UnityEngine.Rect(5 + buttonWidth * j, 5 + buttonHeight * row, buttonWidth - 10, buttonHeight - 10);
-                                Forge.FGUI.Draw(iconRect, mat2.mainTexture);
+                                Forge.FGUI.Draw(iconRect, mat.mainTexture);
                                 if (UI.Click(iconRect) && groupHover)
                                 {
                                     CurrentFlag.State = i.ToString();
