@@ -209,7 +209,7 @@ public class ObjectMachine
                 OC.ID = ID;
             }
 
-            OC.InteractiveEvent = prot.InterativeEvent;
+            OC.InteractiveEvent = prot.InteractiveEvent;
 
             _objects.Add(OC);
             return OC;

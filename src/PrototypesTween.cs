@@ -178,7 +178,7 @@ public class ObjectPrototype
     public readonly DynamicResource<GameObject> Object;
     public readonly ItemCategory Category;
     public readonly string StoreItem;
-    public readonly Action<GameObject, ObjectBehaviour> InterativeEvent;
+    public readonly Action<GameObject, ObjectBehaviour> InteractiveEvent;
     public readonly bool PrivateInterative;
 
     public ObjectPrototype(int ID, string Name, string Description, ItemCategory Category, DynamicResource<Texture> Icon, DynamicResource<GameObject> Object, string StoreItem = "")
@@ -191,9 +191,9 @@ public class ObjectPrototype
         this.Object = Object;
         this.StoreItem = StoreItem;
     }
-    public ObjectPrototype(int ID, string Name, string Description, ItemCategory Category, DynamicResource<Texture> Icon, DynamicResource<GameObject> Object, Action<GameObject, ObjectBehaviour> InterativeEvent, bool PrivateInterative, string StoreItem = "") : this(ID, Name, Description, Category, Icon, Object, StoreItem)
+    public ObjectPrototype(int ID, string Name, string Description, ItemCategory Category, DynamicResource<Texture> Icon, DynamicResource<GameObject> Object, Action<GameObject, ObjectBehaviour> InteractiveEvent, bool PrivateInterative, string StoreItem = "") : this(ID, Name, Description, Category, Icon, Object, StoreItem)
     {
-        this.InterativeEvent = InterativeEvent;
+        this.InteractiveEvent = InteractiveEvent;
         this.PrivateInterative = PrivateInterative;
     }
 
