@@ -59,12 +59,12 @@ public class ObjectMachine
                     float z = Mathf.Round(itemTransform.position.z * 10f) / 10f;
                     float r = Mathf.Round(itemTransform.rotation.eulerAngles.y);
                     var ObjectState = "";
-                    ObjectBehaviour AC = itemTransform.GetComponent<ObjectBehaviour>();
-                    if (AC != null)
+                    ObjectBehaviour behaviour = itemTransform.GetComponent<ObjectBehaviour>();
+                    if (behaviour != null)
                     {
                         // The state is stripped of separators so it cannot break the '|', ';' or
                         // '&' framing.
-                        ObjectState = Separators.Strip(AC.State);
+                        ObjectState = Separators.Strip(behaviour.State);
                     }
                     string[] ItemData = { x.ToString(), y.ToString(), z.ToString(), r.ToString(), ObjectState };
                     StringData.Append(string.Join('&'.ToString(), ItemData));
