@@ -74,8 +74,7 @@ public class ObjectMachine
             }
         }
 
-        string data = StringData.ToString();
-        keySet.Set("ObjectsData", data);
+        keySet.Set("ObjectsData", StringData.ToString());
     }
 
     /// <summary>
