@@ -151,9 +151,9 @@ public class ObjectMachine
 
     public ObjectBehaviour FindObjectByID(int ID, bool activeOnly = false)
     {
-        for (int x = 0; x < _objects.Count; x++)
+        for (int i = 0; i < _objects.Count; i++)
         {
-            ObjectBehaviour B = _objects[x];
+            ObjectBehaviour B = _objects[i];
             if ((B != null) && (activeOnly ? B.gameObject.activeInHierarchy : true))
             {
                 if (B.ID == ID)
