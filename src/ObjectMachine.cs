@@ -189,7 +189,7 @@ public class ObjectMachine
         if (prot.Object != null)
         {
             Quaternion quaternion = Quaternion.Euler(0, Rotation, 0);
-            var Object = (GameObject)UnityEngine.Object.Instantiate((GameObject)prot.Object, pos, quaternion);
+            var Object = UnityEngine.Object.Instantiate((GameObject)prot.Object, pos, quaternion);
             var OC = Object.GetComponent<ObjectBehaviour>();
             if (OC == null)
             {
