@@ -264,7 +264,7 @@ public class ObjectMachine
     {
         // Objects are hidden 16 units (one chunk) before the chunk limit, so they never show over
         // unloaded terrain.
-        float preventChunkGenerationDistance = GetChunkDistanceLimit() - 16f;
+        float preventChunkGenerationDistance = GetChunkDistanceLimit() - GeoEngine.World.CHUNK_SIZE;
         // A setting of 0 gives 20 units and 1 gives 80.
         float objectsDistance = Mathf.Round(Mathf.Lerp(20, 80, Settings.ObjectsViewDistance));
 
@@ -338,7 +338,7 @@ public class ObjectMachine
     /// </summary>
     static float GetChunkDistanceLimit()
     {
-        return Mathf.Round(Mathf.Lerp(3f, 16f, Settings.ChunksViewDistance)) * 16f;
+        return Mathf.Round(Mathf.Lerp(3f, 16f, Settings.ChunksViewDistance)) * GeoEngine.World.CHUNK_SIZE;
     }
 
     /// <summary>
