@@ -173,13 +173,13 @@ public class Inventory
 
             //Инвентарный список объектов. Определение полной высоты прокручиваемой области.
             int ScrollWidth = 573, ItemSize = ScrollWidth / 8; int ScrollHeight = 0;
-            foreach (List<ObjectPrototype> BPS in Categories.Values)
+            foreach (List<ObjectPrototype> OPS in Categories.Values)
             {
                 //Размер заголовка категории
                 ScrollHeight += 30;
 
                 //Размер категории
-                ScrollHeight += BPS.Count / 8 * ItemSize + ItemSize;
+                ScrollHeight += OPS.Count / 8 * ItemSize + ItemSize;
             }
             ScrollOffset = GUI.BeginScrollView(new Rect(OffsetX+55, OffsetY+5, 595, 470), ScrollOffset, new Rect(0, 0, ScrollWidth, ScrollHeight));
 
