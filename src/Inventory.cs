@@ -666,18 +666,18 @@ public class Inventory
         if (Down)
             QuickPanelOffset++;
 
-        int MaxBlocks = 0;
+        int MaxItems = 0;
         if (Section == InventoryState.Blocks)
-            MaxBlocks = QuickBlocks.Count;
+            MaxItems = QuickBlocks.Count;
         if (Section == InventoryState.Objects)
-            MaxBlocks = QuickObjects.Count;
+            MaxItems = QuickObjects.Count;
         if (Section == InventoryState.Weapons)
-            MaxBlocks = QuickWeapons.Count;
+            MaxItems = QuickWeapons.Count;
         // The clamp runs after the keys and wheel have moved the offset, so every path into the
-        // index below sees a valid range. With an empty list MaxBlocks is 0, the offset first
+        // index below sees a valid range. With an empty list MaxItems is 0, the offset first
         // becomes -1 and is then raised to 0, which is why the reads below also check Count != 0.
-        if (QuickPanelOffset >= MaxBlocks)
-            QuickPanelOffset = MaxBlocks - 1;
+        if (QuickPanelOffset >= MaxItems)
+            QuickPanelOffset = MaxItems - 1;
         if (QuickPanelOffset < 0)
             QuickPanelOffset = 0;
 
