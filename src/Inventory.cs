@@ -242,23 +242,23 @@ public class Inventory
             float InnerOffsetX = 0, InnerOffsetY = 0;
 
             //Rect
-            Func<Rect> r0 = () => new Rect(OffsetX + InnerOffsetX, OffsetY + InnerOffsetY - 25, 300, 20);
-            Func<int, Rect> r1 = (n) => new Rect(OffsetX + InnerOffsetX + 55 * n, OffsetY + InnerOffsetY, 50, 50);
+            Func<Rect> labelRect = () => new Rect(OffsetX + InnerOffsetX, OffsetY + InnerOffsetY - 25, 300, 20);
+            Func<int, Rect> buttonRect = (n) => new Rect(OffsetX + InnerOffsetX + 55 * n, OffsetY + InnerOffsetY, 50, 50);
 
             //Цикл Дня
             InnerOffsetX = 60; InnerOffsetY = 30;
-            GUI.Label(r0.Invoke(), "Время суток");
+            GUI.Label(labelRect.Invoke(), "Время суток");
             // Sky.Timer is a fraction of the day cycle. Night sits at 0.20, before morning at
             // 0.35.
-            if (GUI.Button(r1.Invoke(0), UIResources.Morning)) Sky.Timer = 35 / 100f;
-            if (GUI.Button(r1.Invoke(1), UIResources.Day)) Sky.Timer = 60 / 100f;
-            if (GUI.Button(r1.Invoke(2), UIResources.Evening)) Sky.Timer = 85 / 100f;
-            if (GUI.Button(r1.Invoke(3), UIResources.Night)) Sky.Timer = 20 / 100f;
+            if (GUI.Button(buttonRect.Invoke(0), UIResources.Morning)) Sky.Timer = 35 / 100f;
+            if (GUI.Button(buttonRect.Invoke(1), UIResources.Day)) Sky.Timer = 60 / 100f;
+            if (GUI.Button(buttonRect.Invoke(2), UIResources.Evening)) Sky.Timer = 85 / 100f;
+            if (GUI.Button(buttonRect.Invoke(3), UIResources.Night)) Sky.Timer = 20 / 100f;
 
             InnerOffsetX = 340; InnerOffsetY = 30;
-            GUI.Label(r0.Invoke(), "Погода");
-            if (GUI.Button(r1.Invoke(0), UIResources.Sunny)) Sky.WeatherID = 0;
-            if (GUI.Button(r1.Invoke(1), UIResources.Rainy)) Sky.WeatherID = 1;
+            GUI.Label(labelRect.Invoke(), "Погода");
+            if (GUI.Button(buttonRect.Invoke(0), UIResources.Sunny)) Sky.WeatherID = 0;
+            if (GUI.Button(buttonRect.Invoke(1), UIResources.Rainy)) Sky.WeatherID = 1;
 
             WorldEditor Editor = GameIO.World.Editor;
             // The player position is truncated to ints. The 0.5 subtracted from y takes the block
@@ -269,9 +269,9 @@ public class Inventory
             Block Block = new Block() { ID=(byte)GameIO.BlockID, Shape=(byte)GameIO.Shape };
             //Выделение точек
             InnerOffsetX = 60; InnerOffsetY = 130;
-            GUI.Label(r0.Invoke(), "Выбор точек");
-            if (GUI.Button(r1.Invoke(0), "A")) SelectionA = O3;
-            if (GUI.Button(r1.Invoke(1), "B")) SelectionB = O3;
+            GUI.Label(labelRect.Invoke(), "Выбор точек");
+            if (GUI.Button(buttonRect.Invoke(0), "A")) SelectionA = O3;
+            if (GUI.Button(buttonRect.Invoke(1), "B")) SelectionB = O3;
             Offset3 So = SelectionA;
             Offset3 Fo = SelectionB;
             // These are the box's extents in blocks along each axis, both corners included, as the
@@ -293,12 +293,12 @@ public class Inventory
 
             //Заполнение A-B
             InnerOffsetX = 60; InnerOffsetY = 230;
-            GUI.Label(r0.Invoke(), "Заполнить по точкам");
+            GUI.Label(labelRect.Invoke(), "Заполнить по точкам");
             UI.GreenButtons();
 
             //Заполнение A-B-Куб
-            UI.Tooltip(r1.Invoke(0), "Сплошной");
-            if (GUI.Button(r1.Invoke(0), UIResources.CubeSolid))
+            UI.Tooltip(buttonRect.Invoke(0), "Сплошной");
+            if (GUI.Button(buttonRect.Invoke(0), UIResources.CubeSolid))
             {
                 // Select must run before Fill, which works on the current selection. Local edits
                 // are applied first and then sent to the others with the same corners and
@@ -309,8 +309,8 @@ public class Inventory
             }
 
             //Границы A-B-Куб
-            UI.Tooltip(r1.Invoke(1), "По краям");
-            if (GUI.Button(r1.Invoke(1), UIResources.CubeStroke))
+            UI.Tooltip(buttonRect.Invoke(1), "По краям");
+            if (GUI.Button(buttonRect.Invoke(1), UIResources.CubeStroke))
             {
                 Editor.Select(SelectionA, SelectionB);
                 Editor.Fill(new Cube(), Block, FillMethod.Stroke);
@@ -318,8 +318,8 @@ public class Inventory
             }
 
             //Стены A-B-Куб
-            UI.Tooltip(r1.Invoke(2), "Стены");
-            if (GUI.Button(r1.Invoke(2), UIResources.CubeWalls))
+            UI.Tooltip(buttonRect.Invoke(2), "Стены");
+            if (GUI.Button(buttonRect.Invoke(2), UIResources.CubeWalls))
             {
                 Editor.Select(SelectionA, SelectionB);
                 Editor.Fill(new Cube(), Block, FillMethod.Walls);
@@ -327,8 +327,8 @@ public class Inventory
             }
 
             //Очистка A-B-Куб
-            UI.Tooltip(r1.Invoke(3), "Очистить");
-            if (GUI.Button(r1.Invoke(3), UIResources.CubeClear))
+            UI.Tooltip(buttonRect.Invoke(3), "Очистить");
+            if (GUI.Button(buttonRect.Invoke(3), UIResources.CubeClear))
             {
                 Editor.Select(SelectionA, SelectionB);
                 // Clearing fills with a default Block and sends ID 0 and Shape 0, so the empty
@@ -339,8 +339,8 @@ public class Inventory
             InnerOffsetY = 285;
 
             //Заполнение A-B-Сфера
-            UI.Tooltip(r1.Invoke(0), "Сплошной");
-            if (GUI.Button(r1.Invoke(0), UIResources.SphereSolid))
+            UI.Tooltip(buttonRect.Invoke(0), "Сплошной");
+            if (GUI.Button(buttonRect.Invoke(0), UIResources.SphereSolid))
             {
                 Editor.Select(SelectionA, SelectionB);
                 Editor.Fill(new Sphere(), Block, FillMethod.Solid);
@@ -348,8 +348,8 @@ public class Inventory
             }
 
             //Границы A-B-Сфера
-            UI.Tooltip(r1.Invoke(1), "По краям");
-            if (GUI.Button(r1.Invoke(1), UIResources.SphereStroke))
+            UI.Tooltip(buttonRect.Invoke(1), "По краям");
+            if (GUI.Button(buttonRect.Invoke(1), UIResources.SphereStroke))
             {
                 Editor.Select(SelectionA, SelectionB);
                 Editor.Fill(new Sphere(), Block, FillMethod.Stroke);
@@ -357,8 +357,8 @@ public class Inventory
             }
 
             //Очистка A-B-Сфера
-            UI.Tooltip(r1.Invoke(3), "Очистить");
-            if (GUI.Button(r1.Invoke(3), UIResources.SphereClear))
+            UI.Tooltip(buttonRect.Invoke(3), "Очистить");
+            if (GUI.Button(buttonRect.Invoke(3), UIResources.SphereClear))
             {
                 Editor.Select(SelectionA, SelectionB);
                 Editor.Fill(new Sphere(), new Block(), FillMethod.Solid);
@@ -369,12 +369,12 @@ public class Inventory
 
             //Заполнение вокруг
             InnerOffsetX = 340; InnerOffsetY = 230;
-            GUI.Label(r0.Invoke(), "Заполнить вокруг себя");
+            GUI.Label(labelRect.Invoke(), "Заполнить вокруг себя");
             UI.RedButtons();
 
             //Заполнение вокруг
-            UI.Tooltip(r1.Invoke(0), "Сплошной");
-            if (GUI.Button(r1.Invoke(0), UIResources.CubeSolid))
+            UI.Tooltip(buttonRect.Invoke(0), "Сплошной");
+            if (GUI.Button(buttonRect.Invoke(0), UIResources.CubeSolid))
             {
                 // The radius is truncated, so a slider value of 4.9 gives 4. The slider keeps it
                 // in the range 1..10.
@@ -386,24 +386,24 @@ public class Inventory
             }
 
             //Границы вокруг-Куб
-            UI.Tooltip(r1.Invoke(1), "По краям");
-            if (GUI.Button(r1.Invoke(1), UIResources.CubeStroke))
+            UI.Tooltip(buttonRect.Invoke(1), "По краям");
+            if (GUI.Button(buttonRect.Invoke(1), UIResources.CubeStroke))
             {
                 Editor.CubeAround(O3, (int)EditorRadius, Block, FillMethod.Stroke);
                 GameIO.NetworkGame.EditorSync(Editor.SelectionA, Editor.SelectionB, ShapeType.Cube, FillMethod.Stroke, Block.ID, Block.Shape);
             }
 
             //Стены вокруг-Куб
-            UI.Tooltip(r1.Invoke(2), "Стены");
-            if (GUI.Button(r1.Invoke(2), UIResources.CubeWalls))
+            UI.Tooltip(buttonRect.Invoke(2), "Стены");
+            if (GUI.Button(buttonRect.Invoke(2), UIResources.CubeWalls))
             {
                 Editor.CubeAround(O3, (int)EditorRadius, Block, FillMethod.Walls);
                 GameIO.NetworkGame.EditorSync(Editor.SelectionA, Editor.SelectionB, ShapeType.Cube, FillMethod.Walls, Block.ID, Block.Shape);
             }
 
             //Очистка вокруг-Куб
-            UI.Tooltip(r1.Invoke(3), "Очистить");
-            if (GUI.Button(r1.Invoke(3), UIResources.CubeClear))
+            UI.Tooltip(buttonRect.Invoke(3), "Очистить");
+            if (GUI.Button(buttonRect.Invoke(3), UIResources.CubeClear))
             {
                 Editor.CubeAround(O3, (int)EditorRadius, new Block());
                 GameIO.NetworkGame.EditorSync(Editor.SelectionA, Editor.SelectionB, ShapeType.Cube, FillMethod.Solid, 0, 0);
@@ -411,24 +411,24 @@ public class Inventory
             InnerOffsetY = 285;
 
             //Заполнение вокруг
-            UI.Tooltip(r1.Invoke(0), "Сплошной");
-            if (GUI.Button(r1.Invoke(0), UIResources.SphereSolid))
+            UI.Tooltip(buttonRect.Invoke(0), "Сплошной");
+            if (GUI.Button(buttonRect.Invoke(0), UIResources.SphereSolid))
             {
                 Editor.SphereAround(O3, (int)EditorRadius, Block);
                 GameIO.NetworkGame.EditorSync(Editor.SelectionA, Editor.SelectionB, ShapeType.Sphere, FillMethod.Solid, Block.ID, Block.Shape);
             }
 
             //Границы вокруг-Сфера
-            UI.Tooltip(r1.Invoke(1), "По краям");
-            if (GUI.Button(r1.Invoke(1), UIResources.SphereStroke))
+            UI.Tooltip(buttonRect.Invoke(1), "По краям");
+            if (GUI.Button(buttonRect.Invoke(1), UIResources.SphereStroke))
             {
                 Editor.SphereAround(O3, (int)EditorRadius, Block, FillMethod.Stroke);
                 GameIO.NetworkGame.EditorSync(Editor.SelectionA, Editor.SelectionB, ShapeType.Sphere, FillMethod.Stroke, Block.ID, Block.Shape) ;
             }
 
             //Очистка вокруг-Сфера
-            UI.Tooltip(r1.Invoke(3), "Очистить");
-            if (GUI.Button(r1.Invoke(3), UIResources.SphereClear))
+            UI.Tooltip(buttonRect.Invoke(3), "Очистить");
+            if (GUI.Button(buttonRect.Invoke(3), UIResources.SphereClear))
             {
                 Editor.SphereAround(O3, (int)EditorRadius, new Block());
                 GameIO.NetworkGame.EditorSync(Editor.SelectionA, Editor.SelectionB, ShapeType.Sphere, FillMethod.Solid, 0, 0);
@@ -439,7 +439,7 @@ public class Inventory
             InnerOffsetY = 380;
 
             //Рисовать радиус
-            GUI.Label(r0.Invoke(), "Радиус: " + (int)EditorRadius);
+            GUI.Label(labelRect.Invoke(), "Радиус: " + (int)EditorRadius);
 
             //Устанавливать радиус
             EditorRadius = GUI.HorizontalSlider(new Rect(OffsetX + InnerOffsetX, OffsetY + InnerOffsetY, 200, 20), EditorRadius, 1, 10);
