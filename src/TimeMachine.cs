@@ -16,8 +16,7 @@ public class TimeMachine
     {
         if (!Timers.ContainsKey(name))
         {
-            Stopwatch sw = Stopwatch.StartNew();
-            Timers.Add(name, sw);
+            Timers.Add(name, Stopwatch.StartNew());
         } else {
             Timers[name].Start();
         }
