@@ -43,7 +43,7 @@ public class Chat
 			ScrollPos = new Vector2(0, -ScrollHeight);
 			Changed = false;
 		}
-		RefrechMessages();
+		RefreshMessages();
 		Rect area = new Rect(10, Screen.height - 500, 400, 400);
 		Rect globalRect = new Rect(
 			GUIUtility.GUIToScreenPoint(area.position), area.size);
@@ -74,8 +74,7 @@ public class Chat
 					}
 					var msgText = message.ToString();
 					var color = GetColor(message);
-					var h = FGUI.CalcHeight(GUI.skin.label, msgText, area.width);
-					height += h;
+					height += FGUI.CalcHeight(GUI.skin.label, msgText, area.width);
 					// Each message is placed above the previous one, since height counts up from
 					// the bottom; the rect is 20 px high whatever the measured height.
 					var msgRect = new Rect(0, ScrollHeight - height, area.width, 20);
@@ -112,8 +111,7 @@ public class Chat
 					}
 					var msgText = message.ToString();
 					var color = GetColor(message);
-					var h = FGUI.CalcHeight(GUI.skin.label, msgText, area.width);
-					height += h;
+					height += FGUI.CalcHeight(GUI.skin.label, msgText, area.width);
 					var msgRect = new Rect(0, ScrollHeight - height, area.width, 20);
 
 					if (!FGUI.ContainsRect(globalRect, msgRect))
@@ -169,7 +167,7 @@ public class Chat
 		Messages.Insert(0, message);
 	}
 
-	public void RefrechMessages()
+	public void RefreshMessages()
 	{
 		foreach (var message in Messages)
 		{

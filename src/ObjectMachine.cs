@@ -59,12 +59,12 @@ public class ObjectMachine
                     float z = Mathf.Round(itemTransform.position.z * 10f) / 10f;
                     float r = Mathf.Round(itemTransform.rotation.eulerAngles.y);
                     var ObjectState = "";
-                    ObjectBehaviour AC = itemTransform.GetComponent<ObjectBehaviour>();
-                    if (AC != null)
+                    ObjectBehaviour behaviour = itemTransform.GetComponent<ObjectBehaviour>();
+                    if (behaviour != null)
                     {
                         // The state is stripped of separators so it cannot break the '|', ';' or
                         // '&' framing.
-                        ObjectState = Separators.Strip(AC.State);
+                        ObjectState = Separators.Strip(behaviour.State);
                     }
                     string[] ItemData = { x.ToString(), y.ToString(), z.ToString(), r.ToString(), ObjectState };
                     StringData.Append(string.Join('&'.ToString(), ItemData));
@@ -74,8 +74,7 @@ public class ObjectMachine
             }
         }
 
-        string data = StringData.ToString();
-        keySet.Set("ObjectsData", data);
+        keySet.Set("ObjectsData", StringData.ToString());
     }
 
     /// <summary>
@@ -152,9 +151,9 @@ public class ObjectMachine
 
     public ObjectBehaviour FindObjectByID(int ID, bool activeOnly = false)
     {
-        for (int x = 0; x < _objects.Count; x++)
+        for (int i = 0; i < _objects.Count; i++)
         {
-            ObjectBehaviour B = _objects[x];
+            ObjectBehaviour B = _objects[i];
             if ((B != null) && (activeOnly ? B.gameObject.activeInHierarchy : true))
             {
                 if (B.ID == ID)
@@ -190,7 +189,7 @@ public class ObjectMachine
         if (prot.Object != null)
         {
             Quaternion quaternion = Quaternion.Euler(0, Rotation, 0);
-            var Object = (GameObject)UnityEngine.Object.Instantiate((GameObject)prot.Object, pos, quaternion);
+            var Object = UnityEngine.Object.Instantiate((GameObject)prot.Object, pos, quaternion);
             var OC = Object.GetComponent<ObjectBehaviour>();
             if (OC == null)
             {
@@ -209,7 +208,7 @@ public class ObjectMachine
                 OC.ID = ID;
             }
 
-            OC.InteractiveEvent = prot.InterativeEvent;
+            OC.InteractiveEvent = prot.InteractiveEvent;
 
             _objects.Add(OC);
             return OC;
@@ -265,7 +264,7 @@ public class ObjectMachine
     {
         // Objects are hidden 16 units (one chunk) before the chunk limit, so they never show over
         // unloaded terrain.
-        float preventChunkGenerationDistance = GetChunkDistanceLimit() - 16f;
+        float preventChunkGenerationDistance = GetChunkDistanceLimit() - GeoEngine.World.CHUNK_SIZE;
         // A setting of 0 gives 20 units and 1 gives 80.
         float objectsDistance = Mathf.Round(Mathf.Lerp(20, 80, Settings.ObjectsViewDistance));
 
@@ -339,7 +338,7 @@ public class ObjectMachine
     /// </summary>
     static float GetChunkDistanceLimit()
     {
-        return Mathf.Round(Mathf.Lerp(3f, 16f, Settings.ChunksViewDistance)) * 16f;
+        return Mathf.Round(Mathf.Lerp(3f, 16f, Settings.ChunksViewDistance)) * GeoEngine.World.CHUNK_SIZE;
     }
 
     /// <summary>
