@@ -54,7 +54,7 @@ public class Maps : Navigator<MapsState>
         new Category("Месяц", 0, 30 * 24 * 60 * 60),
         new Category("Год", 0, 365 * 24 * 60 * 60),
     };
-    private static readonly Category EditorsChoiсe = new Category("Выбор редакции", 3, 0);
+    private static readonly Category EditorsChoice = new Category("Выбор редакции", 3, 0);
     private static readonly Category Official = new Category("Официальные", 4, 0);
     private static readonly Category SearchCategory = new Category("Поиск", 2, 0);
     private static readonly Category CandidatesCategory = new Category("Кандидаты", 5, 0);
@@ -253,7 +253,7 @@ public class Maps : Navigator<MapsState>
                     {
                         win.MenuItems = searchMenu;
                     }
-                    else if (CurrentCategory == EditorsChoiсe || CurrentCategory == Official)
+                    else if (CurrentCategory == EditorsChoice || CurrentCategory == Official)
                     {
                         win.MenuItems = null;
                     }
@@ -267,7 +267,7 @@ public class Maps : Navigator<MapsState>
                     // "Main top" counts as active for any of the time-range categories, not just
                     // the first one.
                     items.Add(new MenuItem("Основной топ", UIResources.Rating, () => GetMapsTop(), () => Categories.Contains(CurrentCategory)));
-                    items.Add(new MenuItem(EditorsChoiсe.Title, UIResources.EditorsChoice, () => GetMapsTop(EditorsChoiсe), () => CurrentCategory == EditorsChoiсe));
+                    items.Add(new MenuItem(EditorsChoice.Title, UIResources.EditorsChoice, () => GetMapsTop(EditorsChoice), () => CurrentCategory == EditorsChoice));
                     items.Add(new MenuItem(Official.Title, UIResources.Official, () => GetMapsTop(Official), () => CurrentCategory == Official));
                     // Opening search loads the search category with its fixed argument "0" before
                     // any text is entered.
