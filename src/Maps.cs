@@ -132,7 +132,7 @@ public class Maps : Navigator<MapsState>
     {
         // Search asks for 120 results per request, twice the top page size, and passes this value
         // as the page-size argument.
-        int offset = 120;
+        int pageSize = 120;
 
         if (TopOffset == 0)
         {
@@ -140,7 +140,7 @@ public class Maps : Navigator<MapsState>
         }
         CurrentCategory = SearchCategory;
 
-        APIMethods.GetMapsTop(CurrentCategory.Filter, text, offset, TopOffset, maps => {
+        APIMethods.GetMapsTop(CurrentCategory.Filter, text, pageSize, TopOffset, maps => {
             MapsList.AddRange(maps);
             TopOffset = MapsList.Count;
         });
