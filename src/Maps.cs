@@ -62,7 +62,7 @@ public class Maps : Navigator<MapsState>
     private Category CurrentCategory = null;
     private int TopOffset = 0;
     /// <summary>
-    /// Page size for top requests. It is also reused as the half-width of the create-room button.
+    /// Page size for top requests.
     /// </summary>
     private const int TopStep = 60;
 
@@ -367,7 +367,7 @@ public class Maps : Navigator<MapsState>
                 // players.
                 PlayersInRoom = (byte)((int)GUI.HorizontalSlider(win.Rect(0, 30, win.Width, 30), PlayersInRoom / 2, 1, 5) * 2);
 
-                if (FGUI.Button(win.Rect(win.Width / 2 - TopStep, win.Height - 40, 120, 40), "СОЗДАТЬ"))
+                if (FGUI.Button(win.Rect(win.Width / 2 - 60, win.Height - 40, 120, 40), "СОЗДАТЬ"))
                 {
                     PlayOnline(SelectedMap);
                     win.OnClose?.Invoke();
