@@ -230,7 +230,7 @@ public class Settings
                 MouseSensitivity = GUI.HorizontalSlider(win.Rect(0, 25, win.Width, 30), MouseSensitivity, 0, 1);
 
                 // Field of View
-                GUI.Label(win.Rect(0, FOVMin, 250, 30), "Угол обзора (FOV)");
+                GUI.Label(win.Rect(0, 70, 250, 30), "Угол обзора (FOV)");
                 FieldOfView = GUI.HorizontalSlider(win.Rect(0, 95, win.Width, 30), FieldOfView, 0, 1);
                 float value = Mathf.Round(Mathf.Lerp(FOVMin, FOVMax, FieldOfView));
                 GUI.Label(win.Rect(0, 110, 250, 30), value.ToString() + " °", "SmallText");
@@ -257,7 +257,7 @@ public class Settings
                 MusicVolume = GUI.HorizontalSlider(win.Rect(0, 25, win.Width, 30), MusicVolume, 0, 1);
 
                 // SFX volume
-                GUI.Label(win.Rect(0, FOVMin, 250, 25), "Громкость звуков");
+                GUI.Label(win.Rect(0, 70, 250, 25), "Громкость звуков");
                 SFXVolume = GUI.HorizontalSlider(win.Rect(0, 95, win.Width, 30), SFXVolume, 0, 1);
             }
 
