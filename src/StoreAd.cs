@@ -21,10 +21,9 @@ public class StoreAd
             {
                 FGUI.Box(rect, true);
 
-                Store.DrawStoreItem(new Rect(rect.x, rect.y, rect.width, rect.height - RefreshLimit), CurrentItem, onOpen);
-                // RefreshLimit, which is 10, doubles as a pixel margin here. The orange bar's
-                // width follows the elapsed share of the refresh interval.
-                FGUI.DrawColor(new Rect(rect.x + 5, rect.y + rect.height - RefreshLimit, (rect.width - RefreshLimit) * (RefreshTimer / RefreshLimit), 5), FGUIColors.Orange, 5);
+                Store.DrawStoreItem(new Rect(rect.x, rect.y, rect.width, rect.height - 10), CurrentItem, onOpen);
+                // The orange bar's width follows the elapsed share of the refresh interval.
+                FGUI.DrawColor(new Rect(rect.x + 5, rect.y + rect.height - 10, (rect.width - 10) * (RefreshTimer / RefreshLimit), 5), FGUIColors.Orange, 5);
 
                 if (!VKSubscriptions.isPremium())
                 {
@@ -32,7 +31,7 @@ public class StoreAd
                     {
                         FGUI.Box(new Rect(rect.x, rect.y + rect.height + 5, rect.width, 50), true);
                         UI.RedButtons();
-                        if (GUI.Button(new Rect(rect.x + 5, rect.y + rect.height + RefreshLimit, rect.width - RefreshLimit, 40), "Премиум"))
+                        if (GUI.Button(new Rect(rect.x + 5, rect.y + rect.height + 10, rect.width - 10, 40), "Премиум"))
                         {
                             onPremium();
                         }
