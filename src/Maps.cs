@@ -439,16 +439,16 @@ public class Maps : Navigator<MapsState>
         float offsetX = 0;
         float offsetY = 0;
 
-        Rect p1 = new Rect(rect.x, rect.y, rect.width, ItemHeight);
-        Rect p2 = new Rect(rect.x, rect.y + ItemHeight, rect.width, 85);
+        Rect rowRect = new Rect(rect.x, rect.y, rect.width, ItemHeight);
+        Rect extendedMenuRect = new Rect(rect.x, rect.y + ItemHeight, rect.width, 85);
 
         bool selected = map == selectedMap;
         Vector2 size = new Vector2(rect.width, selected ? SelectedItemHeight : ItemHeight);
 
-        // Everything inside this group is drawn in coordinates relative to p1. The orange bar and
-        // the author area are placed with rect's size and p1-local origin, not rect's absolute
+        // Everything inside this group is drawn in coordinates relative to rowRect. The orange bar and
+        // the author area are placed with rect's size and rowRect-local origin, not rect's absolute
         // position.
-        GUI.BeginGroup(p1);
+        GUI.BeginGroup(rowRect);
 
         // The left 260 px act as a link that opens the map's detail view. This only works when a
         // MenuIO is available to navigate with.
@@ -499,7 +499,7 @@ public class Maps : Navigator<MapsState>
 
         Color labelsTextColor = FGUIColors.Parse("#888");
 
-        offsetY = p1.height - 25;
+        offsetY = rowRect.height - 25;
         FGUI.Draw(new Rect(offsetX + 10, offsetY, 20, 20), UIResources.ViewsLight, labelsTextColor);
         Label(new Rect(offsetX + 40, offsetY, 100, 20), map.Views.ToString(), FGUIStyles.LabelSmall, labelsTextColor);
 
@@ -619,7 +619,7 @@ public class Maps : Navigator<MapsState>
 
         if (selected)
         {
-            DrawMapExtendedMenu(MenuIO, p2, map);
+            DrawMapExtendedMenu(MenuIO, extendedMenuRect, map);
         }
 
         UI.Divider(new Rect(rect.x, rect.y + size.y - 1, rect.width, 1));
