@@ -480,16 +480,16 @@ public class Maps : Navigator<MapsState>
         string title = Helpers.StripTags(map.Title);
         Vector2 titleSize = FGUI.CalcSize(GUI.skin.label, title);
 
-        Rect nicknameRect = new Rect(offsetX + 10, 5, titleSize.x, titleSize.y);
+        Rect titleRect = new Rect(offsetX + 10, 5, titleSize.x, titleSize.y);
 
         // Maps with a custom title color get a light outline so the color stays readable on the
         // background.
         if (map.Color != "")
         {
-            LabelOutline(nicknameRect, title, FGUIColors.LightGray);
+            LabelOutline(titleRect, title, FGUIColors.LightGray);
         }
 
-        Label(nicknameRect, title, titleTextColor);
+        Label(titleRect, title, titleTextColor);
 
         Texture titleTex = GetSelectionIcon(map.Selection);
         if (titleTex != null)
