@@ -774,13 +774,13 @@ public class Maps : Navigator<MapsState>
 
         UI.GreenButtons();
         GUI.enabled = !map.IsVoted();
-        Rect roomRect = new Rect(rect.x + rect.width - 50, rect.y + (rect.height / 2) - 20, 40, 40);
+        Rect voteRect = new Rect(rect.x + rect.width - 50, rect.y + (rect.height / 2) - 20, 40, 40);
 
-        if (GUI.Button(roomRect, UIResources.Top))
+        if (GUI.Button(voteRect, UIResources.Top))
         {
             APIMethods.VoteMap(map);
         }
-        UI.Tooltip(roomRect, "Голосовать!", TooltipSide.Left);
+        UI.Tooltip(voteRect, "Голосовать!", TooltipSide.Left);
 
         GUI.enabled = true;
         UI.DefaultButtons();
