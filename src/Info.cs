@@ -112,14 +112,14 @@ public class Info
                         var padding = new Vector2(win.Padding, win.Padding);
                         // Layout cursor in scroll content coordinates, starting one padding in
                         // from the top-left and moving down as each entry is drawn.
-                        var pos2 = padding;
+                        var cursor = padding;
 
                         foreach (var version in ChangeLog)
                         {
                             // Version header gets a fixed 30 px row; the cursor is advanced by the
                             // same 30 below.
-                            GUI.Label(new Rect(pos2, new Vector2(win.Width, 30)), $"v {version.version} / {version.title} ({version.date})");
-                            pos2.y += 30;
+                            GUI.Label(new Rect(cursor, new Vector2(win.Width, 30)), $"v {version.version} / {version.title} ({version.date})");
+                            cursor.y += 30;
 
                             foreach (var element in version.elements)
                             {
@@ -137,25 +137,25 @@ public class Info
                                 float height = style1.CalcHeight(new GUIContent(text), width);
                                 // A 5 px wide colour bar in the category colour, with the category
                                 // title shown as a tooltip, marks each entry.
-                                var LineRect = new Rect(pos2, new Vector2(5, height));
+                                var LineRect = new Rect(cursor, new Vector2(5, height));
 
                                 FGUI.DrawColor(LineRect, FGUIColors.Parse(element.category.color), 5, 0);
                                 FGUI.Tooltip(LineRect, title, TooltipSide.Right, 6);
-                                FGUI.Label(new Rect(pos2.x + LineRect.width + gap, pos2.y, width, height), text, style1);
+                                FGUI.Label(new Rect(cursor.x + LineRect.width + gap, cursor.y, width, height), text, style1);
 
                                 // Each entry advances the cursor by its text height plus the 5 px
                                 // gap, e.g. a 14 px line moves it 19 px.
-                                pos2.y += height + gap;
+                                cursor.y += height + gap;
                             }
 
                             // One-pixel separator under each version, drawn at the cursor after
                             // its last entry.
-                            FGUI.DrawColor(new Rect(0, pos2.y, win.ContentWidth, 1), FGUIColors.LightGray);
+                            FGUI.DrawColor(new Rect(0, cursor.y, win.ContentWidth, 1), FGUIColors.LightGray);
                         }
 
                         // Final cursor height becomes the scroll content height for the next
                         // frame.
-                        viewRect = new Rect(0, 0, win.ContentWidth, pos2.y);
+                        viewRect = new Rect(0, 0, win.ContentWidth, cursor.y);
                     });
                 }
                 else
