@@ -126,22 +126,21 @@ public class Info
                                 string title = element.category.title;
                                 string text = element.text;
 
-                                var style2 = FGUIStyles.LabelSmallMiddleCenter;
-                                var style1 = FGUIStyles.LabelSmall;
+                                var style = FGUIStyles.LabelSmall;
 
                                 float gap = 5;
                                 float width = win.Width;
                                 // Row height comes from the wrapped text at the full window width,
                                 // so long entries take several lines and the colour bar grows to
                                 // match.
-                                float height = style1.CalcHeight(new GUIContent(text), width);
+                                float height = style.CalcHeight(new GUIContent(text), width);
                                 // A 5 px wide colour bar in the category colour, with the category
                                 // title shown as a tooltip, marks each entry.
                                 var LineRect = new Rect(cursor, new Vector2(5, height));
 
                                 FGUI.DrawColor(LineRect, FGUIColors.Parse(element.category.color), 5, 0);
                                 FGUI.Tooltip(LineRect, title, TooltipSide.Right, 6);
-                                FGUI.Label(new Rect(cursor.x + LineRect.width + gap, cursor.y, width, height), text, style1);
+                                FGUI.Label(new Rect(cursor.x + LineRect.width + gap, cursor.y, width, height), text, style);
 
                                 // Each entry advances the cursor by its text height plus the 5 px
                                 // gap, e.g. a 14 px line moves it 19 px.
