@@ -105,7 +105,7 @@ public class WorldSetupMenu
             float sizeBtnSize = win.Width * (2f / 3f) / sizes.Length;
             for (int i = 0; i < sizes.Length; i++)
             {
-                int size = sizes[i] * 16;
+                int size = sizes[i] * World.CHUNK_SIZE;
                 if (UI.SelectableButtonX(win.Rect(win.Width / 3 + i * sizeBtnSize, Offset, sizeBtnSize, 30), size.ToString(), GameIO.World.Width == sizes[i]))
                 {
                     GameIO.World.Width = sizes[i];
