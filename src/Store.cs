@@ -266,21 +266,21 @@ public class Store
                                 // coin price is zero.
                                 Texture pcurrency = Plan.Coins != 0 ? UIResources.Coin : UIResources.Emerald;
                                 int pprice = Plan.Coins != 0 ? Plan.Coins : Plan.Emeralds;
-                                int disconuted = Bank.CalcPrice(pprice, Plan.Discount);
+                                int discounted = Bank.CalcPrice(pprice, Plan.Discount);
 
                                 FGUI.Draw(new Rect(5, 5, 20, 20), pcurrency);
-                                FGUI.Label(new Rect(30, 5, 100, 20), disconuted.ToString(), FGUIStyles.LabelSmall);
+                                FGUI.Label(new Rect(30, 5, 100, 20), discounted.ToString(), FGUIStyles.LabelSmall);
 
-                                Vector2 pricesize = FGUI.CalcSize(FGUIStyles.LabelSmall, disconuted.ToString());
+                                Vector2 pricesize = FGUI.CalcSize(FGUIStyles.LabelSmall, discounted.ToString());
 
                                 // The original price is shown struck through in red, to the right
                                 // of the discounted price, only when the discount changes the
                                 // amount.
-                                if (pprice != disconuted)
+                                if (pprice != discounted)
                                 {
-                                    string nonDisconuted = pprice.ToString();
+                                    string nonDiscounted = pprice.ToString();
 
-                                    Vector2 sizebefore = FGUI.CalcSize(FGUIStyles.LabelSmall, nonDisconuted);
+                                    Vector2 sizebefore = FGUI.CalcSize(FGUIStyles.LabelSmall, nonDiscounted);
 
                                     Rect pricebeforer = new Rect(35 + pricesize.x, 5, sizebefore.x, sizebefore.y);
 
@@ -387,18 +387,18 @@ public class Store
                     {
                         Texture pcurrency = plan.Coins != 0 ? UIResources.Coin : UIResources.Emerald;
                         int pprice = plan.Coins != 0 ? plan.Coins : plan.Emeralds;
-                        int disconuted = Bank.CalcPrice(pprice, plan.Discount);
+                        int discounted = Bank.CalcPrice(pprice, plan.Discount);
 
                         FGUI.Draw(new Rect(0, height - 20, 20, 20), pcurrency);
-                        FGUI.Label(new Rect(25, height - 20, 100, 20), disconuted.ToString(), FGUIStyles.LabelSmall);
+                        FGUI.Label(new Rect(25, height - 20, 100, 20), discounted.ToString(), FGUIStyles.LabelSmall);
 
-                        Vector2 pricesize = FGUI.CalcSize(FGUIStyles.LabelSmall, disconuted.ToString());
+                        Vector2 pricesize = FGUI.CalcSize(FGUIStyles.LabelSmall, discounted.ToString());
 
-                        if (pprice != disconuted)
+                        if (pprice != discounted)
                         {
-                            string nonDisconuted = pprice.ToString();
+                            string nonDiscounted = pprice.ToString();
 
-                            Vector2 sizebefore = FGUI.CalcSize(FGUIStyles.LabelSmall, nonDisconuted);
+                            Vector2 sizebefore = FGUI.CalcSize(FGUIStyles.LabelSmall, nonDiscounted);
 
                             Rect pricebeforer = new Rect(30 + pricesize.x, height - 20, 100, 20);
 
