@@ -45,12 +45,12 @@ public class SaleDay
         WND.OnClose = () => Hidden = true;
         WND.Draw((win) =>
         {
-            var cw = win.Width + win.Padding * 2f;
+            var bannerWidth = win.Width + win.Padding * 2f;
             // The banner has a 4:1 aspect ratio over the full width including padding, so at width
             // 450 with no padding it is 112.5 high.
-            var th = cw  / 4f;
+            var bannerHeight = bannerWidth / 4f;
 
-            var bannerRect = new Rect(0, 0, cw, th);
+            var bannerRect = new Rect(0, 0, bannerWidth, bannerHeight);
             UI.Draw(bannerRect, UIResources.SaleDayBanner);
             if (UI.Click(bannerRect))
             {
@@ -60,7 +60,7 @@ public class SaleDay
 
             GUI.Label(bannerRect, timerText, timerStyle);
 
-            GUI.Label(win.Rect(0, th, win.Width, 30), "Только сегодня! В рамках акции Sale Day в игровом магазине \n32424\n32424\n32424");
+            GUI.Label(win.Rect(0, bannerHeight, win.Width, 30), "Только сегодня! В рамках акции Sale Day в игровом магазине \n32424\n32424\n32424");
         });
     }
 
