@@ -157,23 +157,23 @@ public class MenuIO : MonoNavigator<MenuState>
                     GUI.Label(UI.Rect(0,0, UI.WindowWidth, UI.WindowHeight-size), text, "CenteredText");
                     for (int i = 0; i < Global.User.Bonuses.Length; i++) {
                         Rect r = UI.Rect(i*size, UI.WindowHeight-size, size, size);
-                        Money m = Global.User.Bonuses[i];
+                        Money bonus = Global.User.Bonuses[i];
                         Texture img = Prototypes.MissingTexture;
-                        int n = 0;
-                        if (m.Coins > 0) {
+                        int amount = 0;
+                        if (bonus.Coins > 0) {
                             img = UIResources.Coin;
-                            n = m.Coins;
+                            amount = bonus.Coins;
                         }
                         // An entry with both currencies shows the emerald icon and count.
-                        if (m.Emeralds > 0) {
+                        if (bonus.Emeralds > 0) {
                             img = UIResources.Emerald;
-                            n = m.Emeralds;
+                            amount = bonus.Emeralds;
                         }
                         UI.Draw(new Rect(r.x + r.width/2 - 25/2, r.y,      25, 25), img);
-                        GUI.Label(new Rect(     r.x,             r.y+25, r.width,  25),  n.ToString(), "CenteredText");
+                        GUI.Label(new Rect(     r.x,             r.y+25, r.width,  25),  amount.ToString(), "CenteredText");
                         // The entry equal to today's bonus gets a green bar pulsing between 1 and
                         // 4 px thick.
-                        if ((Global.User.BonusObject.Coins == m.Coins) && (Global.User.BonusObject.Emeralds == m.Emeralds)) {
+                        if ((Global.User.BonusObject.Coins == bonus.Coins) && (Global.User.BonusObject.Emeralds == bonus.Emeralds)) {
                             float percent = Mathf.Abs(Mathf.Sin(Time.realtimeSinceStartup * 3));
                             UI.Draw(new Rect(   r.x,             r.y + r.height, r.width,  1 + 3*percent), UIResources.Green);
                         }
