@@ -94,8 +94,8 @@ public class MainMenu
 		UI.Draw(emeraldsRect, UIResources.Emerald);
 		FGUI.Label(new Rect(Screen.width - 145f, 10f, 200f, 30f), Global.User.Emeralds.ToString(), Color.white);
 
-		var bankfullRect = new Rect(Screen.width - 94f, 3f, 90f, 34f);
-		if (FGUI.Button(bankfullRect, "Банк", FGUIStyles.ButtonLeft1))
+		var bankButtonRect = new Rect(Screen.width - 94f, 3f, 90f, 34f);
+		if (FGUI.Button(bankButtonRect, "Банк", FGUIStyles.ButtonLeft1))
 		{
 			this.MenuIO.Nav(MenuState.Bank);
 		}
