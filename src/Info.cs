@@ -173,7 +173,7 @@ public class Info
                         new UserView.TableRow("<i>Сборка:</i>", "", ""),
                         new UserView.TableRow("Версия", $"{Global.BuildSettings?.VersionFull ?? "-"}", ""),
                         new UserView.TableRow("Версия сервера", $"{Global.ServerConfig?.BackendVersion ?? "-"}", ""), 
-                        new UserView.TableRow("Версия сети", $"{1}", ""),
+                        new UserView.TableRow("Версия сети", $"{App.NetworkProtocolVersion}", ""),
                         new UserView.TableRow("Версия движка", $"Unity {Application.unityVersion}", ""),
                         new UserView.TableRow("Целевая платформа", $"{Application.platform}", ""),
                         
