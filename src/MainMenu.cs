@@ -77,7 +77,7 @@ public class MainMenu
 				// Logout clears the session, marks the game not ready, then reloads scene 0.
 				Secure.Logout();
 				Global.isGameReady = false;
-				Helpers.LoadScene(0);
+				Helpers.LoadScene(App.LauncherScene);
 			}
 			UI.Tooltip(logoutButtonRect, "Выйти из аккаунта", TooltipSide.Bottom, tooltipDelay);
 		}

@@ -818,7 +818,7 @@ public class Maps : Navigator<MapsState>
     public static void PlayOffline(int mapID)
     {
         Global.MapID = mapID;
-        Helpers.LoadScene(2);
+        Helpers.LoadScene(App.GameScene);
     }
 
     /// <summary>
