@@ -251,7 +251,7 @@ public class MenuIO : MonoNavigator<MenuState>
         }
 
         if (state == MenuState.Loading) {
-            UI.Preloder(FGUI.ScreenRect, 60, UIResources.Preloader);
+            UI.Preloder(FGUI.ScreenRect, UI.PreloaderBig, UIResources.Preloader);
         }
 
         FGUI.DrawTooltips();
