@@ -19,7 +19,7 @@ public class MainMenu
 	{
 		var backgroundColor = FGUIColors.Parse("#444");
 		var backgroundBottomColor = FGUIColors.Parse("#222");
-		var tooltipDelay = 16;
+		var tooltipMargin = 16;
 		var fullName = string.Format("{0} {1}", Global.User.FirstName, Global.User.LastName);
 
 		FGUI.DrawColor(new Rect(0f, 0f, Screen.width, 40f), backgroundColor);
@@ -35,7 +35,7 @@ public class MainMenu
 		var nicknameSize = NicknameUI.DrawNickname(new Rect(50f, 0f, 100f, 40f), Global.User.Card, Color.white, Color.black, FGUIStyles.LabelMiddleCenter);
 		// The tooltip and click areas start at y 10 and use the measured nickname width plus 2, so
 		// the hit zone follows the drawn nickname.
-		UI.Tooltip(new Rect(50f, 10f, nicknameSize.x + 2, nicknameSize.y), "Просмотр статистики", TooltipSide.Bottom, tooltipDelay);
+		UI.Tooltip(new Rect(50f, 10f, nicknameSize.x + 2, nicknameSize.y), "Просмотр статистики", TooltipSide.Bottom, tooltipMargin);
 		if (UI.Click(new Rect(50f, 10f, nicknameSize.x + 2, 30f)))
 		{
 			Action<UserExtraEntity> success = (user_) =>
@@ -58,7 +58,7 @@ public class MainMenu
 		{
 			this.MenuIO.ShowRenameDialog(Global.User.Card);
 		}
-		UI.Tooltip(renameButtonRect, "Сменить ник", TooltipSide.Bottom, tooltipDelay);
+		UI.Tooltip(renameButtonRect, "Сменить ник", TooltipSide.Bottom, tooltipMargin);
 
 		Rect passwordButtonRect = new Rect(55f + nicknameSize.x + 33f, 5f, 30f, 30f);
 		Rect logoutButtonRect = new Rect(55f + nicknameSize.x + 66f, 5f, 30f, 30f);
@@ -70,7 +70,7 @@ public class MainMenu
 			{
 				this.MenuIO.ShowPasswordDialog();
 			}
-			UI.Tooltip(passwordButtonRect, "Сменить пароль", TooltipSide.Bottom, tooltipDelay);
+			UI.Tooltip(passwordButtonRect, "Сменить пароль", TooltipSide.Bottom, tooltipMargin);
 
 			if (GUI.Button(logoutButtonRect, UIResources.Close, "SlimImageButton"))
 			{
@@ -79,18 +79,18 @@ public class MainMenu
 				Global.isGameReady = false;
 				Helpers.LoadScene(App.LauncherScene);
 			}
-			UI.Tooltip(logoutButtonRect, "Выйти из аккаунта", TooltipSide.Bottom, tooltipDelay);
+			UI.Tooltip(logoutButtonRect, "Выйти из аккаунта", TooltipSide.Bottom, tooltipMargin);
 		}
 
 		// Right-side items are offset from Screen.width, so they stay anchored on resize; the
 		// balance labels sit 35 px right of their icons.
 		var coinsRect = new Rect(Screen.width - 260f, 5f, 30f, 30f);
-		UI.Tooltip(coinsRect, "Монеты", TooltipSide.Bottom, tooltipDelay);
+		UI.Tooltip(coinsRect, "Монеты", TooltipSide.Bottom, tooltipMargin);
 		UI.Draw(coinsRect, UIResources.Coin);
 		FGUI.Label(new Rect(Screen.width - 225f, 10f, 200f, 30f), Global.User.Coins.ToString(), Color.white);
 
 		var emeraldsRect = new Rect(Screen.width - 180f, 5f, 30f, 30f);
-		UI.Tooltip(emeraldsRect, "Изумруды", TooltipSide.Bottom, tooltipDelay);
+		UI.Tooltip(emeraldsRect, "Изумруды", TooltipSide.Bottom, tooltipMargin);
 		UI.Draw(emeraldsRect, UIResources.Emerald);
 		FGUI.Label(new Rect(Screen.width - 145f, 10f, 200f, 30f), Global.User.Emeralds.ToString(), Color.white);
 
