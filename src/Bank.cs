@@ -99,7 +99,7 @@ public class Bank
 				for (int i = 0; i < Global.BankItems.Count; i++)
 				{
 					BankItem item = Global.BankItems[i];
-					int Price = CalcPrice(item.Price, item.Discount);
+					int discountedPrice = CalcPrice(item.Price, item.Discount);
 					// Every row is 40 px tall, below a 10 px top margin.
 					float rectY = 10 + height * i;
 					
@@ -109,10 +109,10 @@ public class Bank
 					GUI.Label(win.Rect(40 + 5, rectY + 5, 80, 20), item.Price + " " + TextUtils.WordByNumber(item.Price, "голос", "голоса", "голосов"));
 					// Once a discount changes the price, the base price gets a strike line and the
 					// discounted price is shown above it in red.
-					if (item.Price != Price)
+					if (item.Price != discountedPrice)
 					{
 						FGUI.Draw(win.Rect(40 + 5, rectY + 16, 55, 2), UIResources.Dark);
-						FGUI.Label(win.Rect(40 + 20, rectY - 10, 80, 20), Price + " " + TextUtils.WordByNumber(Price, "голос", "голоса", "голосов"), FGUIColors.Red);
+						FGUI.Label(win.Rect(40 + 20, rectY - 10, 80, 20), discountedPrice + " " + TextUtils.WordByNumber(discountedPrice, "голос", "голоса", "голосов"), FGUIColors.Red);
 					}
 
 					// Arrow
