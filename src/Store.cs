@@ -58,7 +58,7 @@ public class Store
             {
                 // The first entry carries no label and an empty action; it exists only to host the
                 // balance panel through its custom renderer.
-                MenuItem[] sideMenuItems = {
+                win.SideMenuItems = new MenuItem[] {
                     new MenuItem("", () => { })
                     {
                         CustomRenderer = storeProfileRenderer
@@ -67,7 +67,6 @@ public class Store
                     new MenuItem("Покупки", () => Section = StoreSection.Purchases, () => Section == StoreSection.Purchases),
                     new MenuItem("Банк", onBank)
                 };
-                win.SideMenuItems = sideMenuItems;
 
                 if (Section == StoreSection.Main)
                 {
