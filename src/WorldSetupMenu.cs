@@ -65,7 +65,7 @@ public class WorldSetupMenu
             if (useOffset) Offset += 30;
         }
 
-        void Component(Vector2 pos)
+        void DrawContent(Vector2 pos)
         {
             Offset = 0;
             Label("");
@@ -167,7 +167,7 @@ public class WorldSetupMenu
             Offset += 35;
             ScrollHeight = Offset;
         }
-        ScrollPos = Forge.FGUI.ScrollView(rect, ScrollPos, new Rect(0, 0, rect.width, ScrollHeight), Component);
+        ScrollPos = Forge.FGUI.ScrollView(rect, ScrollPos, new Rect(0, 0, rect.width, ScrollHeight), DrawContent);
     }
 
     public class MapPreview : Forge.WindowControlRenderer<Forge.MenuItem>
