@@ -54,7 +54,7 @@ public class Maps : Navigator<MapsState>
         new Category("Месяц", 0, 30 * 24 * 60 * 60),
         new Category("Год", 0, 365 * 24 * 60 * 60),
     };
-    private static readonly Category EditorsChoiсe = new Category("Выбор редакции", 3, 0);
+    private static readonly Category EditorsChoice = new Category("Выбор редакции", 3, 0);
     private static readonly Category Official = new Category("Официальные", 4, 0);
     private static readonly Category SearchCategory = new Category("Поиск", 2, 0);
     private static readonly Category CandidatesCategory = new Category("Кандидаты", 5, 0);
@@ -62,7 +62,7 @@ public class Maps : Navigator<MapsState>
     private Category CurrentCategory = null;
     private int TopOffset = 0;
     /// <summary>
-    /// Page size for top requests. It is also reused as the half-width of the create-room button.
+    /// Page size for top requests.
     /// </summary>
     private const int TopStep = 60;
 
@@ -132,7 +132,7 @@ public class Maps : Navigator<MapsState>
     {
         // Search asks for 120 results per request, twice the top page size, and passes this value
         // as the page-size argument.
-        int offset = 120;
+        int pageSize = 120;
 
         if (TopOffset == 0)
         {
@@ -140,7 +140,7 @@ public class Maps : Navigator<MapsState>
         }
         CurrentCategory = SearchCategory;
 
-        APIMethods.GetMapsTop(CurrentCategory.Filter, text, offset, TopOffset, maps => {
+        APIMethods.GetMapsTop(CurrentCategory.Filter, text, pageSize, TopOffset, maps => {
             MapsList.AddRange(maps);
             TopOffset = MapsList.Count;
         });
@@ -253,7 +253,7 @@ public class Maps : Navigator<MapsState>
                     {
                         win.MenuItems = searchMenu;
                     }
-                    else if (CurrentCategory == EditorsChoiсe || CurrentCategory == Official)
+                    else if (CurrentCategory == EditorsChoice || CurrentCategory == Official)
                     {
                         win.MenuItems = null;
                     }
@@ -267,7 +267,7 @@ public class Maps : Navigator<MapsState>
                     // "Main top" counts as active for any of the time-range categories, not just
                     // the first one.
                     items.Add(new MenuItem("Основной топ", UIResources.Rating, () => GetMapsTop(), () => Categories.Contains(CurrentCategory)));
-                    items.Add(new MenuItem(EditorsChoiсe.Title, UIResources.EditorsChoice, () => GetMapsTop(EditorsChoiсe), () => CurrentCategory == EditorsChoiсe));
+                    items.Add(new MenuItem(EditorsChoice.Title, UIResources.EditorsChoice, () => GetMapsTop(EditorsChoice), () => CurrentCategory == EditorsChoice));
                     items.Add(new MenuItem(Official.Title, UIResources.Official, () => GetMapsTop(Official), () => CurrentCategory == Official));
                     // Opening search loads the search category with its fixed argument "0" before
                     // any text is entered.
@@ -367,7 +367,7 @@ public class Maps : Navigator<MapsState>
                 // players.
                 PlayersInRoom = (byte)((int)GUI.HorizontalSlider(win.Rect(0, 30, win.Width, 30), PlayersInRoom / 2, 1, 5) * 2);
 
-                if (FGUI.Button(win.Rect(win.Width / 2 - TopStep, win.Height - 40, 120, 40), "СОЗДАТЬ"))
+                if (FGUI.Button(win.Rect(win.Width / 2 - 60, win.Height - 40, 120, 40), "СОЗДАТЬ"))
                 {
                     PlayOnline(SelectedMap);
                     win.OnClose?.Invoke();
@@ -439,16 +439,16 @@ public class Maps : Navigator<MapsState>
         float offsetX = 0;
         float offsetY = 0;
 
-        Rect p1 = new Rect(rect.x, rect.y, rect.width, ItemHeight);
-        Rect p2 = new Rect(rect.x, rect.y + ItemHeight, rect.width, 85);
+        Rect rowRect = new Rect(rect.x, rect.y, rect.width, ItemHeight);
+        Rect extendedMenuRect = new Rect(rect.x, rect.y + ItemHeight, rect.width, 85);
 
         bool selected = map == selectedMap;
         Vector2 size = new Vector2(rect.width, selected ? SelectedItemHeight : ItemHeight);
 
-        // Everything inside this group is drawn in coordinates relative to p1. The orange bar and
-        // the author area are placed with rect's size and p1-local origin, not rect's absolute
+        // Everything inside this group is drawn in coordinates relative to rowRect. The orange bar and
+        // the author area are placed with rect's size and rowRect-local origin, not rect's absolute
         // position.
-        GUI.BeginGroup(p1);
+        GUI.BeginGroup(rowRect);
 
         // The left 260 px act as a link that opens the map's detail view. This only works when a
         // MenuIO is available to navigate with.
@@ -480,16 +480,16 @@ public class Maps : Navigator<MapsState>
         string title = Helpers.StripTags(map.Title);
         Vector2 titleSize = FGUI.CalcSize(GUI.skin.label, title);
 
-        Rect nicknameRect = new Rect(offsetX + 10, 5, titleSize.x, titleSize.y);
+        Rect titleRect = new Rect(offsetX + 10, 5, titleSize.x, titleSize.y);
 
         // Maps with a custom title color get a light outline so the color stays readable on the
         // background.
         if (map.Color != "")
         {
-            LabelOutline(nicknameRect, title, FGUIColors.LightGray);
+            LabelOutline(titleRect, title, FGUIColors.LightGray);
         }
 
-        Label(nicknameRect, title, titleTextColor);
+        Label(titleRect, title, titleTextColor);
 
         Texture titleTex = GetSelectionIcon(map.Selection);
         if (titleTex != null)
@@ -499,7 +499,7 @@ public class Maps : Navigator<MapsState>
 
         Color labelsTextColor = FGUIColors.Parse("#888");
 
-        offsetY = p1.height - 25;
+        offsetY = rowRect.height - 25;
         FGUI.Draw(new Rect(offsetX + 10, offsetY, 20, 20), UIResources.ViewsLight, labelsTextColor);
         Label(new Rect(offsetX + 40, offsetY, 100, 20), map.Views.ToString(), FGUIStyles.LabelSmall, labelsTextColor);
 
@@ -619,7 +619,7 @@ public class Maps : Navigator<MapsState>
 
         if (selected)
         {
-            DrawMapExtendedMenu(MenuIO, p2, map);
+            DrawMapExtendedMenu(MenuIO, extendedMenuRect, map);
         }
 
         UI.Divider(new Rect(rect.x, rect.y + size.y - 1, rect.width, 1));
@@ -774,13 +774,13 @@ public class Maps : Navigator<MapsState>
 
         UI.GreenButtons();
         GUI.enabled = !map.IsVoted();
-        Rect roomRect = new Rect(rect.x + rect.width - 50, rect.y + (rect.height / 2) - 20, 40, 40);
+        Rect voteRect = new Rect(rect.x + rect.width - 50, rect.y + (rect.height / 2) - 20, 40, 40);
 
-        if (GUI.Button(roomRect, UIResources.Top))
+        if (GUI.Button(voteRect, UIResources.Top))
         {
             APIMethods.VoteMap(map);
         }
-        UI.Tooltip(roomRect, "Голосовать!", TooltipSide.Left);
+        UI.Tooltip(voteRect, "Голосовать!", TooltipSide.Left);
 
         GUI.enabled = true;
         UI.DefaultButtons();
@@ -818,7 +818,7 @@ public class Maps : Navigator<MapsState>
     public static void PlayOffline(int mapID)
     {
         Global.MapID = mapID;
-        Helpers.LoadScene(2);
+        Helpers.LoadScene(App.GameScene);
     }
 
     /// <summary>

@@ -65,7 +65,7 @@ public class WorldSetupMenu
             if (useOffset) Offset += 30;
         }
 
-        void Component(Vector2 pos)
+        void DrawContent(Vector2 pos)
         {
             Offset = 0;
             Label("");
@@ -105,7 +105,7 @@ public class WorldSetupMenu
             float sizeBtnSize = win.Width * (2f / 3f) / sizes.Length;
             for (int i = 0; i < sizes.Length; i++)
             {
-                int size = sizes[i] * 16;
+                int size = sizes[i] * World.CHUNK_SIZE;
                 if (UI.SelectableButtonX(win.Rect(win.Width / 3 + i * sizeBtnSize, Offset, sizeBtnSize, 30), size.ToString(), GameIO.World.Width == sizes[i]))
                 {
                     GameIO.World.Width = sizes[i];
@@ -167,7 +167,7 @@ public class WorldSetupMenu
             Offset += 35;
             ScrollHeight = Offset;
         }
-        ScrollPos = Forge.FGUI.ScrollView(rect, ScrollPos, new Rect(0, 0, rect.width, ScrollHeight), Component);
+        ScrollPos = Forge.FGUI.ScrollView(rect, ScrollPos, new Rect(0, 0, rect.width, ScrollHeight), DrawContent);
     }
 
     public class MapPreview : Forge.WindowControlRenderer<Forge.MenuItem>
