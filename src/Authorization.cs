@@ -142,12 +142,12 @@ public class Authorization
 
 		if (State == AuthorizationState.Loading)
 		{
-			UI.Preloder(new Rect(Screen.width / 2 - 30, Screen.height / 2 - 30, 60, 60), UIResources.Preloader, Time.realtimeSinceStartup);
+			UI.Preloader(new Rect(Screen.width / 2 - 30, Screen.height / 2 - 30, 60, 60), UIResources.Preloader, Time.realtimeSinceStartup);
 		}
 
 		if (State == AuthorizationState.SessionWaiting)
 		{
-			UI.Preloder(new Rect(Screen.width / 2 - 30, Screen.height / 2 - 30, 60, 60), UIResources.Preloader, Time.realtimeSinceStartup);
+			UI.Preloader(new Rect(Screen.width / 2 - 30, Screen.height / 2 - 30, 60, 60), UIResources.Preloader, Time.realtimeSinceStartup);
 			GUI.Label(new Rect(Screen.width / 2 - 100, Screen.height / 2 + 30, 200, 80), "Ожидание авторизации...", "WhiteMiddleText");
 		}
 	}

@@ -402,7 +402,7 @@ public class GameIO : MonoNavigator<GameState>
 
             if (MenuSection == GameMenuState.Loading)
             {
-                UI.Preloder(new Rect(Screen.width / 2 - 30, Screen.height / 2 - 30, 60f, 60f), UIResources.Preloader, Time.realtimeSinceStartup);
+                UI.Preloader(new Rect(Screen.width / 2 - 30, Screen.height / 2 - 30, 60f, 60f), UIResources.Preloader, Time.realtimeSinceStartup);
             }
 
 
@@ -1227,7 +1227,7 @@ public class GameIO : MonoNavigator<GameState>
 
             if (!String.IsNullOrEmpty(World.StateText))
             {
-                UI.Preloder(new Rect(15, Screen.height - 40, 25f, 25f), UIResources.Preloader, Time.realtimeSinceStartup);
+                UI.Preloader(new Rect(15, Screen.height - 40, 25f, 25f), UIResources.Preloader, Time.realtimeSinceStartup);
                 GUI.Label(new Rect(60, Screen.height - 40, 300, 20), World.StateText, "WhiteMiddleLeftText");
             }
 

@@ -66,7 +66,7 @@ public class LauncherIO : MonoBehaviour
             if (global::Authorization.Enabled && Secure.IsStandaloneAuthorizationAllowed()) {
                 Authorization.Draw();
             } else {
-                UI.Preloder(
+                UI.Preloader(
                     new Rect(20, Screen.height - 60, 40, 40),
                     UIResources.Preloader,
                     Time.realtimeSinceStartup
@@ -91,7 +91,7 @@ public class LauncherIO : MonoBehaviour
             Rect progressRect = new Rect(80, Screen.height - 45, 200, 10);
             float progress = DynamicResourcesLoader.Progress;
             
-            UI.Preloder(
+            UI.Preloader(
                 new Rect(20, Screen.height - 60, 40, 40),
                 UIResources.Preloader,
                 Time.realtimeSinceStartup

@@ -311,7 +311,7 @@ public class Maps : Navigator<MapsState>
                         // running, so "no maps" appears only once requests have finished.
                         if (Web.IsBusy)
                         {
-                            UI.Preloder(win.Rect(width - 30, height - 30, 60, 60), UIResources.PreloaderDark, Time.realtimeSinceStartup);
+                            UI.Preloader(win.Rect(width - 30, height - 30, 60, 60), UIResources.PreloaderDark, Time.realtimeSinceStartup);
                         }
                         else
                         {
@@ -566,7 +566,7 @@ public class Maps : Navigator<MapsState>
             }
             else
             {
-                UI.Preloder(roomRect, UIResources.PreloaderDark);
+                UI.Preloader(roomRect, UIResources.PreloaderDark);
             }
             UI.Tooltip(roomRect, "Играть по сети", TooltipSide.Left);
         }
@@ -595,7 +595,7 @@ public class Maps : Navigator<MapsState>
             }
             else
             {
-                UI.Preloder(roomRect1, UIResources.PreloaderDark);
+                UI.Preloader(roomRect1, UIResources.PreloaderDark);
             }
         }
 

@@ -251,7 +251,7 @@ public class MenuIO : MonoNavigator<MenuState>
         }
 
         if (state == MenuState.Loading) {
-            UI.Preloder(FGUI.ScreenRect, UI.PreloaderBig, UIResources.Preloader);
+            UI.Preloader(FGUI.ScreenRect, UI.PreloaderBig, UIResources.Preloader);
         }
 
         FGUI.DrawTooltips();

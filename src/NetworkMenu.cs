@@ -189,7 +189,7 @@ public class NetworkMenu : MonoBehaviourPunCallbacks
                 var x = win.Width / 2;
                 var y = win.Height / 2;
 
-                UI.Preloder(win.Rect(x - 30, y - 30, 60, 60), UIResources.PreloaderDark, Time.realtimeSinceStartup);
+                UI.Preloader(win.Rect(x - 30, y - 30, 60, 60), UIResources.PreloaderDark, Time.realtimeSinceStartup);
 
                 var text = $"Подключение {NetworkEngine.ServersList.Count}/{Global.Servers.Count}\n\n";
                 text += $"{PhotonNetwork.NetworkClientState}...";

@@ -135,7 +135,7 @@ public class SocialTop
                 // While any request is running, a preloader is drawn over the list. "Empty" is
                 // shown only once loading has finished with no rows.
                 if (Web.IsBusy)
-                    UI.Preloder(win.ContentRect);
+                    UI.Preloader(win.ContentRect);
                 else if (profiles.Count == 0)
                 {
                     GUI.Label(win.Rect(0, 0, 200, 100), "Пусто");
@@ -163,7 +163,7 @@ public class SocialTop
                     });
                 }
                 if (Web.IsBusy)
-                    UI.Preloder(win.ContentRect);
+                    UI.Preloader(win.ContentRect);
                 else if (clans.Count == 0)
                 {
                     GUI.Label(win.Rect(0, 0, 200, 100), "Пусто");
@@ -197,7 +197,7 @@ public class SocialTop
 
                     Button(win.Rect(win.Width / 2 - 60, win.Height - 40, 120, 40), "Создать", ButtonStyle.Secondary);
                 }else
-                    UI.Preloder(win.ContentRect);
+                    UI.Preloader(win.ContentRect);
             }
         });
     }

@@ -301,7 +301,7 @@ public class UI
         GUI.matrix = TempMatrix;
     }
 
-    public static void Preloder(Rect rect, Texture texture, float progress)
+    public static void Preloader(Rect rect, Texture texture, float progress)
     {
         // Progress is measured in turns, so 1.0 is one full rotation about the rect center.
         Rotate(progress * 360, new Vector2(rect.x + rect.width / 2, rect.y + rect.height / 2));
@@ -309,28 +309,28 @@ public class UI
         EndRotate();
     }
 
-    public static void Preloder(Rect rect, float width, Texture texture, float progress)
+    public static void Preloader(Rect rect, float width, Texture texture, float progress)
     {
         Vector2 size = new Vector2(width, width);
         // Builds a square of the given side length, centered in the rect.
-        Preloder(new Rect(rect.center - size * 0.5f, size), texture, progress);
+        Preloader(new Rect(rect.center - size * 0.5f, size), texture, progress);
     }
 
-    public static void Preloder(Rect rect, Texture texture)
+    public static void Preloader(Rect rect, Texture texture)
     {
         // Uses real time so the loader keeps spinning while Time.timeScale is 0. This gives one
         // turn per second.
-        Preloder(rect, texture, Time.realtimeSinceStartup);
+        Preloader(rect, texture, Time.realtimeSinceStartup);
     }
 
-    public static void Preloder(Rect rect)
+    public static void Preloader(Rect rect)
     {
-        Preloder(rect, UIResources.Preloader);
+        Preloader(rect, UIResources.Preloader);
     }
 
-    public static void Preloder(Rect rect, float width, Texture texture)
+    public static void Preloader(Rect rect, float width, Texture texture)
     {
-        Preloder(rect, width, texture, Time.realtimeSinceStartup);
+        Preloader(rect, width, texture, Time.realtimeSinceStartup);
     }
 
 

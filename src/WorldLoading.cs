@@ -29,7 +29,7 @@ public class WorldLoading
 
         if (string.IsNullOrEmpty(Info))
         {
-            UI.Preloder(new Rect(Screen.width / 2 - 20, Screen.height / 2 - 20, 40, 40),
+            UI.Preloader(new Rect(Screen.width / 2 - 20, Screen.height / 2 - 20, 40, 40),
                     UIResources.Preloader, Time.realtimeSinceStartup
                 );
             return;
