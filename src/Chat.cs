@@ -12,13 +12,13 @@ public class Chat
 	string MessageText = "";
 	private readonly List<ChatMessage> Messages = new List<ChatMessage>();
 
-	private bool _Extented;
-	public bool Extented
+	private bool _Extended;
+	public bool Extended
 	{
-		get => _Extented;
+		get => _Extended;
 		set
 		{
-			_Extented = value;
+			_Extended = value;
 			Changed = true;
 		}
 	}
@@ -47,7 +47,7 @@ public class Chat
 		Rect area = new Rect(10, Screen.height - 500, 400, 400);
 		Rect globalRect = new Rect(
 			GUIUtility.GUIToScreenPoint(area.position), area.size);
-		if (Extented)
+		if (Extended)
 		{
 			FGUI.DrawBlur(area, 5);
 			UI.Draw(area, UIResources.UIBackground);
@@ -56,19 +56,19 @@ public class Chat
 		GUI.BeginGroup(area);
 		// The content height is never smaller than the view, and while collapsed it stays equal to
 		// the view, so the newest line sits at the bottom.
-		if (ScrollHeight < area.height || !Extented)
+		if (ScrollHeight < area.height || !Extended)
 		{
 			ScrollHeight = area.height;
 		}
 
-		if (Extented)
+		if (Extended)
 		{
 			ScrollPos = FGUI.ScrollView(new Rect(0, 0, area.width, area.height), ScrollPos, new Rect(0, 0, area.width, ScrollHeight), (Vector2 pos) =>
 			{
 				float height = 0;
 				foreach (var message in Messages)
 				{
-					if (message.Hidden && !Extented)
+					if (message.Hidden && !Extended)
 					{
 						continue;
 					}
@@ -105,7 +105,7 @@ public class Chat
 				float height = 0;
 				foreach (var message in Messages)
 				{
-					if (message.Hidden && !Extented)
+					if (message.Hidden && !Extended)
 					{
 						continue;
 					}
@@ -127,7 +127,7 @@ public class Chat
 		}
 		GUI.EndGroup();
 		
-		if (Extented)
+		if (Extended)
 		{
 			// Enter is read before the text field is drawn because the field may consume the key
 			// event.
@@ -146,7 +146,7 @@ public class Chat
 					MessageText = "";
 				}
 				GUI.FocusControl("");
-				Extented = false;
+				Extended = false;
 				if (onClose != null)
 				{
 					onClose();

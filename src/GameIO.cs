@@ -977,7 +977,7 @@ public class GameIO : MonoNavigator<GameState>
                 (state == GameState.CarControl)
             )
         {
-            if (Chat.Extented)
+            if (Chat.Extended)
             {
                 Helpers.SwitchCursor(true);
             }
@@ -1022,7 +1022,7 @@ public class GameIO : MonoNavigator<GameState>
         }
 
         /* Mouselook & Ray */
-        if ((state == GameState.Main) && !Chat.Extented)
+        if ((state == GameState.Main) && !Chat.Extended)
         {
             MouseLookEnabled = true;
             RayEnabled = true;
@@ -1035,7 +1035,7 @@ public class GameIO : MonoNavigator<GameState>
         }
 
         /* Game Menu */
-        if (!Chat.Extented && ((state == GameState.Main) || (state == GameState.GameMenu)))
+        if (!Chat.Extended && ((state == GameState.Main) || (state == GameState.GameMenu)))
         {
             if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.M))
             {
@@ -1056,7 +1056,7 @@ public class GameIO : MonoNavigator<GameState>
         }
 
         /* Inventory */
-        if (!Chat.Extented && ((state == GameState.Main) || (state == GameState.Inventory)))
+        if (!Chat.Extended && ((state == GameState.Main) || (state == GameState.Inventory)))
         {
             if (Input.GetKeyUp(KeyCode.E))
             {
@@ -1064,7 +1064,7 @@ public class GameIO : MonoNavigator<GameState>
             }
         }
 
-        if (state == GameState.CarControl && !Chat.Extented)
+        if (state == GameState.CarControl && !Chat.Extended)
         {
             if (Input.GetKeyUp(KeyCode.E))
             {
@@ -1073,7 +1073,7 @@ public class GameIO : MonoNavigator<GameState>
         }
 
         /* Players List */
-        if (!Chat.Extented && ((state == GameState.Main) || (state == GameState.PlayersList)))
+        if (!Chat.Extended && ((state == GameState.Main) || (state == GameState.PlayersList)))
         {
             if (Input.GetKeyUp(KeyCode.Tab))
             {
@@ -1082,17 +1082,17 @@ public class GameIO : MonoNavigator<GameState>
         }
 
         /* Chat */
-        if (!Chat.Extented && ((state == GameState.Main) || (state == GameState.CarControl)))
+        if (!Chat.Extended && ((state == GameState.Main) || (state == GameState.CarControl)))
         {
             // On key down: the Enter that sends a message closes the chat on its key down, and its key up must not open it again.
             if (Input.GetKeyDown(KeyCode.T) || Input.GetKeyDown(KeyCode.Return))
             {
-                Chat.Extented = !Chat.Extented;
+                Chat.Extended = !Chat.Extended;
             }
         }
 
         /* Hotkeys */
-        if (state == GameState.Main && !Chat.Extented)
+        if (state == GameState.Main && !Chat.Extended)
         {
             if (Input.GetKeyUp(KeyCode.F1) || Input.GetKeyUp(KeyCode.U))
             {
@@ -1333,7 +1333,7 @@ public class GameIO : MonoNavigator<GameState>
 
 
 
-                if (Chat.Extented)
+                if (Chat.Extended)
                 {
                     gameLabel = "Enter - отправить\n";
                 }

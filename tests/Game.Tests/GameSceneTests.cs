@@ -556,13 +556,13 @@ public class GameSceneTests
         using var host = new TestHost();
         Play(host);
         Key(KeyCode.T);
-        Assert.True(Game.Chat.Extented);
+        Assert.True(Game.Chat.Extended);
         Input.Type("Всем привет");
         Key(KeyCode.E); // typed, not the inventory's key
         Assert.Equal(GameState.Main, State);
         Key(KeyCode.Return);
         Engine.Frames(2);
-        Assert.False(Game.Chat.Extented);
+        Assert.False(Game.Chat.Extended);
         Assert.True(TestHost.Shows("Всем привет"));
 
         for (var i = 1; i <= 40; i++) Game.Chat.Push(new ChatMessage("Line " + i, ChatMessageType.Server));
