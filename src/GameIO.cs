@@ -600,7 +600,7 @@ public class GameIO : MonoNavigator<GameState>
                     if (hitisObject && !hasBuildPermissions)
                     {
                         ObjectPrototype proto = ObjectMachine.GetObjectPrototype(hit.collider.tag);
-                        if (proto != null && proto.PrivateInterative) hasInteractPermissions = Global.CurrentMap.IsOwned();
+                        if (proto != null && proto.PrivateInteractive) hasInteractPermissions = Global.CurrentMap.IsOwned();
                     }
 
                     if ((!hasBuildPermissions && hitisChunk) || (!hasInteractPermissions && hitisObject))

@@ -179,7 +179,7 @@ public class ObjectPrototype
     public readonly ItemCategory Category;
     public readonly string StoreItem;
     public readonly Action<GameObject, ObjectBehaviour> InteractiveEvent;
-    public readonly bool PrivateInterative;
+    public readonly bool PrivateInteractive;
 
     public ObjectPrototype(int ID, string Name, string Description, ItemCategory Category, DynamicResource<Texture> Icon, DynamicResource<GameObject> Object, string StoreItem = "")
     {
@@ -191,10 +191,10 @@ public class ObjectPrototype
         this.Object = Object;
         this.StoreItem = StoreItem;
     }
-    public ObjectPrototype(int ID, string Name, string Description, ItemCategory Category, DynamicResource<Texture> Icon, DynamicResource<GameObject> Object, Action<GameObject, ObjectBehaviour> InteractiveEvent, bool PrivateInterative, string StoreItem = "") : this(ID, Name, Description, Category, Icon, Object, StoreItem)
+    public ObjectPrototype(int ID, string Name, string Description, ItemCategory Category, DynamicResource<Texture> Icon, DynamicResource<GameObject> Object, Action<GameObject, ObjectBehaviour> InteractiveEvent, bool PrivateInteractive, string StoreItem = "") : this(ID, Name, Description, Category, Icon, Object, StoreItem)
     {
         this.InteractiveEvent = InteractiveEvent;
-        this.PrivateInterative = PrivateInterative;
+        this.PrivateInteractive = PrivateInteractive;
     }
 
     /// <summary>
