@@ -60,7 +60,7 @@ public class FPS : MonoBehaviour {
 		}
 	}
 	
-	public static int GetAvarageFPS() {
+	public static int GetAverageFPS() {
 		if (log.Count > 0) {
 			int sum = 0;
 			foreach(int fps in log) {

@@ -181,7 +181,7 @@ public class UserExtraData
 
                 // Average FPS is recorded only while scene index 2 is loaded.
                 if (Helpers.CurrentScene == App.GameScene)
-                    data.FPSAverage = FPS.GetAvarageFPS();
+                    data.FPSAverage = FPS.GetAverageFPS();
 
                 if (Global.User.Coins > data.CoinsMax)
                     data.CoinsMax = Global.User.Coins;
