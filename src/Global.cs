@@ -30,7 +30,7 @@ public class Global
     public static KeySet MapData = null;
     public static Texture2D MapThumbnail = null;
 
-    public static int NeedleMapID = 0;
+    public static int RequestedMapID = 0;
 
     public static Texture AvatarImage = UIResources.Avatar;
 

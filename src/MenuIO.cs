@@ -59,9 +59,9 @@ public class MenuIO : MonoNavigator<MenuState>
         if (Global.isGameReady) {
             // A pending map ID set elsewhere starts an offline game once data is ready, then is
             // cleared so it runs only once.
-            if (Global.NeedleMapID != 0) {
-                global::Maps.PlayOffline(Global.NeedleMapID);
-                Global.NeedleMapID = 0;
+            if (Global.RequestedMapID != 0) {
+                global::Maps.PlayOffline(Global.RequestedMapID);
+                Global.RequestedMapID = 0;
             }
         }
         // Sends the current state to FGUI every frame.

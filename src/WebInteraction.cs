@@ -29,7 +29,7 @@ public class WebInteraction : MonoBehaviour
 				int mapID = 0;
 				if(int.TryParse(argument, out mapID))
 				{
-					Global.NeedleMapID = mapID;
+					Global.RequestedMapID = mapID;
 				}
 			}
 		}
