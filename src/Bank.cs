@@ -133,7 +133,7 @@ public class Bank
 						FGUI.Label(win.Rect(190, rectY + 5, 60, 20), item.Coins.ToString());
 					}
 
-					if (FGUI.Button(win.Rect(width - 90, rectY, 90, 35), "Купить", FGUIStyles.ButtonRed2))
+					if (FGUI.Button(win.Rect(width - 90, rectY, 90, 35), "Купить", FGUIStyles.ButtonRedFill))
 					{
 						// The amounts are kept now because the purchase finishes outside the game,
 						// after the order box closes.
@@ -167,7 +167,7 @@ public class Bank
 					UI.Draw(win.Rect(135, rectY, 35, 35), UIResources.Coin);
 					GUI.Label(win.Rect(170 + 10, rectY + 5, 60, 20), toConvert.ToString());
 
-					if (FGUI.Button(win.Rect(width - 90, rectY, 90, 35), "Обменять", FGUIStyles.ButtonRed2))
+					if (FGUI.Button(win.Rect(width - 90, rectY, 90, 35), "Обменять", FGUIStyles.ButtonRedFill))
 					{
 						APIMethods.ConvertMoney(withdraws[i]);
 					}

@@ -96,8 +96,8 @@ public class FGUIStyles
         ActiveColor = Forge.FGUIColors.Orange,
     };
 
-    public const Forge.ButtonStyle ButtonRed2 = Forge.ButtonStyle.Red | Forge.ButtonStyle.Fill;
-    public const Forge.ButtonStyle ButtonLeft1 = Forge.ButtonStyle.Green | Forge.ButtonStyle.Fill;
+    public const Forge.ButtonStyle ButtonRedFill = Forge.ButtonStyle.Red | Forge.ButtonStyle.Fill;
+    public const Forge.ButtonStyle ButtonGreenFill = Forge.ButtonStyle.Green | Forge.ButtonStyle.Fill;
 
     public static Forge.FGUIStyle ScrollThumb = new Forge.FGUIStyle()
     {

@@ -95,7 +95,7 @@ public class MainMenu
 		FGUI.Label(new Rect(Screen.width - 145f, 10f, 200f, 30f), Global.User.Emeralds.ToString(), Color.white);
 
 		var bankButtonRect = new Rect(Screen.width - 94f, 3f, 90f, 34f);
-		if (FGUI.Button(bankButtonRect, "Банк", FGUIStyles.ButtonLeft1))
+		if (FGUI.Button(bankButtonRect, "Банк", FGUIStyles.ButtonGreenFill))
 		{
 			this.MenuIO.Nav(MenuState.Bank);
 		}
