@@ -448,7 +448,7 @@ public class GameIO : MonoNavigator<GameState>
                 }
 
                 UI.Tooltip(new Rect(110, Screen.height - 50f, 40f, 40f), "Статистика", TooltipSide.Top);
-                if (FGUI.Button(new Rect(110, Screen.height - 50f, 40f, 40f), UIResources.Statictics, ButtonStyle.None))
+                if (FGUI.Button(new Rect(110, Screen.height - 50f, 40f, 40f), UIResources.Statistics, ButtonStyle.None))
                 {
                     APIMethods.GetUser(Secure.ID, delegate (UserExtraEntity user_)
                     {

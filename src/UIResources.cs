@@ -95,8 +95,8 @@ public class UIResources {
 	public static Forge.DynamicResource<Texture> Store = R ("GUI/Textures/Primitives/Store");
 	public static Forge.DynamicResource<Texture> Save = R ("GUI/Textures/Primitives/Save");
 	public static Forge.DynamicResource<Texture> Quit = R ("GUI/Textures/Primitives/Quit");
-	public static Forge.DynamicResource<Texture> Statictics = R ("GUI/Textures/Primitives/Statictics");
-	public static Forge.DynamicResource<Texture> StaticticsDark = R ("GUI/Textures/Primitives/StaticticsDark");
+	public static Forge.DynamicResource<Texture> Statistics = R ("GUI/Textures/Primitives/Statictics");
+	public static Forge.DynamicResource<Texture> StatisticsDark = R ("GUI/Textures/Primitives/StaticticsDark");
 	public static Forge.DynamicResource<Texture> Users = R ("GUI/Textures/Primitives/Users");
 	public static Forge.DynamicResource<Texture> UsersDark = R ("GUI/Textures/Primitives/UsersDark");
 	public static Forge.DynamicResource<Texture> Clan = R ("GUI/Textures/Primitives/Clan");

@@ -102,7 +102,7 @@ public class UserView : IEntityView
                 win.SideMenuItems = new[]
                 {
                     new MenuItem("Профиль", UIResources.ProfileDark, () => { State = ProfileState.Main; }, () => State == ProfileState.Main),
-                    new MenuItem("Статистика", UIResources.StaticticsDark, () => { State = ProfileState.Statistics; }, () => State == ProfileState.Statistics)
+                    new MenuItem("Статистика", UIResources.StatisticsDark, () => { State = ProfileState.Statistics; }, () => State == ProfileState.Statistics)
                 };
             }
             else

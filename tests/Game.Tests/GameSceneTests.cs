@@ -411,7 +411,7 @@ public class GameSceneTests
             Game.Navigate(GameMenuState.Main);
             Engine.Frame();
         }
-        TestHost.Click(UIResources.Statictics.Path);
+        TestHost.Click(UIResources.Statistics.Path);
         Assert.True(TestHost.Until(() => TestHost.Shows("Профиль") && TestHost.Shows("Builder"), 300));
 
         Game.Navigate((IEntityView)null);
